@@ -1,0 +1,245 @@
+// Stand-in for Unity's Transform and RectTransform (the real engine cannot be had here): a parent
+// chain of local position, rotation and scale, with the world values and point conversions.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component
+	{
+		internal readonly List<Transform> _children = new List<Transform>();
+		Transform _parent;
+		Vector3 _localPosition;
+		Quaternion _localRotation = Quaternion.identity;
+		Vector3 _localScale = Vector3.one;
+
+		public bool hasChanged = true;
+
+		public Transform parent
+		{
+			get { return _parent; }
+			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get { return _parent == null ? this : _parent.root; }
+		}
+
+		public int childCount
+		{
+			get { return _children.Count; }
+		}
+
+		public Transform GetChild(int index)
+		{
+			return _children[index];
+		}
+
+		public bool IsChildOf(Transform p)
+		{
+			for (Transform t = this; t != null; t = t._parent)
+				if (t == p)
+					return true;
+			return false;
+		}
+
+		public void SetParent(Transform p)
+		{
+			SetParent(p, true);
+		}
+
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			Vector3 pos = position;
+			Quaternion rot = rotation;
+			bool wasActive = gameObject.activeInHierarchy;
+			SetParentRaw(p);
+			if (worldPositionStays)
+				SetWorldPose(pos, rot);
+			hasChanged = true;
+			if (wasActive && !gameObject.activeInHierarchy)
+				gameObject.DisableHierarchy();
+			else if (!wasActive)
+				gameObject.AwakeHierarchy();
+		}
+
+		internal void SetParentRaw(Transform p)
+		{
+			if (_parent != null)
+				_parent._children.Remove(this);
+			_parent = p;
+			if (p != null)
+				p._children.Add(this);
+		}
+
+		internal void SetWorldPose(Vector3 pos, Quaternion rot)
+		{
+			position = pos;
+			rotation = rot;
+		}
+
+		internal void CopyLocal(Transform t)
+		{
+			_localPosition = t._localPosition;
+			_localRotation = t._localRotation;
+			_localScale = t._localScale;
+			if (t is RectTransform a && this is RectTransform b)
+				b.CopyRect(a);
+		}
+
+		public Vector3 localPosition
+		{
+			get { return _localPosition; }
+			set { _localPosition = value; hasChanged = true; }
+		}
+
+		public Quaternion localRotation
+		{
+			get { return _localRotation; }
+			set { _localRotation = value; hasChanged = true; }
+		}
+
+		public Vector3 localScale
+		{
+			get { return _localScale; }
+			set { _localScale = value; hasChanged = true; }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return _localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 position
+		{
+			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value); }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		}
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 inParent = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
+			return _parent == null ? inParent : _parent.TransformPoint(inParent);
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z)
+		{
+			return TransformPoint(new Vector3(x, y, z));
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 inParent = _parent == null ? p : _parent.InverseTransformPoint(p);
+			return Unscale(Quaternion.Inverse(_localRotation) * (inParent - _localPosition));
+		}
+
+		public Vector3 InverseTransformPoint(float x, float y, float z)
+		{
+			return InverseTransformPoint(new Vector3(x, y, z));
+		}
+
+		public Vector3 TransformDirection(Vector3 d)
+		{
+			return rotation * d;
+		}
+
+		public Vector3 TransformDirection(float x, float y, float z)
+		{
+			return TransformDirection(new Vector3(x, y, z));
+		}
+
+		public Vector3 InverseTransformDirection(Vector3 d)
+		{
+			return Quaternion.Inverse(rotation) * d;
+		}
+
+		public Vector3 TransformVector(Vector3 v)
+		{
+			return TransformPoint(v) - TransformPoint(Vector3.zero);
+		}
+
+		public Vector3 InverseTransformVector(Vector3 v)
+		{
+			return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
+		}
+
+		Vector3 Unscale(Vector3 v)
+		{
+			return new Vector3(_localScale.x == 0f ? 0f : v.x / _localScale.x, _localScale.y == 0f ? 0f : v.y / _localScale.y,
+				_localScale.z == 0f ? 0f : v.z / _localScale.z);
+		}
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+		public Vector2 pivot = new Vector2(0.5f, 0.5f);
+		public Vector2 sizeDelta = new Vector2(100f, 100f);
+
+		public Vector2 anchoredPosition
+		{
+			get { return localPosition; }
+			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+		}
+
+		// The size is sizeDelta plus the part of the parent's rect spanned by the anchors.
+		public Rect rect
+		{
+			get
+			{
+				Vector2 size = sizeDelta;
+				if (parent is RectTransform p)
+				{
+					Vector2 ps = p.rect.size;
+					size += new Vector2((anchorMax.x - anchorMin.x) * ps.x, (anchorMax.y - anchorMin.y) * ps.y);
+				}
+				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+			}
+		}
+
+		internal void CopyRect(RectTransform t)
+		{
+			anchorMin = t.anchorMin;
+			anchorMax = t.anchorMax;
+			pivot = t.pivot;
+			sizeDelta = t.sizeDelta;
+		}
+	}
+}
