@@ -381,7 +381,7 @@ namespace Z
 			if (input.sqrMagnitude > 1e-6f)
 				_outControlDuring = 0f;
 			float ratio = 1;
-			if (InputController.activeDeviceType != DeviceType.Keyboard)
+			if (InputController.activeDeviceType != DeviceType.KeyboardAndMouse)
 			{
 				ratio = _controllerSensitivity;
 				if (Mathf.Abs(input.x) < 1e-6f)

@@ -30,7 +30,7 @@ namespace Z
         protected override void OnInit()
         {
             _cubySourceAS = _bodyTrans.gameObject.AddComponent<FmodAudioSource>();
-            _cubySourceAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.cuby.impact);
+            _cubySourceAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.cuby.impact, false);
         }
 
         protected override void OnUpdate() { }

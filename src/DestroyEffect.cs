@@ -120,12 +120,12 @@ public class DestroyEffect : ScriptableComponentWithEditor
             else
             {
                 for (int i = 0; i < _cloneMaterials.Length; ++i)
-                    _cloneMaterials[i].SetColor(ShaderPropertyID.emissionColor, Color.Lerp(_emissions[i], _emissionTo, Tween.Interpolator.Accelerate(_time / _rendererDuration)));
+                    _cloneMaterials[i].SetColor(ShaderPropertyID.emissionColor, Color.Lerp(_emissions[i], _emissionTo, CydaLin.Tween.Interpolator.Accelerate(_time / _rendererDuration)));
             }
         }
 
         // light
-        float temp = Tween.Interpolator.Sine(Mathf.Clamp01(_time / _lightDuration));
+        float temp = CydaLin.Tween.Interpolator.Sine(Mathf.Clamp01(_time / _lightDuration));
 
         _light.intensity = temp * _lightTo;
         // Shadows stay at full strength until the renderer phase ends, then fade over a quarter of
@@ -158,7 +158,7 @@ public class DestroyEffect : ScriptableComponentWithEditor
         
         explodeObj.StartEffect(transform.position, transform.rotation, _gravity, _rigidbody.velocity);
 
-        Audition.SoundSource.MakeASound(transform.position, 4,
+        CydaLin.Audition.SoundSource.MakeASound(transform.position, 4,
             ScriptableAssetSingletonWithEditor<CommonSettings>.instance.audition.cubyOrSentryExplosionVolume, 0, 1);
     }
 }

@@ -39,7 +39,7 @@ namespace Z
 
         private void Awake()
         {
-            if (_doorType == DoorType.Entrance)
+            if (_doorType == DoorType.Entry)
             {
                 // The scene name must parse as an integer. If CheckPointManager reports the level
                 // numbered one less as loaded, this entrance is deactivated.

@@ -71,6 +71,7 @@ namespace Z
 	{
 		Robot = 0,
 		Biont,
+		RobotAndBiont,
 	}
 
 	/// <summary>

@@ -20,10 +20,10 @@ namespace Z
         protected override void OnInit()
         {
             _footLandSource = _footTrans.gameObject.AddComponent<FmodAudioSource>();
-            _footLandSource.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.girl.footstep);
+            _footLandSource.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.girl.footstep, false);
 
             _onLandSource = _footTrans.gameObject.AddComponent<FmodAudioSource>();
-            _onLandSource.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.girl.onLand);
+            _onLandSource.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.girl.onLand, false);
 
             Girl.instance.onFootLand += PlayFootLandAudioSource;
             Girl.instance.onLand += PlayOnLandAudioSource;

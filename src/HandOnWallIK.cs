@@ -391,8 +391,8 @@ namespace Z
                 animator.SetIKRotation(ikInfo.hand, this._transform.rotation * ikInfo.targetLocalRotation);
                 animator.SetIKRotationWeight(ikInfo.hand, ikInfo.weight * 0.8f);
 
-                animator.SetIKHintPosition(ikInfo.hand, this._transform.TransformPoint(ikInfo.hintLocalPosition));
-                animator.SetIKHintPositionWeight(ikInfo.hand, ikInfo.weight);
+                animator.SetIKHintPosition((AvatarIKHint)ikInfo.hand, this._transform.TransformPoint(ikInfo.hintLocalPosition));
+                animator.SetIKHintPositionWeight((AvatarIKHint)ikInfo.hand, ikInfo.weight);
 
                 // The clavicle is blended from its animated rotation toward the stored one by
                 // weight.

@@ -343,7 +343,7 @@ namespace Z
             // Forces the body to turn back to local forward before the sweep restarts.
             _isTransitionFinished = false;
 
-            if (_startDirection != RotationDirection.NoRotation)
+            if (_startDirection != RotationDirection.Static)
             {
                 // With a range of 90 and a guard angularSpeed of 30, the sweep runs from 45 to -45
                 // over 3 seconds, and each pass starts after the guard pause.
@@ -363,7 +363,7 @@ namespace Z
             // 转到看向目标是 = true
             if (!_isTransitionFinished && UpdateTransition(deltaTime))  
             {
-                if (_startDirection != RotationDirection.NoRotation)
+                if (_startDirection != RotationDirection.Static)
                 {
                     _tweener.enabled = true;
                     // The tween's midpoint is yaw 0, the forward the body has just turned to, so

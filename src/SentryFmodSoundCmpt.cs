@@ -52,13 +52,13 @@ namespace Z
             _rotateAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.rotate, true);
 
             _redLightOnAndOffAS = _bodyTrans.gameObject.AddComponent<FmodAudioSource>();
-            _redLightOnAndOffAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.redLightOnAndOff);
+            _redLightOnAndOffAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.redLightOnAndOff, false);
 
             _redAndBluelightAS = _bodyTrans.gameObject.AddComponent<FmodAudioSource>();
             _redAndBluelightAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.light, true);
 
             _shellFlodAndUnfoldAS = _bodyTrans.gameObject.AddComponent<FmodAudioSource>();
-            _shellFlodAndUnfoldAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.weaponFlodAndUnfold);
+            _shellFlodAndUnfoldAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.weaponFlodAndUnfold, false);
   
             _laserAttackAS = _bodyTrans.gameObject.AddComponent<FmodAudioSource>();
             _laserAttackAS.Init(CydaLin.ScriptableAssetSingletonWithEditor<SoundEffectSettings>.instance.sentry.laserAttack,true);

@@ -174,7 +174,7 @@ namespace Z
         {
             // The cursor is freed only when showing with an active mouse; every other case locks
             // and hides it.
-            if ((isShow && InputController.activeDeviceType == DeviceType.Mouse))
+            if ((isShow && InputController.activeDeviceType == DeviceType.KeyboardAndMouse))
             {
                 Cursor.lockState = CursorLockMode.None;
                 Cursor.visible = true;
