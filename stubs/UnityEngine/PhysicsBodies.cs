@@ -1,6 +1,7 @@
 // Stand-in for Unity's Rigidbody, Collision and ContactPoint and the physics step (the real engine
-// cannot be had here): bodies integrate forces, velocity and spin each fixed step, with no collision
-// response; the step then sends the trigger and collision messages of overlapping pairs.
+// cannot be had here): bodies integrate forces, velocity and spin each fixed step, a moving body is
+// pushed out of static and kinematic colliders (the only response), and the step then sends the
+// trigger and collision messages of overlapping pairs.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -189,6 +190,9 @@ namespace UnityEngine
 						now[a._id < b._id ? (a._id, b._id) : (b._id, a._id)] = a._id < b._id ? (a, b, trigger) : (b, a, trigger);
 				}
 			}
+			foreach (var pair in now.Values)
+				if (!pair.trigger)
+					Separate(pair.a, pair.b);
 			var before = _touching;
 			_touching = now;
 			foreach (var pair in now)
@@ -198,6 +202,26 @@ namespace UnityEngine
 			foreach (var pair in before)
 				if (!now.ContainsKey(pair.Key) && pair.Value.a && pair.Value.a.active && pair.Value.b && pair.Value.b.active)
 					Dispatch(pair.Value, "Exit");
+		}
+
+		// The one response the stand-in has: a moving body sunk into a static or kinematic collider
+		// is pushed out along the contact normal and loses its velocity into that surface, so that
+		// bodies rest on floors. Two moving bodies pass through each other.
+		static void Separate(Collider a, Collider b)
+		{
+			Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+			bool movingA = ra && !ra.isKinematic, movingB = rb && !rb.isKinematic;
+			if (movingA == movingB)
+				return;
+			Collider self = movingA ? a : b, other = movingA ? b : a;
+			Rigidbody body = movingA ? ra : rb;
+			float depth = Geo.Depth(self.shape, other.shape, out Vector3 normal);
+			if (depth <= 0f)
+				return;
+			body.position += normal * depth;
+			float into = Vector3.Dot(body.velocity, normal);
+			if (into < 0f)
+				body.velocity -= normal * into;
 		}
 
 		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase)

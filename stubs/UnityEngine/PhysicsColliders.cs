@@ -428,8 +428,13 @@ namespace UnityEngine
 		// Separating axis test for two boxes; on overlap, the axis of least penetration.
 		static bool BoxBox(Shape x, Shape y, out Vector3 axis)
 		{
+			return BoxBox(x, y, out axis, out _);
+		}
+
+		static bool BoxBox(Shape x, Shape y, out Vector3 axis, out float least)
+		{
 			axis = Vector3.up;
-			float least = float.PositiveInfinity;
+			least = float.PositiveInfinity;
 			Vector3 between = y.c - x.c;
 			for (int i = 0; i < 15; i++)
 			{
@@ -485,6 +490,20 @@ namespace UnityEngine
 			else
 				normal = (self.c - other.c).sqrMagnitude > 1e-10f ? (self.c - other.c).normalized : Vector3.up;
 			point = po + normal * other.r;
+		}
+
+		/// <summary>How deep a shape has sunk into another, and the unit normal that leads it out.</summary>
+		public static float Depth(Shape self, Shape other, out Vector3 normal)
+		{
+			if (self.box && other.box)
+			{
+				BoxBox(self, other, out normal, out float least);
+				if (Vector3.Dot(normal, self.c - other.c) < 0f)
+					normal = -normal;
+				return least;
+			}
+			Contact(self, other, out _, out normal);
+			return self.r + other.r - CoreDistance(self, other, out _, out _);
 		}
 
 		/// <summary>
