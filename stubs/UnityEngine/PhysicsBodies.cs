@@ -1,6 +1,6 @@
 // Stand-in for Unity's Rigidbody, Collision and ContactPoint and the physics step (the real engine
-// cannot be had here): bodies integrate forces, velocity and spin each fixed step, a moving body is
-// pushed out of static and kinematic colliders (the only response), and the step then sends the
+// cannot be had here): bodies integrate forces, velocity and spin each fixed step, with no collision
+// response beyond pushing a moving body out of static and kinematic ones; the step then sends the
 // trigger and collision messages of overlapping pairs.
 using System.Collections.Generic;
 using System.Linq;
@@ -190,9 +190,6 @@ namespace UnityEngine
 						now[a._id < b._id ? (a._id, b._id) : (b._id, a._id)] = a._id < b._id ? (a, b, trigger) : (b, a, trigger);
 				}
 			}
-			foreach (var pair in now.Values)
-				if (!pair.trigger)
-					Separate(pair.a, pair.b);
 			var before = _touching;
 			_touching = now;
 			foreach (var pair in now)
@@ -202,26 +199,33 @@ namespace UnityEngine
 			foreach (var pair in before)
 				if (!now.ContainsKey(pair.Key) && pair.Value.a && pair.Value.a.active && pair.Value.b && pair.Value.b.active)
 					Dispatch(pair.Value, "Exit");
+			foreach (var pair in now.Values)
+				if (!pair.trigger)
+					Separate(pair.a, pair.b);
 		}
 
-		// The one response the stand-in has: a moving body sunk into a static or kinematic collider
-		// is pushed out along the contact normal and loses its velocity into that surface, so that
-		// bodies rest on floors. Two moving bodies pass through each other.
+		// The contact response the project needs: a body that is not kinematic is pushed out of a
+		// solid collider that has no moving body (static or kinematic), keeping a millimetre of
+		// contact, and loses its velocity into that surface. Two moving bodies pass through.
 		static void Separate(Collider a, Collider b)
 		{
-			Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-			bool movingA = ra && !ra.isKinematic, movingB = rb && !rb.isKinematic;
-			if (movingA == movingB)
+			Rigidbody ra = a ? a.attachedRigidbody : null, rb = b ? b.attachedRigidbody : null;
+			bool da = ra && !ra.isKinematic, db = rb && !rb.isKinematic;
+			if (da == db || !a.active || !b.active)
 				return;
-			Collider self = movingA ? a : b, other = movingA ? b : a;
-			Rigidbody body = movingA ? ra : rb;
-			float depth = Geo.Depth(self.shape, other.shape, out Vector3 normal);
-			if (depth <= 0f)
+			if (db)
+			{
+				(a, b) = (b, a);
+				ra = rb;
+			}
+			Shape sa = a.shape, sb = b.shape;
+			if (!Geo.Overlap(sa, sb))
 				return;
-			body.position += normal * depth;
-			float into = Vector3.Dot(body.velocity, normal);
+			float depth = Geo.Depth(sa, sb, out Vector3 n);
+			ra.transform.position += n * Mathf.Max(depth - 1e-3f, 0f);
+			float into = Vector3.Dot(ra.velocity, n);
 			if (into < 0f)
-				body.velocity -= normal * into;
+				ra.velocity -= n * into;
 		}
 
 		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase)

@@ -492,17 +492,18 @@ namespace UnityEngine
 			point = po + normal * other.r;
 		}
 
-		/// <summary>How deep a shape has sunk into another, and the unit normal that leads it out.</summary>
+		/// <summary>
+		/// How deep a shape sinks into another it touches, with the contact normal (from the other
+		/// toward it); a core inside the other counts its radius only.
+		/// </summary>
 		public static float Depth(Shape self, Shape other, out Vector3 normal)
 		{
+			Contact(self, other, out _, out normal);
 			if (self.box && other.box)
 			{
-				BoxBox(self, other, out normal, out float least);
-				if (Vector3.Dot(normal, self.c - other.c) < 0f)
-					normal = -normal;
+				BoxBox(self, other, out _, out float least);
 				return least;
 			}
-			Contact(self, other, out _, out normal);
 			return self.r + other.r - CoreDistance(self, other, out _, out _);
 		}
 
