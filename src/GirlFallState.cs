@@ -42,6 +42,7 @@ namespace Z
         public override void OnEnter()
         {
             _isLand = false;
+            _girl.onLand += OnLand;
 
             _girl.animatorController.SetGroundState(false);
             _startVelocity = _girl.rigidbodyController.velocity;
@@ -55,6 +56,7 @@ namespace Z
 
         public override void OnExit()
         {
+            _girl.onLand -= OnLand;
             _girl.animatorController.SetGroundState(true);
 
             _girl.fallHorizontalFactor = _girl.config.defaultFallHorzontal;

@@ -186,6 +186,14 @@ namespace Play
 			}
 			SkinnedMeshRenderer skin = Child("Skin", go.transform).AddComponent<SkinnedMeshRenderer>();
 			Transform cubyAgent = Child("CubyAgent", go.transform, new Vector3(0f, 1.1f, 0.45f)).transform;
+			// the carried cube's collider on the attach point (on while carrying), and the listener of
+			// the sideways passages
+			GameObject agent = cubyAgent.gameObject;
+			agent.layer = Layers.BiontBody;
+			BoxCollider agentCollider = agent.AddComponent<BoxCollider>();
+			agentCollider.size = Vector3.one * 0.3f;
+			agentCollider.enabled = false;
+			Set(go.AddComponent<SidewayTriggerListener>(), "_girl", character);
 
 			// ragdoll: a copy of the trunk and head, hidden until death
 			Transform ragdollRoot = Child("Ragdoll", go.transform).transform;
@@ -320,6 +328,7 @@ namespace Play
 			a.DefineState("Base Layer.PuRobotOn.CrouchPutOnPlatform", 0, 1.2f);
 			a.DefineState("Base Layer.Actions.ClimbDown.StandClimbDownResetTakeCuby", 0, 1.5f);
 			a.DefineState("Base Layer.Actions.ClimbUp", 0, 1.2f);
+			a.DefineState("Base Layer.Actions.ThrowOver", 0, 1f);
 			a.DefineState("Base Layer.Actions.TakeRobotUp", 0, 1f);
 			a.DefineState(idle.idleStateNamePrefix + "DoNothing", 1);
 			foreach (string s in new[] { "StandIdleDefault" }.Concat(idle.idleStates.Select(d => d.name)))
@@ -350,11 +359,55 @@ namespace Play
 			Set(climb, "_rotationEndNormalizedTime", 0.3f);
 			a.AddBehaviour("Base Layer.Actions.ClimbUp", 0, climb);
 
+			Transitions(a);
 			a.Play(idleS + "StandIdle", 0);
 			a.Play(idle.idleStateNamePrefix + "DoNothing", 1);
 			a.Play("HoldRobotOnlyArm.DoNothing", 2);
 			a.Play("OnlyArm.DoNothing", 3);
 			a.Play("OnlyBody.DoNothing", 4);
+		}
+
+		// The controller's transitions where the code waits on a state: moving, turning, the fast
+		// turn, jumps (their clips carry the take-off event), the climb and the arm's throw. A
+		// trigger is used up by the transition it fires.
+		static void Transitions(Animator a)
+		{
+			const string idle = "Base Layer.Locomotion.Idle.", move = "Base Layer.Locomotion.Move", air = "Base Layer.Airborne.";
+			const string fast = "Base Layer.Locomotion.MovingStop.StandMovingFastTurn", climb = "Base Layer.Actions.ClimbUp";
+			Func<Animator, bool> T(string trigger, Func<Animator, bool> also = null) => x =>
+			{
+				if (!x.GetBool(trigger) || (also != null && !also(x)))
+					return false;
+				x.ResetTrigger(Animator.StringToHash(trigger));
+				return true;
+			};
+			Func<Animator, bool> left = x => x.GetBool("LeftLeg"), right = x => !x.GetBool("LeftLeg"), moving = x => x.GetFloat("Forward") > 0.1f;
+			a.AddTransition(idle + "StandIdle", move, moving, 0.1f);
+			a.AddTransition(move, idle + "StandIdle", x => x.GetFloat("Forward") < 0.05f, 0.1f);
+			a.AddTransition(null, idle + "TurnOnSpotLeft", T("StartTurn", x => x.GetFloat("Angle") < 0f), 0.05f);
+			a.AddTransition(null, idle + "TurnOnSpotRight", T("StartTurn"), 0.05f);
+			foreach (string side in new[] { "Left", "Right" })
+			{
+				a.AddTransition(idle + "TurnOnSpot" + side, move, T("EndTurn", moving), 0.1f);
+				a.AddTransition(idle + "TurnOnSpot" + side, idle + "StandIdle", T("EndTurn"), 0.1f);
+				a.AddTransition(move, fast + side, T("FastTurn", side == "Left" ? left : right), 0.05f);
+				a.AddTransition(fast + side, move, null, 0.1f);
+				AnimationClip clip = new AnimationClip { name = "JumpForward" + side, length = 0.8f };
+				clip.events = new[] { new AnimationEvent { functionName = "JumpForwardStart", time = 0.24f } };
+				a.AddClip(air + "JumpForward" + side + "Leg", clip);
+				a.AddTransition(null, air + "JumpForward" + side + "Leg", T("Jump", side == "Left" ? left : right), 0.05f);
+				a.AddTransition(air + "JumpForward" + side + "Leg", air + "JumpForward" + side + "LegLand", null, 0.05f);
+				a.AddTransition(air + "JumpForward" + side + "LegLand", idle + "StandIdle", null, 0.1f);
+			}
+			a.AddTransition(null, air + "JumpOnSpot", T("JumpOnSpot"), 0.05f);
+			a.AddTransition(air + "JumpOnSpot", idle + "StandIdle", null, 0.1f);
+			foreach (string clip in new[] { climb, "Base Layer.Actions.ThrowOver" })
+			{
+				a.AddTransition(null, clip, T(clip.Substring(clip.LastIndexOf('.') + 1)), 0.05f);
+				a.AddTransition(clip, idle + "StandIdle", null, 0.1f);
+			}
+			a.AddTransition(null, "OnlyArm.ThrowRobot", T("ThrowRobot"), 0.05f);
+			a.AddTransition("OnlyArm.ThrowRobot", "OnlyArm.DoNothing", null, 0.1f);
 		}
 
 		// ------------------------------------------------------------------ camera
@@ -694,8 +747,10 @@ namespace Play
 		static GameObject ProxyPrefab(Transform parent)
 		{
 			GameObject go = Child("ThrowCubyProxy", parent);
-			go.AddComponent<Rigidbody>().isKinematic = true;
-			go.AddComponent<CubyThrowedMovePorxy>();
+			Rigidbody body = go.AddComponent<Rigidbody>();
+			body.useGravity = false;
+			go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+			Set(go.AddComponent<CubyThrowedMovePorxy>(), "_rigidbody", body);
 			return go;
 		}
 

@@ -192,16 +192,19 @@ namespace UnityEngine
 			}
 			var before = _touching;
 			_touching = now;
+			// Contacts are reported where the bodies touch after the response, with the relative
+			// velocity they met at.
+			var impact = now.ToDictionary(pair => pair.Key, pair => Velocity(pair.Value.a) - Velocity(pair.Value.b));
+			foreach (var pair in now.Values)
+				if (!pair.trigger)
+					Separate(pair.a, pair.b);
 			foreach (var pair in now)
-				Dispatch(pair.Value, before.TryGetValue(pair.Key, out var old) && old.trigger == pair.Value.trigger ? "Stay" : "Enter");
+				Dispatch(pair.Value, before.TryGetValue(pair.Key, out var old) && old.trigger == pair.Value.trigger ? "Stay" : "Enter", impact[pair.Key]);
 			// A pair left because a collider was destroyed, disabled or deactivated is dropped
 			// without a message, as Unity did.
 			foreach (var pair in before)
 				if (!now.ContainsKey(pair.Key) && pair.Value.a && pair.Value.a.active && pair.Value.b && pair.Value.b.active)
-					Dispatch(pair.Value, "Exit");
-			foreach (var pair in now.Values)
-				if (!pair.trigger)
-					Separate(pair.a, pair.b);
+					Dispatch(pair.Value, "Exit", Velocity(pair.Value.a) - Velocity(pair.Value.b));
 		}
 
 		// The contact response the project needs: a body that is not kinematic is pushed out of a
@@ -228,7 +231,7 @@ namespace UnityEngine
 				ra.velocity -= n * into;
 		}
 
-		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase)
+		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase, Vector3 relative)
 		{
 			Collider a = pair.a, b = pair.b;
 			if (!a || !b)
@@ -239,9 +242,8 @@ namespace UnityEngine
 				SendTrigger(b, a, "OnTrigger" + phase);
 				return;
 			}
-			Vector3 va = Velocity(a), vb = Velocity(b);
-			SendCollision(a, b, "OnCollision" + phase, va - vb);
-			SendCollision(b, a, "OnCollision" + phase, vb - va);
+			SendCollision(a, b, "OnCollision" + phase, relative);
+			SendCollision(b, a, "OnCollision" + phase, -relative);
 		}
 
 		static Vector3 Velocity(Collider c)
