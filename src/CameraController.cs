@@ -312,7 +312,7 @@ namespace Z
 			_targetPointWHight = GetTargetPoint().y;
 			_lastTargetPoint = _girl.GetPointOnGravityHeight(0);
 			_camera = Camera.main;
-			_rays = new Ray[_coneSegments];
+			_rays = new Ray[Mathf.Max(_coneSegments, _deadConeSegments)];
 			_transitionConfig = new CameraConfig();
 			Girl.instance.onSuspend += () =>
 			{
@@ -660,7 +660,7 @@ namespace Z
 		/// </summary>
 		private int InitConeRays(Vector3 rogin, Vector2 coneRadius, int segments, Vector3 forward, Vector3 right, float distance)
 		{
-			float deltaAngle = 360f / _coneSegments;
+			float deltaAngle = 360f / segments;
 			Vector3 centrePoint = rogin + forward * distance;
 			for (int i = 0; i < segments; i++)
 			{

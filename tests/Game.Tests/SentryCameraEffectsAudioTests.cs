@@ -1,0 +1,474 @@
+// The sentry's guard, search, attack and death; what its eye and ear report; the pooled effects;
+// the lens flare; the FMOD sources and their pause; the autofocus component and the struct demo.
+// Objects are built as the boot scene (pools) and a level scene (sentry) hold them, then driven by
+// frames, sounds, Health and the physics step.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CydaLin;
+using CydaLin.Audition;
+using CydaLin.FSM;
+using CydaLin.Tween;
+using CydaLin.Vision;
+using FMOD.Studio;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.PostProcessing;
+using Xunit;
+using Z;
+
+namespace Game.Tests
+{
+	public class SentryCameraEffectsAudioTests
+	{
+		public SentryCameraEffectsAudioTests()
+		{
+			EngineHost.Reset();
+		}
+
+		// ---- builders: scene objects with their serialized references, awoken on activation ----
+
+		static void Set(object target, string field, object value)
+		{
+			for (Type t = target.GetType(); ; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+		}
+
+		static T Add<T>(GameObject go, params object[] fields) where T : Component
+		{
+			T c = go.AddComponent<T>();
+			for (int i = 0; i < fields.Length; i += 2)
+				Set(c, (string)fields[i], fields[i + 1]);
+			return c;
+		}
+
+		static GameObject Inactive(string name, Vector3 position = default)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.position = position;
+			return go;
+		}
+
+		static GameObject Child(GameObject parent, string name, float x = 0, float y = 0, float z = 0)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			go.transform.localPosition = new Vector3(x, y, z);
+			return go;
+		}
+
+		static GameObject Wall(Vector3 position, Vector3 size)
+		{
+			GameObject go = new GameObject("Wall");
+			go.transform.position = position;
+			go.AddComponent<BoxCollider>().size = size;
+			return go;
+		}
+
+		static Laser Gun(GameObject body, string name, float x)
+		{
+			GameObject gun = Child(body, name, x, 0, 0.3f);
+			Laser laser = Add<Laser>(gun, "_renderer", Child(gun, "Beam").AddComponent<MeshRenderer>(), "_effect", Child(gun, "Hit").transform);
+			laser.enabled = false;
+			return laser;
+		}
+
+		// A level's sentry: base collider, Health, the open/close animator, a body that sweeps (tween)
+		// carrying the eye (light, volumetric light, flare), the ear and both guns, and the inductor.
+		static Sentry BuildSentry(Vector3 position)
+		{
+			GameObject root = Inactive("Sentry", position);
+			root.AddComponent<BoxCollider>().center = new Vector3(0, 0.4f, 0);
+			GameObject body = Child(root, "Body", 0, 1.2f, 0);
+			Tweener tweener = body.AddComponent<Tweener>();
+			tweener.playMode = TweenPlayMode.PingPong;
+			tweener.enabled = false;
+			MeshRenderer eyeRenderer = body.AddComponent<MeshRenderer>();
+			eyeRenderer.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
+			GameObject eye = Child(body, "Eye", 0, 0, 0.4f);
+			GameObject inductor = Child(root, "Inductor", 0, 0.1f, 0);
+			inductor.AddComponent<MeshRenderer>().sharedMaterials = new Material[3];
+			Animator animator = root.AddComponent<Animator>();
+			animator.AddTransition("close", "open", a => a.GetBool("isOpen"), 0.3f);
+			animator.AddTransition("open", "close", a => !a.GetBool("isOpen"), 0.3f);
+			animator.Play("close");
+			Laser left = Gun(body, "LeftGun", -0.4f), right = Gun(body, "RightGun", 0.4f);
+			Sentry sentry = Add<Sentry>(root, "_startDirection", RotationDirection.Left, "_body", body.transform,
+				"_leftLaser", left, "_rightLaser", right, "_leftLaserTrans", left.transform, "_rightLaserTrans", right.transform,
+				"_health", root.AddComponent<Health>(), "_ear", Child(body, "Ear").AddComponent<Ear>(), "_eye", eye.AddComponent<Eye>(),
+				"_lightVolume", eye.AddComponent<HxVolumetricLight>(), "_animator", animator, "_tweener", tweener,
+				"_tweenEulerAngles", body.AddComponent<TweenEulerAngles>(), "_indutor", Add<SentryInductor>(inductor, "_center", inductor.transform),
+				"_eyeRenderer", eyeRenderer, "_eyeLight", eye.AddComponent<Light>(), "_lensFlare", eye.AddComponent<FilmLensFlare>(),
+				"_sentrySound", Add<SentryFmodSoundCmpt>(root, "_bodyTrans", body.transform));
+			root.SetActive(true);
+			return sentry;
+		}
+
+		// A body part the sentry can see, sense and burn: a BodyNode with its Health and VisibleObject.
+		static BodyNode Target(Vector3 position)
+		{
+			GameObject go = new GameObject("Target");
+			go.layer = Layers.BiontBody;
+			go.transform.position = position;
+			go.AddComponent<SphereCollider>().radius = 0.3f;
+			BodyNode node = go.AddComponent<BodyNode>();
+			node.health = go.AddComponent<Health>();
+			node.visibleObject = go.AddComponent<VisibleObject>();
+			return node;
+		}
+
+		static GameObject ExplosionPrefab()
+		{
+			GameObject go = Inactive("Explosion");
+			Material material = new Material((Shader)null);
+			Rigidbody[] fragments = new Rigidbody[3];
+			for (int i = 0; i < fragments.Length; i++)
+			{
+				GameObject f = Child(go, "Fragment", (i - 1) * 0.3f, 0.1f * i, 0);
+				f.AddComponent<MeshRenderer>().sharedMaterials = new[] { material };
+				fragments[i] = f.AddComponent<Rigidbody>();
+				fragments[i].useGravity = false;
+			}
+			Add<ExplosionEffect>(go, "_radius", 0.1f, "_minSpeed", 3f, "_maxSpeed", 6f, "_maxAngularSpeed", 10f, "_rigidbodies", fragments,
+				"_localPositions", fragments.Select(f => f.transform.localPosition).ToArray(), "_localRotations", fragments.Select(f => f.transform.localRotation).ToArray(),
+				"_light", go.AddComponent<Light>(), "_lightDuration", 1f, "_lightFrom", 8f, "_particlesGravityScale", 0.5f,
+				"_particlesWithGravity", new[] { go.AddComponent<ParticleSystem>() }, "_rendererDuration", 1f, "_emissionTo", new Color(4, 2, 1),
+				"_renderers", go.GetComponentsInChildren<Renderer>(true), "_materials", new[] { material },
+				"_sound", Add<FmodAudioSource>(go, "_eventPath", "event:/Effects/Explosion"));
+			return go;
+		}
+
+		static GameObject DestroyPrefab()
+		{
+			GameObject go = Inactive("CubyDestroy");
+			go.AddComponent<Rigidbody>().useGravity = false;
+			go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+			go.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null) };
+			go.AddComponent<FilmLensFlare>();
+			go.AddComponent<Light>();
+			go.AddComponent<ParticleSystem>();
+			go.AddComponent<Health>();
+			Add<DestroyEffect>(go, "_rendererDuration", 2f, "_lightDuration", 2f, "_lightTo", 3f, "_lensFlareTo", 1f, "_particleGravityScale", 0.5f);
+			return go;
+		}
+
+		static GameObject SparkPrefab()
+		{
+			GameObject go = Inactive("Spark");
+			Add<SparkEffect>(go, "_particle", go.AddComponent<ParticleSystem>(), "_maxDirectionOffset", 30f, "_gravityScale", 0.3f, "_minLifeTime", 0.5f, "_maxLifeTime", 1f);
+			return go;
+		}
+
+		static GameObjectPool Pool(GameObject pools, GameObject prefab)
+		{
+			GameObjectPool pool = Child(pools, prefab.name + "Pool").AddComponent<GameObjectPool>();
+			pool.prefab = prefab;
+			return pool;
+		}
+
+		// The boot scene's pools, each holding its effect prefab (an inactive asset that runs nothing).
+		static void BuildPools()
+		{
+			GameObject go = Inactive("Pools");
+			Add<Pools>(go, "_cubyDestroy", Pool(go, DestroyPrefab()), "_cubyExplosion", Pool(go, ExplosionPrefab()),
+				"_sentryExplosion", Pool(go, ExplosionPrefab()), "_ditchTouch", Pool(go, SparkPrefab()), "_throwCubyProxy", Pool(go, Inactive("Proxy")));
+			go.SetActive(true);
+		}
+
+		static string State(Sentry sentry)
+		{
+			return typeof(Sentry).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+				.FirstOrDefault(f => f.FieldType == typeof(SerializableState) && f.GetValue(sentry) == sentry.currentState)?.Name ?? "none";
+		}
+
+		static float Yaw(Transform t)
+		{
+			return Mathf.DeltaAngle(0, t.localEulerAngles.y);
+		}
+
+		static EventInstance Last(string path)
+		{
+			return RuntimeManager.instances.Last(i => i.description.path == path);
+		}
+
+		// ---- J46, J47: sentry, eye and ear ----
+
+		[Fact]
+		public void SentrySweepsInGuardSearchesASoundAttacksWhatItSeesWithBothLasersAndExplodesOnDeath()
+		{
+			BuildPools();
+			Sentry sentry = BuildSentry(Vector3.zero);
+			Transform body = sentry.GetComponentInChildren<TweenEulerAngles>().transform;
+			Eye eye = sentry.GetComponentInChildren<Eye>();
+			Laser[] lasers = sentry.GetComponentsInChildren<Laser>(true);
+
+			// Guard: after the pause the body sweeps from forward toward -45 at 30 degrees a second.
+			EngineHost.StepSeconds(2f);
+			Assert.Equal("_guardState", State(sentry));
+			Assert.InRange(Yaw(body), -33f, -27f);
+			Assert.True(Last("event:/Sentry/Rotate").parameters["Speed"] > 0);
+
+			// A sound ahead to the right starts search: the red light comes on, the senses blend to
+			// the non-guard values and the body turns to sweep around the sound's direction.
+			SoundSource.MakeASound(new Vector3(6, 1.2f, 6), SoundTypes.Default, 10, 0, 1);
+			Assert.Equal("_searchState", State(sentry));
+			Assert.Equal(1f, Last("event:/Sentry/RedLight").parameters["ON\\OFF"]);
+			EngineHost.StepSeconds(1.2f);
+			Assert.InRange(Yaw(body), 15f, 75f);
+			SentrySettings.ChangeableSettings alert = Sentry.settings.nonGuard;
+			Assert.Equal((alert.eyeAngle, alert.lightIntensity, alert.lightVolumeIntensity, alert.lensFlareAngle, alert.criticalVolume),
+				(eye.viewRange, eye.GetComponent<Light>().intensity, eye.GetComponent<HxVolumetricLight>().Intensity, eye.GetComponent<FilmLensFlare>().spotAngle,
+				sentry.GetComponentInChildren<Ear>().criticalVolume));
+			Assert.Equal(1f, Last("event:/Sentry/Light").parameters["Sense"]);
+
+			// A target in view starts attack: the weapons unfold, then both lasers burn it.
+			BodyNode target = Target(new Vector3(3, 1.2f, 3));
+			EngineHost.Step(2);
+			Assert.Equal("_attackState", State(sentry));
+			Assert.Equal(1f, Last("event:/Sentry/WeaponFold").parameters["Unfold\\Fold"]);
+			EngineHost.StepSeconds(0.5f);
+			Assert.All(lasers, l => Assert.True(l.enabled));
+			Assert.Equal(1, Last("event:/Sentry/LaserAttack").startCount);
+			EngineHost.StepSeconds(0.2f);
+			Assert.InRange(target.health.percentage, 0f, 0.9f);
+
+			// Death: the lasers stop, the body goes, and a pooled explosion bursts where it was.
+			sentry.GetComponent<Health>().Kill();
+			Assert.Equal("none", State(sentry));
+			Assert.All(lasers, l => Assert.False(l.enabled));
+			Assert.Equal(1f, Last("event:/Sentry/LaserAttack").parameters["Trans"]);
+			Assert.False(body.gameObject.activeSelf);
+			ExplosionEffect explosion = Pools.sentryExplosion.GetComponentInChildren<ExplosionEffect>();
+			Assert.Equal(body.position, explosion.transform.position);
+			Assert.All(explosion.GetComponentsInChildren<Rigidbody>(), r => Assert.InRange(r.velocity.magnitude, 3f, 6f));
+			Assert.Equal(1, Last("event:/Effects/Explosion").startCount);
+		}
+
+		[Fact]
+		public void SoundBelowTheEarsThresholdLeavesTheSentryGuarding()
+		{
+			Sentry sentry = BuildSentry(Vector3.zero);
+			EngineHost.Step();
+			SoundSource.MakeASound(new Vector3(0, 1.2f, -3), SoundTypes.Default, 3.3f, 0, 1);
+			EngineHost.Step();
+			Assert.Equal("_guardState", State(sentry));
+		}
+
+		[Fact]
+		public void TargetBehindAWallIsNotSeenButTheInductorSensesItAtCloseRange()
+		{
+			Sentry sentry = BuildSentry(Vector3.zero);
+			Wall(new Vector3(0, 1.2f, 2), new Vector3(3, 3, 0.2f));
+			BodyNode target = Target(new Vector3(0, 1.2f, 4));
+			EngineHost.StepSeconds(0.5f);
+			int seen = 0;
+			sentry.GetComponentInChildren<Eye>().ForEachVisible((o, s) => seen++);
+			Assert.Equal(0, seen);
+			Assert.Equal("_guardState", State(sentry));
+
+			target.transform.position = new Vector3(0.8f, 0.5f, -0.8f);
+			EngineHost.Step(3);
+			Assert.Equal(target.visibleObject, sentry.GetComponentInChildren<SentryInductor>().triggerObj);
+			Assert.Equal("_attackState", State(sentry));
+		}
+
+		[Fact]
+		public void SearchEndsAfterItsSweepsAndGuardReturnsWithTheRedLightOff()
+		{
+			Sentry sentry = BuildSentry(Vector3.zero);
+			EngineHost.Step();
+			SoundSource.MakeASound(new Vector3(-3, 1.2f, 3), SoundTypes.Default, 5, 0, 1);
+			EngineHost.StepSeconds(3f);
+			Assert.Equal("_searchState", State(sentry));
+			EngineHost.StepSeconds(2f);
+			Assert.Equal("_guardState", State(sentry));
+			Assert.Equal(0f, Last("event:/Sentry/RedLight").parameters["ON\\OFF"]);
+			Assert.Equal(Sentry.settings.guard.eyeAngle, sentry.GetComponentInChildren<Eye>().viewRange);
+		}
+
+		// ---- J49: effects through the pools ----
+
+		[Fact]
+		public void KilledCubeRemnantExplodesFromThePoolWithItsVelocityAndRecyclingReassemblesTheFragments()
+		{
+			BuildPools();
+			Ear ear = new GameObject("Ear").AddComponent<Ear>();
+			ear.transform.position = new Vector3(0, 1, 5);
+			int explosionsHeard = 0;
+			ear.onHearASound += e => explosionsHeard += e.soundType == SoundTypes.Explosion ? 1 : 0;
+			DestroyEffect remnant = Pools.cubyDestroy.TakeOut().GetComponent<DestroyEffect>();
+			remnant.StartEffect(new Vector3(0, 3, 0), Quaternion.identity, Gravity.globalAcceleration, new Vector3(1, 0, 0));
+			EngineHost.StepSeconds(0.5f);
+			Assert.InRange(remnant.transform.position.x, 0.45f, 0.55f);
+			Assert.InRange(remnant.transform.position.y, 1.6f, 1.9f);
+
+			Vector3 velocity = remnant.GetComponent<Rigidbody>().velocity;
+			remnant.GetComponent<Health>().Kill();
+			Assert.False(remnant.GetComponent<MeshRenderer>().enabled);
+			Assert.Equal(1, explosionsHeard);
+			ExplosionEffect explosion = Pools.cubyExplosion.GetComponentInChildren<ExplosionEffect>();
+			Assert.Equal(remnant.transform.position, explosion.transform.position);
+			Rigidbody[] fragments = explosion.GetComponentsInChildren<Rigidbody>();
+			Vector3[] rest = fragments.Select(f => f.transform.localPosition).ToArray();
+			Assert.All(fragments, f => Assert.InRange((f.velocity - velocity).magnitude, 3f, 6f));
+			EngineHost.StepSeconds(0.5f);
+			Assert.All(fragments, f => Assert.True(Vector3.Distance(f.transform.position, explosion.transform.position) > 1f));
+
+			Pools.RecycleAll();
+			Assert.False(explosion.gameObject.activeSelf);
+			Assert.Equal(rest, fragments.Select(f => f.transform.localPosition).ToArray());
+		}
+
+		[Fact]
+		public void SparkFromThePoolTiltsWithinItsOffsetAndFallsWithScaledGravity()
+		{
+			BuildPools();
+			for (int i = 0; i < 10; i++)
+			{
+				SparkEffect spark = Pools.ditchTouch.TakeOut().GetComponent<SparkEffect>();
+				spark.StartEffect(new Vector3(1, 0, 0), Vector3.up);
+				ParticleSystem particle = spark.GetComponent<ParticleSystem>();
+				Assert.Equal(new Vector3(1, 0, 0), spark.transform.position);
+				Assert.InRange(Vector3.Angle(Vector3.up, spark.transform.forward), 0f, 30.01f);
+				Assert.InRange(particle.main.startLifetimeMultiplier, 0.5f, 1f);
+				Assert.Equal(Gravity.globalAcceleration.y * 0.3f, particle.forceOverLifetime.yMultiplier, 4);
+			}
+		}
+
+		// ---- J50: lens flare ----
+
+		[Fact]
+		public void LensFlareFadesInWhenInViewFollowsItsColourTweenAndHidesBehindAWall()
+		{
+			GameObject camera = new GameObject("Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			GameObject lamp = Inactive("Lamp", new Vector3(0, 0, 10));
+			lamp.transform.rotation = Quaternion.Euler(0, 180, 0);
+			FilmLensFlare.Element element = new FilmLensFlare.Element { size = Vector2.one, position = Vector2.one, multiplyColor = Color.white };
+			Add<FilmLensFlare>(lamp, "_flares", new[] { element }).blockMask = ~0;
+			TweenLensFlareColor tween = lamp.AddComponent<TweenLensFlareColor>();
+			tween.from = new Color(1, 1, 1, 0);
+			tween.to = Color.white;
+			lamp.AddComponent<Tweener>().duration = 0.5f;
+			lamp.SetActive(true);
+
+			EngineHost.StepSeconds(0.25f);
+			Assert.Equal(0.5f, element.block.GetColor(ShaderPropertyID.color).a, 1);
+			EngineHost.StepSeconds(0.5f);
+			Assert.Equal(1f, element.block.GetColor(ShaderPropertyID.color).a, 3);
+
+			Wall(new Vector3(0, 0, 5), new Vector3(2, 2, 0.2f));
+			EngineHost.StepSeconds(0.3f);
+			element.block = null;
+			EngineHost.Step();
+			Assert.Null(element.block);
+		}
+
+		// ---- J51: audio ----
+
+		[Fact]
+		public void FallingCubePlaysOneImpactAndSuspendingTimePausesTheSoundsWhileTheListenerFollows()
+		{
+			new GameObject("Audio").AddComponent<FmodAudioManager>();
+			GameObject head = new GameObject("Head");
+			head.transform.position = new Vector3(1, 1.6f, 2);
+			GameObject listener = Inactive("Listener");
+			Add<FmodAudioListener>(listener, "_followPositionTrans", head.transform, "_followRotationTrans", head.transform);
+			listener.SetActive(true);
+			FmodAudioSource hum = new GameObject("Hum").AddComponent<FmodAudioSource>();
+			hum.Init("event:/Sentry/Rotate", false);
+			hum.Play();
+			Wall(new Vector3(0, -0.5f, 0), new Vector3(10, 1, 10));
+			GameObject cube = Inactive("Cuby", new Vector3(0, 1.5f, 0));
+			cube.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+			Add<CubyFmodSoundCmpt>(cube, "_bodyTrans", cube.transform, "_cubyRigidbody", cube.AddComponent<Rigidbody>());
+			cube.SetActive(true);
+
+			EngineHost.StepSeconds(0.6f);
+			EventInstance impact = RuntimeManager.instances.Single(i => i.description.path == "event:/Cuby/Impact");
+			Assert.Equal(1, impact.startCount);
+			Assert.True(impact.released);
+			Assert.Equal(1f, impact.parameters["CollisionState"]);
+			Assert.InRange(impact.parameters["Speed"], 0.55f, 0.7f);
+			Assert.Equal(1.6f, RuntimeManager.listenerAttributes[0].position.y);
+
+			TimeController.Suspend();
+			Assert.True(impact.paused && Last("event:/Sentry/Rotate").paused);
+			TimeController.Resume();
+			Assert.False(impact.paused || Last("event:/Sentry/Rotate").paused);
+		}
+
+		[Fact]
+		public void OneShotSourcePlayedTwiceMakesTwoInstancesWhileALoopKeepsItsOne()
+		{
+			GameObject go = new GameObject("Sources");
+			FmodAudioSource shot = go.AddComponent<FmodAudioSource>();
+			shot.Init("event:/Girl/Footstep", false);
+			shot.Play();
+			shot.Play();
+			Assert.Equal(2, RuntimeManager.instances.Count(i => i.startCount == 1 && i.released));
+
+			RuntimeManager.instances.Clear();
+			FmodAudioSource loop = go.AddComponent<FmodAudioSource>();
+			loop.Init("event:/Sentry/Light", false);
+			loop.SetParameterAndPlay("Sense", 0.5f);
+			loop.Play();
+			loop.Stop();
+			loop.Play();
+			EventInstance light = RuntimeManager.instances.Single();
+			Assert.Equal((2, 1, 0.5f), (light.startCount, light.stopCount, light.parameters["Sense"]));
+		}
+
+		// ---- J52: autofocus; J53: struct demo ----
+
+		[Fact]
+		public void AutofocusFocusesOnTheBarrierAheadInItsOwnProfileCopy()
+		{
+			PostProcessingProfile shared = ScriptableObject.CreateInstance<PostProcessingProfile>();
+			GameObject camera = Inactive("Camera");
+			camera.AddComponent<PostProcessingBehaviour>().profile = shared;
+			camera.AddComponent<global::Test>().barrierMask = ~0;
+			camera.SetActive(true);
+			GameObject wall = Wall(new Vector3(0, 0, 5), new Vector3(4, 4, 0.2f));
+
+			EngineHost.Step(2);
+			PostProcessingProfile own = camera.GetComponent<PostProcessingBehaviour>().profile;
+			Assert.NotSame(shared, own);
+			Assert.Equal(10f, shared.depthOfField.settings.focusDistance);
+			// The hit distance (4.8 to the sphere's centre), moved 4% toward the blend target.
+			Assert.Equal(4.8f * 0.96f, own.depthOfField.settings.focusDistance, 3);
+
+			wall.SetActive(false);
+			EngineHost.Step(2);
+			Assert.Equal(10f * 0.96f, own.depthOfField.settings.focusDistance, 3);
+		}
+
+		[Fact]
+		public void StructDemoPrintsOneThenOneToFour()
+		{
+			MethodInfo main = typeof(Sentry).Assembly.GetType("Z.Test.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			try
+			{
+				main.Invoke(null, new object[] { new string[0] });
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Equal(new[] { "1", "1", "2", "3", "4" }, output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+		}
+	}
+}
