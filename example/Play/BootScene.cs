@@ -72,7 +72,7 @@ namespace Play
 			Set(localization.AddComponent<Localization>(), "_fonts", new[] { new Font("Default") });
 			GameObject camera = BuildCamera();
 			GameObject ui = BuildUI();
-			GameObject pools = BuildPools();
+			GameObject pools = (_r.pools = BuildPools()).gameObject;
 			GameObject audio = Root("Audio");
 			Set(audio.AddComponent<FmodAudioManager>(), "_snapShotsRoot", Child("Snapshots", audio.transform));
 			FmodAudioListener listener = Child("Listener", audio.transform).AddComponent<FmodAudioListener>();
@@ -375,7 +375,13 @@ namespace Play
 			Set(c, "_barrierMask", (LayerMask)(Layers.Masks.Default | Layers.Masks.RobotBody));
 			Set(c, "_ignoredBarrierMask", (LayerMask)Layers.Masks.Glass);
 			Set(c, "_coneRadius", new Vector2(0.2f, 0.2f));
-			Set(c, "_coneSegments", 8);
+			// the death camera's cone (8 segments by default) checks more rays than the follow cone
+			Set(c, "_coneSegments", 4);
+			// set down behind and above the heroine on a restart
+			Set(c, "_girlReloadCameraPosOffset", new Vector3(0f, 3f, -3f));
+			// the death camera's pitch range, lowest first
+			Set(c, "_deadMinPitch", -70f);
+			Set(c, "_deadMaxPitch", -40f);
 			Set(c, "_errorDistance", 0.1f);
 			Set(c, "_rotationAccelerated", 720f);
 			Set(c, "_rotationDecelerated", 720f);
@@ -591,10 +597,11 @@ namespace Play
 
 		// ------------------------------------------------------------------ pools and their prefabs
 
-		static GameObject BuildPools()
+		/// <summary>The pools with their effect prefabs, inactive until the caller activates them.</summary>
+		public static Pools BuildPools()
 		{
 			GameObject go = Root("Pools");
-			Pools pools = _r.pools = go.AddComponent<Pools>();
+			Pools pools = go.AddComponent<Pools>();
 			GameObject prefabs = Root("Prefabs");
 			GameObject cubyExplosion = ExplosionPrefab("CubyExplosion", prefabs.transform);
 			string[] names = { "_cubyDestroy", "_cubyExplosion", "_sentryExplosion", "_ditchTouch", "_throwCubyProxy" };
@@ -609,7 +616,7 @@ namespace Play
 				pool.prefab = prefab[i];
 				Set(pools, names[i], pool);
 			}
-			return go;
+			return pools;
 		}
 
 		static Material EmissiveMaterial()
@@ -619,7 +626,8 @@ namespace Play
 			return m;
 		}
 
-		// Fragments that fly apart, a flash of light and sparks falling under gravity.
+		// Fragments that fly apart, a flash of light and sparks falling under gravity. The effects
+		// apply gravity themselves, so their bodies' own gravity is off.
 		static GameObject ExplosionPrefab(string name, Transform parent)
 		{
 			GameObject go = Child(name, parent);
@@ -634,6 +642,7 @@ namespace Play
 				GameObject piece = Child("Fragment" + i, go.transform, positions[i]);
 				piece.layer = Layers.Wreckage;
 				bodies[i] = piece.AddComponent<Rigidbody>();
+				bodies[i].useGravity = false;
 				piece.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
 				MeshRenderer r = piece.AddComponent<MeshRenderer>();
 				r.sharedMaterials = new[] { material };
@@ -654,7 +663,9 @@ namespace Play
 			Set(e, "_rendererDuration", 2f);
 			Set(e, "_renderers", renderers);
 			Set(e, "_materials", new[] { material });
-			Set(e, "_sound", go.AddComponent<FmodAudioSource>());
+			FmodAudioSource sound = go.AddComponent<FmodAudioSource>();
+			Set(sound, "_eventPath", "event:/Effects/Explosion");
+			Set(e, "_sound", sound);
 			return go;
 		}
 
@@ -663,7 +674,7 @@ namespace Play
 		{
 			GameObject go = Child("CubyDestroy", parent);
 			go.layer = Layers.Wreckage;
-			go.AddComponent<Rigidbody>();
+			go.AddComponent<Rigidbody>().useGravity = false;
 			go.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
 			go.AddComponent<MeshRenderer>().sharedMaterials = new[] { EmissiveMaterial() };
 			go.AddComponent<FilmLensFlare>();
@@ -685,7 +696,7 @@ namespace Play
 			SparkEffect e = go.AddComponent<SparkEffect>();
 			Set(e, "_particle", go.AddComponent<ParticleSystem>());
 			Set(e, "_maxDirectionOffset", 30f);
-			Set(e, "_gravityScale", 1f);
+			Set(e, "_gravityScale", 0.5f);
 			Set(e, "_minLifeTime", 0.3f);
 			Set(e, "_maxLifeTime", 0.8f);
 			return go;

@@ -192,16 +192,18 @@ namespace UnityEngine
 			}
 			var before = _touching;
 			_touching = now;
+			// As Unity, messages see the poses after the push-out and the velocities of the impact.
+			var impact = now.Where(p => !p.Value.trigger).ToDictionary(p => p.Key, p => Velocity(p.Value.a) - Velocity(p.Value.b));
+			foreach (var pair in now.Values)
+				if (!pair.trigger)
+					Separate(pair.a, pair.b);
 			foreach (var pair in now)
-				Dispatch(pair.Value, before.TryGetValue(pair.Key, out var old) && old.trigger == pair.Value.trigger ? "Stay" : "Enter");
+				Dispatch(pair.Value, before.TryGetValue(pair.Key, out var old) && old.trigger == pair.Value.trigger ? "Stay" : "Enter", impact.GetValueOrDefault(pair.Key));
 			// A pair left because a collider was destroyed, disabled or deactivated is dropped
 			// without a message, as Unity did.
 			foreach (var pair in before)
 				if (!now.ContainsKey(pair.Key) && pair.Value.a && pair.Value.a.active && pair.Value.b && pair.Value.b.active)
-					Dispatch(pair.Value, "Exit");
-			foreach (var pair in now.Values)
-				if (!pair.trigger)
-					Separate(pair.a, pair.b);
+					Dispatch(pair.Value, "Exit", Velocity(pair.Value.a) - Velocity(pair.Value.b));
 		}
 
 		// The contact response the project needs: a body that is not kinematic is pushed out of a
@@ -228,7 +230,7 @@ namespace UnityEngine
 				ra.velocity -= n * into;
 		}
 
-		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase)
+		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase, Vector3 relativeVelocity)
 		{
 			Collider a = pair.a, b = pair.b;
 			if (!a || !b)
@@ -239,9 +241,8 @@ namespace UnityEngine
 				SendTrigger(b, a, "OnTrigger" + phase);
 				return;
 			}
-			Vector3 va = Velocity(a), vb = Velocity(b);
-			SendCollision(a, b, "OnCollision" + phase, va - vb);
-			SendCollision(b, a, "OnCollision" + phase, vb - va);
+			SendCollision(a, b, "OnCollision" + phase, relativeVelocity);
+			SendCollision(b, a, "OnCollision" + phase, -relativeVelocity);
 		}
 
 		static Vector3 Velocity(Collider c)

@@ -1,7 +1,8 @@
-// The sentry's guard, search, attack and death; what its eye and ear report; the pooled effects;
-// the lens flare; the FMOD sources and their pause; the autofocus component and the struct demo.
-// Objects are built as the boot scene (pools) and a level scene (sentry) hold them, then driven by
-// frames, sounds, Health and the physics step.
+// The sentry's guard, search, attack and death; what its eye and ear report, the heroine's steps
+// among it; the camera around the heroine; the pooled effects; the lens flare; the FMOD sources and
+// their pause; the autofocus component and the struct demo. Objects come from the boot scene the
+// start program builds (example/Play/BootScene.cs: heroine, camera, pools) or are built as a level
+// scene holds them (sentry), then driven by frames, input, sounds, Health and the physics step.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,8 @@ using CydaLin.Tween;
 using CydaLin.Vision;
 using FMOD.Studio;
 using FMODUnity;
+using InControl;
+using Play;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using Xunit;
@@ -20,33 +23,32 @@ using Z;
 
 namespace Game.Tests
 {
-	public class SentryCameraEffectsAudioTests
+	public class SentryCameraEffectsAudioTests : IDisposable
 	{
+		readonly string _dir = Path.Combine(Path.GetTempPath(), "sentry-" + Guid.NewGuid().ToString("N"));
+
 		public SentryCameraEffectsAudioTests()
 		{
 			EngineHost.Reset();
+			EngineHost.persistentDataPath = _dir;
+		}
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+			while (DataFile.unfinishedTaskCount > 0)
+				DataFile.Update();
+			if (Directory.Exists(_dir))
+				Directory.Delete(_dir, true);
 		}
 
 		// ---- builders: scene objects with their serialized references, awoken on activation ----
-
-		static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); ; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-		}
 
 		static T Add<T>(GameObject go, params object[] fields) where T : Component
 		{
 			T c = go.AddComponent<T>();
 			for (int i = 0; i < fields.Length; i += 2)
-				Set(c, (string)fields[i], fields[i + 1]);
+				BootScene.Set(c, (string)fields[i], fields[i + 1]);
 			return c;
 		}
 
@@ -126,62 +128,20 @@ namespace Game.Tests
 			return node;
 		}
 
-		static GameObject ExplosionPrefab()
-		{
-			GameObject go = Inactive("Explosion");
-			Material material = new Material((Shader)null);
-			Rigidbody[] fragments = new Rigidbody[3];
-			for (int i = 0; i < fragments.Length; i++)
-			{
-				GameObject f = Child(go, "Fragment", (i - 1) * 0.3f, 0.1f * i, 0);
-				f.AddComponent<MeshRenderer>().sharedMaterials = new[] { material };
-				fragments[i] = f.AddComponent<Rigidbody>();
-				fragments[i].useGravity = false;
-			}
-			Add<ExplosionEffect>(go, "_radius", 0.1f, "_minSpeed", 3f, "_maxSpeed", 6f, "_maxAngularSpeed", 10f, "_rigidbodies", fragments,
-				"_localPositions", fragments.Select(f => f.transform.localPosition).ToArray(), "_localRotations", fragments.Select(f => f.transform.localRotation).ToArray(),
-				"_light", go.AddComponent<Light>(), "_lightDuration", 1f, "_lightFrom", 8f, "_particlesGravityScale", 0.5f,
-				"_particlesWithGravity", new[] { go.AddComponent<ParticleSystem>() }, "_rendererDuration", 1f, "_emissionTo", new Color(4, 2, 1),
-				"_renderers", go.GetComponentsInChildren<Renderer>(true), "_materials", new[] { material },
-				"_sound", Add<FmodAudioSource>(go, "_eventPath", "event:/Effects/Explosion"));
-			return go;
-		}
-
-		static GameObject DestroyPrefab()
-		{
-			GameObject go = Inactive("CubyDestroy");
-			go.AddComponent<Rigidbody>().useGravity = false;
-			go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-			go.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null) };
-			go.AddComponent<FilmLensFlare>();
-			go.AddComponent<Light>();
-			go.AddComponent<ParticleSystem>();
-			go.AddComponent<Health>();
-			Add<DestroyEffect>(go, "_rendererDuration", 2f, "_lightDuration", 2f, "_lightTo", 3f, "_lensFlareTo", 1f, "_particleGravityScale", 0.5f);
-			return go;
-		}
-
-		static GameObject SparkPrefab()
-		{
-			GameObject go = Inactive("Spark");
-			Add<SparkEffect>(go, "_particle", go.AddComponent<ParticleSystem>(), "_maxDirectionOffset", 30f, "_gravityScale", 0.3f, "_minLifeTime", 0.5f, "_maxLifeTime", 1f);
-			return go;
-		}
-
-		static GameObjectPool Pool(GameObject pools, GameObject prefab)
-		{
-			GameObjectPool pool = Child(pools, prefab.name + "Pool").AddComponent<GameObjectPool>();
-			pool.prefab = prefab;
-			return pool;
-		}
-
-		// The boot scene's pools, each holding its effect prefab (an inactive asset that runs nothing).
+		// The boot scene's pools alone, each holding its effect prefab.
 		static void BuildPools()
 		{
-			GameObject go = Inactive("Pools");
-			Add<Pools>(go, "_cubyDestroy", Pool(go, DestroyPrefab()), "_cubyExplosion", Pool(go, ExplosionPrefab()),
-				"_sentryExplosion", Pool(go, ExplosionPrefab()), "_ditchTouch", Pool(go, SparkPrefab()), "_throwCubyProxy", Pool(go, Inactive("Proxy")));
-			go.SetActive(true);
+			BootScene.BuildPools().gameObject.SetActive(true);
+		}
+
+		// The boot scene, stepped until the heroine plays and the start fade is over.
+		static BootScene.Refs Boot()
+		{
+			BootScene.Refs r = BootScene.Build();
+			for (int i = 0; i < 600 && !(r.game.currentState == r.game.playingState && r.screenEffects.currentState == null); i++)
+				EngineHost.Step();
+			Assert.Same(r.game.playingState, r.game.currentState);
+			return r;
 		}
 
 		static string State(Sentry sentry)
@@ -249,7 +209,7 @@ namespace Game.Tests
 			Assert.False(body.gameObject.activeSelf);
 			ExplosionEffect explosion = Pools.sentryExplosion.GetComponentInChildren<ExplosionEffect>();
 			Assert.Equal(body.position, explosion.transform.position);
-			Assert.All(explosion.GetComponentsInChildren<Rigidbody>(), r => Assert.InRange(r.velocity.magnitude, 3f, 6f));
+			Assert.All(explosion.GetComponentsInChildren<Rigidbody>(), r => Assert.InRange(r.velocity.magnitude, 2f, 5f));
 			Assert.Equal(1, Last("event:/Effects/Explosion").startCount);
 		}
 
@@ -295,6 +255,242 @@ namespace Game.Tests
 			Assert.Equal(Sentry.settings.guard.eyeAngle, sentry.GetComponentInChildren<Eye>().viewRange);
 		}
 
+		// The heroine's steps as her object holds them in a level: the sound source the sentries hear
+		// (full volume within 4 m) and the FMOD footstep and landing at her foot. A wall hides her
+		// from the sentry's eye; its ear hears through it.
+		[Fact]
+		public void HeroinesStepsAndLandingAreHeardByASentryAndPlayWithTheirSpeedParameters()
+		{
+			BootScene.Refs r = Boot();
+			BootScene.Set(r.girl.gameObject.AddComponent<GirlSoundSource>(), "_minDistance", 4f);
+			GameObject sounds = Inactive("Sounds");
+			sounds.transform.SetParent(r.girl.transform, false);
+			Add<GirlFmodSoundCmpt>(sounds, "_footTrans", r.animator.GetBoneTransform(HumanBodyBones.LeftFoot));
+			sounds.SetActive(true);
+			Sentry sentry = BuildSentry(new Vector3(0, 0, 6));
+			Wall(new Vector3(0, 1.5f, 4), new Vector3(6, 3, 0.2f));
+			EngineHost.Step();
+
+			// A step while she stands is too quiet for both.
+			r.girl.SendMessage("FootLand");
+			Assert.Equal("_guardState", State(sentry));
+			Assert.DoesNotContain(RuntimeManager.instances, i => i.description.path == "event:/Girl/Footstep");
+
+			// A step while she walks at 3 m/s (the clip's root motion) is heard and sets walk/run.
+			EngineHost.SetKey(KeyCode.W, true);
+			r.animator.SetRootMotion(new Vector3(0, 0, 0.05f), Quaternion.identity);
+			EngineHost.StepSeconds(0.5f);
+			r.girl.SendMessage("FootLand");
+			Assert.Equal("_searchState", State(sentry));
+			Assert.Equal(CommonSettings.instance.audition.girlMoveSoundCurve.Evaluate(3f), Last("event:/Girl/Footstep").parameters["walk\\run"], 3);
+			EngineHost.SetKey(KeyCode.W, false);
+			r.animator.SetRootMotion(Vector3.zero, Quaternion.identity);
+
+			// Once the search is over, a landing from 2 m is heard and plays with its volume.
+			EngineHost.StepSeconds(6.5f);
+			Assert.Equal("_guardState", State(sentry));
+			r.girl.transform.position += Vector3.up * 2;
+			EngineHost.StepSeconds(1f);
+			Assert.Equal("_searchState", State(sentry));
+			Assert.InRange(Last("event:/Girl/Land").parameters["volume"], 0.55f, 0.7f);
+			Assert.Empty(EngineHost.exceptions);
+		}
+
+		// ---- J48: camera around the boot scene's heroine ----
+
+		static float Yaw(CameraController c)
+		{
+			return Mathf.DeltaAngle(0, (float)BootScene.Get(c, "_yaw"));
+		}
+
+		static float Distance(CameraController c)
+		{
+			return (float)BootScene.Get(c, "_currentDistance");
+		}
+
+		static void AssertNear(Vector3 expected, Vector3 actual)
+		{
+			Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
+		}
+
+		// Ten frames of mouse movement, 10 right and 5 down a frame.
+		static void Orbit()
+		{
+			for (int i = 0; i < 10; i++)
+			{
+				EngineHost.MoveMouse(new Vector2(10, -5));
+				EngineHost.Step();
+			}
+		}
+
+		[Fact]
+		public void CameraOrbitsTheHeroineWithTheMouseAndAWallBehindHerPullsItIn()
+		{
+			BootScene.Refs r = Boot();
+			CameraController c = r.cameraController;
+			Transform cam = c.transform;
+			Vector3 look = r.girl.transform.position + Vector3.up * 1.4f;
+			// Set down behind and above her, at the normal distance less the margin, looking at her.
+			Assert.Equal((0f, -45f, 3.4f), (Yaw(c), c.pitch, Distance(c)));
+			AssertNear(look + new Vector3(0, 1, -1).normalized * 3.4f, cam.position);
+			AssertNear(-c.toCameraVector, cam.forward);
+
+			// 4 degrees of yaw and 1 of pitch a frame (240 and 120 a second for one mouse unit).
+			Orbit();
+			Assert.Equal((40f, -55f), (Yaw(c), c.pitch));
+			AssertNear(look + Quaternion.Euler(55, 40, 0) * Vector3.back * 3.4f, cam.position);
+
+			// A wall behind her pulls the camera in until the wall lies within its near clip plane
+			// (face at 1.9, clip plane 0.3, margin 0.1); without it the camera springs back.
+			GameObject wall = Wall(look + c.toCameraVector * 2f, new Vector3(6, 6, 0.2f));
+			wall.transform.rotation = Quaternion.LookRotation(c.toCameraVector);
+			EngineHost.StepSeconds(0.5f);
+			Assert.Equal(2.1f, Distance(c), 3);
+			UnityEngine.Object.Destroy(wall);
+			EngineHost.StepSeconds(1f);
+			Assert.Equal(3.4f, Distance(c), 2);
+			Assert.Empty(EngineHost.exceptions);
+		}
+
+		// With no camera input for over half a second, the camera swings round behind her as she
+		// walks across its view at 3 m/s (the clip's root motion).
+		[Fact]
+		public void CameraSwingsBehindTheHeroineWalkingAcrossItsView()
+		{
+			BootScene.Refs r = Boot();
+			CameraController c = r.cameraController;
+			EngineHost.SetKey(KeyCode.D, true);
+			r.animator.SetRootMotion(new Vector3(0.05f, 0, 0), Quaternion.identity);
+			EngineHost.StepSeconds(2f);
+			Assert.InRange(Yaw(c), 60f, 90f);
+			AssertNear(r.girl.transform.position + Vector3.up * 1.4f + c.toCameraVector * 3.4f, c.transform.position);
+		}
+
+		[Fact]
+		public void OptionsSensitivitiesAndInversionReachMouseAndPadOrbit()
+		{
+			Directory.CreateDirectory(_dir);
+			File.WriteAllText(Path.Combine(_dir, "Options"), "> Version\ndemo0\n> Language\nEN_US\n> Invert X Axis\nTrue\n> Invert Y Axis\nFalse\n"
+				+ "> Controller Vibration\nTrue\n> Controller Sensitivity\n0.5\n> Mouse Sensitivity\n2\n");
+			CameraController c = Boot().cameraController;
+			float yaw = Yaw(c);
+			EngineHost.MoveMouse(new Vector2(10, 0));
+			EngineHost.Step();
+			Assert.Equal(-8f, Mathf.DeltaAngle(yaw, Yaw(c)), 3);
+
+			// A pad's right stick held right: the yaw speeds up to the top speed (240 a second),
+			// scaled by the controller sensitivity and inverted.
+			InputDevice pad = new InputDevice("Pad", InputDeviceStyle.XboxOne);
+			InputManager.AttachDevice(pad);
+			pad.SetControl(InputControlType.RightStickRight, 1f);
+			EngineHost.Step();
+			Assert.Equal(Z.DeviceType.XboxController, InputController.activeDeviceType);
+			EngineHost.StepSeconds(0.5f);
+			yaw = Yaw(c);
+			EngineHost.Step();
+			Assert.Equal(-2f, Mathf.DeltaAngle(yaw, Yaw(c)), 3);
+		}
+
+		[Fact]
+		public void HoldingThrowZoomsInToTheThrowDistanceAndReleasingZoomsBackOut()
+		{
+			CameraController c = Boot().cameraController;
+			EngineHost.SetMouseButton(1, true);
+			EngineHost.StepSeconds(0.4f);
+			Assert.Same(BootScene.Get(c, "_throwCameraState"), c.currentState);
+			Assert.Equal(1.4f, Distance(c), 3);
+			EngineHost.SetMouseButton(1, false);
+			EngineHost.StepSeconds(1f);
+			Assert.Same(BootScene.Get(c, "_followingState"), c.currentState);
+			Assert.Equal(3.4f, Distance(c), 2);
+		}
+
+		// What an InteractivePortal asks of her when she starts using it, the Portal's move, then its finish.
+		[Fact]
+		public void TransportTurnsTheCameraToThePortalPullsItOutAndFollowsHerAtTheExit()
+		{
+			BootScene.Refs r = Boot();
+			CameraController c = r.cameraController;
+			r.character.SetAnimationAdjustInfo(new Vector3(0, 0, 2), Quaternion.Euler(0, 90, 0));
+			r.character.PlayInteractAnimation(InteractAnimationType.Protal);
+			EngineHost.StepSeconds(0.7f);
+			Assert.Same(BootScene.Get(c, "_transportCameraState"), c.currentState);
+			Assert.Equal((90f, -20f), (Yaw(c), c.pitch));
+			Assert.InRange(Distance(c), 4.9f, 5f);
+
+			r.girl.Transport(new Vector3(5, 0, 5), Quaternion.Euler(0, 180, 0));
+			EngineHost.Step();
+			Assert.Equal(180f, Mathf.Abs(Yaw(c)));
+			Assert.True(c.transform.position.z > 9f);
+			r.character.TransportEnd(true);
+			EngineHost.StepSeconds(0.6f);
+			Assert.Same(BootScene.Get(c, "_followingState"), c.currentState);
+			Assert.Equal(3.4f, Distance(c), 2);
+		}
+
+		// A passage trigger at her feet turned 60 degrees, the listener her body holds in a level and
+		// the held-cube collider at her attach point, which entering switches off.
+		[Fact]
+		public void EnteringASidewayPassageLocksTheYawAlongItWhileThePitchStillOrbits()
+		{
+			BootScene.Refs r = Boot();
+			CameraController c = r.cameraController;
+			GameObject passage = new GameObject("Sideway");
+			passage.transform.position = new Vector3(0, 1, 1);
+			passage.transform.rotation = Quaternion.Euler(0, 60, 0);
+			BoxCollider box = passage.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = Vector3.one * 2;
+			BootScene.Set(passage.AddComponent<SidewayTrigger>(), "_boxCollider", box);
+			BootScene.Set(r.girl.gameObject.AddComponent<SidewayTriggerListener>(), "_girl", r.character);
+			((Transform)BootScene.Get(r.character, "_cubyAgent")).gameObject.AddComponent<BoxCollider>().enabled = false;
+
+			EngineHost.SetKey(KeyCode.W, true);
+			EngineHost.StepSeconds(0.5f);
+			EngineHost.SetKey(KeyCode.W, false);
+			Assert.Same(BootScene.Get(c, "_sidewayCameraState"), c.currentState);
+			Orbit();
+			Assert.Equal(60f, Yaw(c), 3);
+			Assert.Equal(-55f, c.pitch, 3);
+		}
+
+		// The follow cone has 4 rays, the death cone 8: a barrier only the death cone's ray halfway
+		// between two follow directions reaches pulls the camera in, with no overrun of the buffer.
+		[Fact]
+		public void DeathCameraChecksItsWholeLargerConeAndTheRestartSetsItBackBehindHer()
+		{
+			BootScene.Refs r = Boot();
+			CameraController c = r.cameraController;
+			Tweener start = (Tweener)BootScene.Get(c, "_startPlayingTweener");
+			r.girl.health.Kill();
+			EngineHost.StepSeconds(1.5f);
+			Assert.Same(BootScene.Get(c, "_deadCameraState"), c.currentState);
+			Assert.False(start.enabled);
+			Assert.Equal(-45f, c.pitch);
+
+			// A slab beside the cone's axis, its face 0.42 out toward 45 degrees (the rays end 0.5 out;
+			// those at 0 and 90 degrees come no nearer than 0.36), over the far half of the cone.
+			Vector3 axis = c.toCameraVector, side = Quaternion.AngleAxis(45, axis) * c.cameraRightVector;
+			float length = 3.5f - Camera.main.nearClipPlane;
+			BoxCollider slab = new GameObject("Slab").AddComponent<BoxCollider>();
+			slab.size = new Vector3(2, 2, length);
+			slab.transform.position = r.girl.ragdollHeadPosition + axis * length + side * 1.42f;
+			slab.transform.rotation = Quaternion.LookRotation(axis, side);
+			float distance = Distance(c);
+			EngineHost.Step();
+			Assert.True(Distance(c) < distance - 0.25f);
+			Assert.Empty(EngineHost.exceptions);
+
+			// The restart 4 s after death suspends her at the checkpoint: the camera follows again from
+			// the reload point behind and above her, and the start tween plays.
+			UnityEngine.Object.Destroy(slab.gameObject);
+			for (int i = 0; i < 400 && r.game.currentState != r.game.playingState; i++)
+				EngineHost.Step();
+			Assert.Same(BootScene.Get(c, "_followingState"), c.currentState);
+			AssertNear(new Vector3(0, 1.6f, -3).normalized, c.toCameraVector);
+			Assert.True(start.enabled);
+		}
+
 		// ---- J49: effects through the pools ----
 
 		[Fact]
@@ -319,7 +515,7 @@ namespace Game.Tests
 			Assert.Equal(remnant.transform.position, explosion.transform.position);
 			Rigidbody[] fragments = explosion.GetComponentsInChildren<Rigidbody>();
 			Vector3[] rest = fragments.Select(f => f.transform.localPosition).ToArray();
-			Assert.All(fragments, f => Assert.InRange((f.velocity - velocity).magnitude, 3f, 6f));
+			Assert.All(fragments, f => Assert.InRange((f.velocity - velocity).magnitude, 2f, 5f));
 			EngineHost.StepSeconds(0.5f);
 			Assert.All(fragments, f => Assert.True(Vector3.Distance(f.transform.position, explosion.transform.position) > 1f));
 
@@ -339,8 +535,8 @@ namespace Game.Tests
 				ParticleSystem particle = spark.GetComponent<ParticleSystem>();
 				Assert.Equal(new Vector3(1, 0, 0), spark.transform.position);
 				Assert.InRange(Vector3.Angle(Vector3.up, spark.transform.forward), 0f, 30.01f);
-				Assert.InRange(particle.main.startLifetimeMultiplier, 0.5f, 1f);
-				Assert.Equal(Gravity.globalAcceleration.y * 0.3f, particle.forceOverLifetime.yMultiplier, 4);
+				Assert.InRange(particle.main.startLifetimeMultiplier, 0.3f, 0.8f);
+				Assert.Equal(Gravity.globalAcceleration.y * 0.5f, particle.forceOverLifetime.yMultiplier, 4);
 			}
 		}
 
