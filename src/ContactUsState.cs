@@ -15,8 +15,9 @@ namespace Z
         
         public void SendEmail()
         {
-            // Process.Start passes the mailto URI to the operating system's default mail client.
-            Process.Start("mailto:feedback@studio.example?Subject=[Player Feedback]");
+            // OpenURL hands the mailto URI to the system's mail client (Process.Start(string) does
+            // not go through the shell on .NET, so it fails on the address).
+            Application.OpenURL("mailto:feedback@studio.example?Subject=[Player Feedback]");
         }
 
         public void OpenForum()

@@ -69,7 +69,7 @@ namespace Play
 			Set(_r.checkPoints, "_checkPoints", CheckPoints());
 			GameObject girl = BuildGirl();
 			GameObject localization = Root("Localization");
-			Set(localization.AddComponent<Localization>(), "_fonts", new[] { new Font("Default") });
+			Set(localization.AddComponent<Localization>(), "_fonts", new[] { new Font("Latin"), new Font("Hei") });
 			GameObject camera = BuildCamera();
 			GameObject ui = BuildUI();
 			GameObject pools = BuildPools();
@@ -86,7 +86,7 @@ namespace Play
 
 		// A fresh process for the game's static state, as each run of the built game has (the
 		// tests build many times in one process).
-		static void ResetStatics()
+		public static void ResetStatics()
 		{
 			foreach (Type t in new[] { typeof(TimeController), typeof(Localization), typeof(InputController), typeof(CutsceneManager) })
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
@@ -186,6 +186,11 @@ namespace Play
 			}
 			SkinnedMeshRenderer skin = Child("Skin", go.transform).AddComponent<SkinnedMeshRenderer>();
 			Transform cubyAgent = Child("CubyAgent", go.transform, new Vector3(0f, 1.1f, 0.45f)).transform;
+			// the held cube's collider on the attach point (SetHoldRobotCollider), on the robot layer
+			BoxCollider heldCube = cubyAgent.gameObject.AddComponent<BoxCollider>();
+			heldCube.size = Vector3.one * 0.5f;
+			heldCube.enabled = false;
+			cubyAgent.gameObject.layer = Layers.RobotBody;
 
 			// ragdoll: a copy of the trunk and head, hidden until death
 			Transform ragdollRoot = Child("Ragdoll", go.transform).transform;
@@ -402,7 +407,9 @@ namespace Play
 			EventSystem eventSystem = _r.eventSystem = go.AddComponent<EventSystem>();
 			eventSystem.enabled = false;
 			InputModule module = go.AddComponent<InputModule>();
-			go.AddComponent<CanvasScaler>();
+			CanvasScaler scaler = go.AddComponent<CanvasScaler>();
+			scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+			scaler.matchWidthOrHeight = 1f;
 			Tweener fade = go.AddComponent<Tweener>();
 			fade.ignoreTimeScale = true;
 			fade.duration = 0.25f;
@@ -694,8 +701,9 @@ namespace Play
 		static GameObject ProxyPrefab(Transform parent)
 		{
 			GameObject go = Child("ThrowCubyProxy", parent);
-			go.AddComponent<Rigidbody>().isKinematic = true;
-			go.AddComponent<CubyThrowedMovePorxy>();
+			Rigidbody body = go.AddComponent<Rigidbody>();
+			body.isKinematic = true;
+			Set(go.AddComponent<CubyThrowedMovePorxy>(), "_rigidbody", body);
 			return go;
 		}
 
