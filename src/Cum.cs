@@ -83,6 +83,9 @@ namespace Z
 		void Awake()
 		{
 			_borderMaterials = _borderRenderer.sharedMaterials;
+			_tweener.onForwardToEnding += TweenerForwardToEnding;
+			_tweener.onBackToBeginning += TweenerBackToBegining;
+			_cubyAgentTweener.onForwardToEnding += CubyAgentTweenerForwardToEnding;
 		}
 
 		void OnEnable()
