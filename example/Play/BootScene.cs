@@ -51,9 +51,10 @@ namespace Play
 
 		/// <summary>
 		/// Builds the boot scene and registers the level scenes "1" and "2". Set
-		/// EngineHost.persistentDataPath first: the save and options files are placed there.
+		/// EngineHost.persistentDataPath first: the save and options files are placed there. A test
+		/// may give other checkpoint gates.
 		/// </summary>
-		public static Refs Build()
+		public static Refs Build(CheckPointManager.CheckPoint[] gates = null)
 		{
 			ResetStatics();
 			_r = new Refs();
@@ -66,7 +67,7 @@ namespace Play
 			_r.game = game.AddComponent<GameController>();
 			GameObject checkPoints = Root("CheckPointManager");
 			_r.checkPoints = checkPoints.AddComponent<CheckPointManager>();
-			Set(_r.checkPoints, "_checkPoints", CheckPoints());
+			Set(_r.checkPoints, "_checkPoints", gates ?? CheckPoints());
 			GameObject girl = BuildGirl();
 			GameObject localization = Root("Localization");
 			Set(localization.AddComponent<Localization>(), "_fonts", new[] { new Font("Default") });
