@@ -283,7 +283,56 @@ namespace Play
 			Set(face, "_normalBrowWeight", 0f);
 			Set(face, "_deadBrowWeight", 60f);
 			Set(face, "_deadBrowSpeed", 60f);
+			AnimationRig(go, girl, animator);
 			return go;
+		}
+
+		// The jump clips' take-off events, the idle layer's IdleEnd exit, the IK hooks and the
+		// hand-on-wall IK, and the skirt cloth with its blend shapes and force.
+		static void AnimationRig(GameObject go, Girl girl, Animator a)
+		{
+			foreach (string leg in new[] { "Left", "Right" })
+			{
+				AnimationClip clip = new AnimationClip { name = "JumpForward" + leg, length = 0.8f };
+				clip.events = new[] { new AnimationEvent { functionName = "JumpForwardStart", time = 0.2f } };
+				a.AddClip("Base Layer.Airborne.JumpForward" + leg + "Leg", clip);
+			}
+			a.AddTransition(null, "UpBody.DoNothing", x => x.GetBool("IdleEnd"), 0.2f, 1);
+			a.AddBehaviour("Base Layer.Locomotion.Idle.StandIdle", 0, ScriptableObject.CreateInstance<FootIK>());
+			a.DefineState("Base Layer.Actions.CrouchThrowRobot", 0, 1f, 1f, "ThrowRobot");
+			CrouchThrowSpineIKController spine = ScriptableObject.CreateInstance<CrouchThrowSpineIKController>();
+			Type infoType = typeof(SpineIKController).GetNestedType("IKInfo", BindingFlags.NonPublic);
+			object info = Activator.CreateInstance(infoType);
+			Set(info, "bone", HumanBodyBones.Spine);
+			Set(info, "aimAxis", Vector3.up);
+			Set(info, "aimTarget", new Vector3(0f, 1f, 1f));
+			Set(info, "aimWeight", 1f);
+			Set(info, "poleAxis", Vector3.forward);
+			Set(info, "poleTarget", Vector3.forward);
+			Array infos = Array.CreateInstance(infoType, 1);
+			infos.SetValue(info, 0);
+			Set(spine, "ikInofs", infos);
+			a.AddBehaviour("Base Layer.Actions.CrouchThrowRobot", 0, spine);
+			a.DefineState("Base Layer.Actions.Interact.Press", 0, 1.5f);
+			PressCumIKController press = ScriptableObject.CreateInstance<PressCumIKController>();
+			Set(press, "_normalizedTimeOne", 0.3f);
+			Set(press, "_normalizedTimeTwo", 0.6f);
+			a.AddBehaviour("Base Layer.Actions.Interact.Press", 0, press);
+			HandOnWallIK hand = go.AddComponent<HandOnWallIK>();
+			Set(hand, "_curve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+			Set(go.GetComponent<GirlCharacter>(), "_handOnWallIKController", hand);
+
+			GameObject skirt = Child("Skirt", go.transform);
+			Cloth cloth = skirt.AddComponent<Cloth>();
+			skirt.AddComponent<ClothForce>().gravity = go.GetComponent<Gravity>();
+			ClothBlendShape shape = skirt.AddComponent<ClothBlendShape>();
+			Set(shape, "clothRenderer", skirt.AddComponent<SkinnedMeshRenderer>());
+			Set(shape, "spine", a.GetBoneTransform(HumanBodyBones.Spine));
+			Set(shape, "rightThigh", a.GetBoneTransform(HumanBodyBones.RightUpperLeg));
+			Set(shape, "leftThigh", a.GetBoneTransform(HumanBodyBones.LeftUpperLeg));
+			Set(shape, "rightAngleZToWeight", AnimationCurve.Linear(0f, 0f, 90f, 100f));
+			Set(shape, "leftAngleZToWeight", AnimationCurve.Linear(0f, 0f, 90f, 100f));
+			Set(girl, "_clothes", new[] { cloth });
 		}
 
 		// The heroine's controller as far as the code names it: layers, parameters (with their
