@@ -206,7 +206,8 @@ namespace UnityEngine
 
 		// The contact response the project needs: a body that is not kinematic is pushed out of a
 		// solid collider that has no moving body (static or kinematic), keeping a millimetre of
-		// contact, and loses its velocity into that surface. Two moving bodies pass through.
+		// contact, and loses its velocity into that surface relative to the surface's own, so that it
+		// rests on floors and rides platforms. Two moving bodies pass through.
 		static void Separate(Collider a, Collider b)
 		{
 			Rigidbody ra = a ? a.attachedRigidbody : null, rb = b ? b.attachedRigidbody : null;
@@ -223,7 +224,8 @@ namespace UnityEngine
 				return;
 			float depth = Geo.Depth(sa, sb, out Vector3 n);
 			ra.transform.position += n * Mathf.Max(depth - 1e-3f, 0f);
-			float into = Vector3.Dot(ra.velocity, n);
+			Rigidbody surface = b.attachedRigidbody;
+			float into = Vector3.Dot(ra.velocity - (surface ? surface.velocity : Vector3.zero), n);
 			if (into < 0f)
 				ra.velocity -= n * into;
 		}
