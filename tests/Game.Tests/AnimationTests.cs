@@ -10,6 +10,7 @@ using System.Reflection;
 using Play;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestHost;
 using Z;
 
 namespace Game.Tests
@@ -41,13 +42,6 @@ namespace Game.Tests
 		Rigidbody Body => _r.girl.GetComponent<Rigidbody>();
 		float Time0 => A.GetCurrentAnimatorStateInfo(0).normalizedTime;
 		Transform Bone(HumanBodyBones b) => A.GetBoneTransform(b);
-
-		static bool Until(Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-				EngineHost.Step();
-			return condition();
-		}
 
 		void Playing()
 		{

@@ -5,6 +5,7 @@ using System.IO;
 using Play;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestHost;
 using Z;
 
 namespace Game.Tests
@@ -27,22 +28,6 @@ namespace Game.Tests
 			while (CydaLin.DataFile.unfinishedTaskCount > 0)
 				CydaLin.DataFile.Update();
 			Directory.Delete(_dir, true);
-		}
-
-		// Steps frames until the condition holds; false after the limit.
-		static bool Until(Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-				EngineHost.Step();
-			return condition();
-		}
-
-		static void Press(KeyCode key)
-		{
-			EngineHost.SetKey(key, true);
-			EngineHost.Step();
-			EngineHost.SetKey(key, false);
-			EngineHost.Step();
 		}
 
 		[Fact]

@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestHost;
 using Z;
 
 namespace Game.Tests
@@ -194,24 +195,6 @@ namespace Game.Tests
 		}
 
 		// ---------------------------------------------------------------- J1-J5, J9: the game from its boot scene
-
-		static bool Until(Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-				EngineHost.Step();
-			return condition();
-		}
-
-		static void Press(KeyCode key, int times = 1)
-		{
-			for (int i = 0; i < times; i++)
-			{
-				EngineHost.SetKey(key, true);
-				EngineHost.Step();
-				EngineHost.SetKey(key, false);
-				EngineHost.Step();
-			}
-		}
 
 		static bool Loaded(string scene)
 		{

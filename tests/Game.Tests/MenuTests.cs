@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestHost;
 using Z;
 using DeviceType = Z.DeviceType;
 
@@ -227,24 +228,6 @@ namespace Game.Tests
 		{
 			_r = BootScene.Build();
 			Assert.True(Until(() => _r.game.currentState == _r.game.playingState && _r.screenEffects.currentState == null));
-		}
-
-		static bool Until(Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-				EngineHost.Step();
-			return condition();
-		}
-
-		static void Press(KeyCode key, int times = 1)
-		{
-			for (int i = 0; i < times; i++)
-			{
-				EngineHost.SetKey(key, true);
-				EngineHost.Step();
-				EngineHost.SetKey(key, false);
-				EngineHost.Step();
-			}
 		}
 
 		// Escape, wait for the menu to take input, then submit the main menu item at that index.
