@@ -4,7 +4,6 @@
 // poses its clips would give), her state machine is stopped first.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Play;
@@ -15,26 +14,13 @@ using Z;
 
 namespace Game.Tests
 {
-	public class AnimationTests : IDisposable
+	public class AnimationTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "anim-" + Guid.NewGuid().ToString("N"));
 		readonly BootScene.Refs _r;
 
 		public AnimationTests()
 		{
-			EngineHost.Reset();
-			EngineHost.persistentDataPath = _dir;
 			_r = BootScene.Build();
-		}
-
-		public void Dispose()
-		{
-			Exception[] thrown = EngineHost.exceptions.ToArray();
-			EngineHost.Reset();
-			while (CydaLin.DataFile.unfinishedTaskCount > 0)
-				CydaLin.DataFile.Update();
-			Directory.Delete(_dir, true);
-			Assert.Empty(thrown);
 		}
 
 		Animator A => _r.animator;

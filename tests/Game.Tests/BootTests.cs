@@ -1,7 +1,6 @@
 // The start (J1) through the boot scene the start program builds (example/Play/BootScene.cs), and the
 // pause and resume it is checked by.
 using System;
-using System.IO;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -10,24 +9,13 @@ using Z;
 
 namespace Game.Tests
 {
-	public class BootTests : IDisposable
+	public class BootTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
 		readonly BootScene.Refs _r;
 
 		public BootTests()
 		{
-			EngineHost.Reset();
-			EngineHost.persistentDataPath = _dir;
 			_r = BootScene.Build();
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			while (CydaLin.DataFile.unfinishedTaskCount > 0)
-				CydaLin.DataFile.Update();
-			Directory.Delete(_dir, true);
 		}
 
 		[Fact]

@@ -9,28 +9,14 @@ using CydaLin;
 using CydaLin.FSM;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestHost;
 using Z;
 
 namespace Game.Tests
 {
-	public class CydaLinCoreTests : IDisposable
+	public class CydaLinCoreTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "cydalin-core-" + Guid.NewGuid().ToString("N"));
 		readonly List<string> _log = new List<string>();
-
-		public CydaLinCoreTests()
-		{
-			EngineHost.Reset();
-			Drain();
-			Directory.CreateDirectory(_dir);
-			EngineHost.persistentDataPath = _dir;
-		}
-
-		public void Dispose()
-		{
-			Drain();
-			Directory.Delete(_dir, true);
-		}
 
 		// ---------------------------------------------------------------- state machine
 
@@ -177,17 +163,6 @@ namespace Game.Tests
 		}
 
 		// ---------------------------------------------------------------- data files
-
-		static void Drain()
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (DataFile.unfinishedTaskCount > 0)
-			{
-				Assert.True(watch.ElapsedMilliseconds < 5000, "file tasks never finished");
-				Thread.Sleep(1);
-				DataFile.Update();
-			}
-		}
 
 		string SavePath => Application.persistentDataPath + "/SavedGame";
 

@@ -16,41 +16,20 @@ using Z;
 
 namespace Game.Tests
 {
-	public class GameFlowTests : IDisposable
+	public class GameFlowTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "game-flow-" + Guid.NewGuid().ToString("N"));
 		readonly List<string> _log = new List<string>();
 
 		// The engine's Reset clears the scene; the game's own statics (file singletons bound to the
 		// data folder, the suspend count, static events) are cleared as a fresh process has them.
 		public GameFlowTests()
 		{
-			EngineHost.Reset();
-			Drain();
-			EngineHost.persistentDataPath = _dir;
 			foreach (Type t in new[] { typeof(GameData), typeof(OptionsData), typeof(TimeController), typeof(CutsceneManager) })
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 					if (!f.IsInitOnly)
 						f.SetValue(null, f.FieldType == typeof(int) ? 0 : null);
 		}
 
-		public void Dispose()
-		{
-			Drain();
-			Directory.Delete(_dir, true);
-			Assert.Empty(EngineHost.exceptions);
-		}
-
-		static void Drain()
-		{
-			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-			while (CydaLin.DataFile.unfinishedTaskCount > 0)
-			{
-				Assert.True(watch.ElapsedMilliseconds < 5000, "file tasks never finished");
-				System.Threading.Thread.Sleep(1);
-				CydaLin.DataFile.Update();
-			}
-		}
 
 		void Save(params int[] checkPoints)
 		{

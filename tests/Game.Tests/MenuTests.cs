@@ -19,36 +19,17 @@ using DeviceType = Z.DeviceType;
 
 namespace Game.Tests
 {
-	public class MenuTests : IDisposable
+	public class MenuTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "menus-" + Guid.NewGuid().ToString("N"));
-
 		public MenuTests()
 		{
-			EngineHost.Reset();
-			Drain();
 			BootScene.ResetStatics();
-			EngineHost.persistentDataPath = _dir;
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			Drain();
-			Directory.Delete(_dir, true);
 			Application.systemLanguage = SystemLanguage.English;
-			Assert.Empty(EngineHost.exceptions);
-		}
-
-		// Delivers the file tasks still running.
-		static void Drain()
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (DataFile.unfinishedTaskCount > 0)
-			{
-				Assert.True(watch.ElapsedMilliseconds < 5000, "file tasks never finished");
-				Thread.Sleep(1);
-				DataFile.Update();
-			}
+			base.Dispose();
 		}
 
 		static T Set<T>(T target, string field, object value)
