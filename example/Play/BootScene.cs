@@ -761,9 +761,11 @@ namespace Play
 
 		static GameObject ProxyPrefab(Transform parent)
 		{
+			// moved along the throw's arc by script, and hitting what it meets as the cube would
 			GameObject go = Child("ThrowCubyProxy", parent);
 			Rigidbody body = go.AddComponent<Rigidbody>();
-			body.isKinematic = true;
+			body.useGravity = false;
+			go.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
 			Set(go.AddComponent<CubyThrowedMovePorxy>(), "_rigidbody", body);
 			return go;
 		}

@@ -23,25 +23,8 @@ using Z;
 
 namespace Game.Tests
 {
-	public class SentryCameraEffectsAudioTests : IDisposable
+	public class SentryCameraEffectsAudioTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "sentry-" + Guid.NewGuid().ToString("N"));
-
-		public SentryCameraEffectsAudioTests()
-		{
-			EngineHost.Reset();
-			EngineHost.persistentDataPath = _dir;
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			while (DataFile.unfinishedTaskCount > 0)
-				DataFile.Update();
-			if (Directory.Exists(_dir))
-				Directory.Delete(_dir, true);
-		}
-
 		// ---- builders: scene objects with their serialized references, awoken on activation ----
 
 		static T Add<T>(GameObject go, params object[] fields) where T : Component

@@ -128,64 +128,15 @@ namespace Game.Tests
 		{
 			EngineHost.persistentDataPath = dataPath;
 			Play.BootScene.Refs r = Play.BootScene.Build();
-			while (r.game.currentState != r.game.playingState)
-				EngineHost.Step();
+			TestHost.Until(() => r.game.currentState == r.game.playingState);
 			r.girl.Transport(position, Quaternion.identity);
 			return r.girl;
 		}
 
+		// The pools as the boot scene holds them.
 		public static void Pools()
 		{
-			GameObject go = Go("pools", Vector3.zero);
-			Set(go.AddComponent<Pools>(), "_cubyDestroy", Pool(go, DestroyPrefab()), "_cubyExplosion", Pool(go, ExplosionPrefab()),
-				"_sentryExplosion", Pool(go, ExplosionPrefab()), "_ditchTouch", Pool(go, SparkPrefab()), "_throwCubyProxy", Pool(go, ProxyPrefab()));
-			go.SetActive(true);
-		}
-
-		static GameObjectPool Pool(GameObject pools, GameObject prefab)
-		{
-			GameObjectPool p = Child(pools, prefab.name).AddComponent<GameObjectPool>();
-			p.prefab = prefab;
-			return p;
-		}
-
-		static GameObject ExplosionPrefab()
-		{
-			GameObject go = Go("explosion", Vector3.zero);
-			FmodAudioSource sound = Set(go.AddComponent<FmodAudioSource>(), "_eventPath", "event:/Effects/Explosion");
-			Set(go.AddComponent<ExplosionEffect>(), "_light", go.AddComponent<Light>(), "_sound", sound, "_lightDuration", 1f, "_rendererDuration", 1f);
-			return go;
-		}
-
-		static GameObject DestroyPrefab()
-		{
-			GameObject go = Go("destroy", Vector3.zero);
-			go.AddComponent<Rigidbody>();
-			go.AddComponent<BoxCollider>();
-			Renderer(go, 1);
-			go.AddComponent<FilmLensFlare>();
-			go.AddComponent<Light>();
-			go.AddComponent<ParticleSystem>();
-			go.AddComponent<Health>();
-			Set(go.AddComponent<DestroyEffect>(), "_rendererDuration", 1f, "_lightDuration", 1f);
-			return go;
-		}
-
-		static GameObject SparkPrefab()
-		{
-			GameObject go = Go("spark", Vector3.zero);
-			Set(go.AddComponent<SparkEffect>(), "_particle", go.AddComponent<ParticleSystem>());
-			return go;
-		}
-
-		static GameObject ProxyPrefab()
-		{
-			GameObject go = Go("proxy", Vector3.zero);
-			Rigidbody rb = go.AddComponent<Rigidbody>();
-			rb.useGravity = false;
-			go.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
-			Set(go.AddComponent<CubyThrowedMovePorxy>(), "_rigidbody", rb);
-			return go;
+			Play.BootScene.BuildPools().gameObject.SetActive(true);
 		}
 
 		// A cube as a level holds it; left inactive (a dispenser's cube waits so), the caller wakes it.

@@ -13,27 +13,14 @@ using static Game.Tests.WorldScene;
 
 namespace Game.Tests
 {
-	public class WorldTests : IDisposable
+	public class WorldTests : SceneTest
 	{
 		static readonly Vector3 Far = Vector3.down * 100f;
 		static readonly Vector3 G = Vector3.down * 10f;
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "world-" + Guid.NewGuid().ToString("N"));
 
 		public WorldTests()
 		{
 			Begin();
-		}
-
-		// Every job runs without an exception in any message; the boot's files are cleaned up.
-		public void Dispose()
-		{
-			Exception[] thrown = EngineHost.exceptions.ToArray();
-			EngineHost.Reset();
-			while (CydaLin.DataFile.unfinishedTaskCount > 0)
-				CydaLin.DataFile.Update();
-			if (Directory.Exists(_dir))
-				Directory.Delete(_dir, true);
-			Assert.Empty(thrown);
 		}
 
 		static Material Slot(Component c, int i)
@@ -166,7 +153,8 @@ namespace Game.Tests
 			Assert.Equal(S.pingfeng.material, Slot(Part(pingfeng, "back"), 0));
 			Transform spark = Z.Pools.ditchTouch.transform.GetChild(1);
 			Assert.Equal(V(10, 0, 0), spark.position);
-			Assert.Equal(Vector3.back, spark.forward);
+			// facing away from the screen, within the spark's 30° of scatter
+			Assert.InRange(Vector3.Angle(Vector3.back, spark.forward), 0f, 30f);
 		}
 
 		[Fact]
