@@ -51,9 +51,10 @@ namespace Play
 
 		/// <summary>
 		/// Builds the boot scene and registers the level scenes "1" and "2". Set
-		/// EngineHost.persistentDataPath first: the save and options files are placed there.
+		/// EngineHost.persistentDataPath first: the save and options files are placed there. A test
+		/// may give other checkpoint gates.
 		/// </summary>
-		public static Refs Build()
+		public static Refs Build(CheckPointManager.CheckPoint[] gates = null)
 		{
 			ResetStatics();
 			_r = new Refs();
@@ -66,13 +67,13 @@ namespace Play
 			_r.game = game.AddComponent<GameController>();
 			GameObject checkPoints = Root("CheckPointManager");
 			_r.checkPoints = checkPoints.AddComponent<CheckPointManager>();
-			Set(_r.checkPoints, "_checkPoints", CheckPoints());
+			Set(_r.checkPoints, "_checkPoints", gates ?? CheckPoints());
 			GameObject girl = BuildGirl();
 			GameObject localization = Root("Localization");
-			Set(localization.AddComponent<Localization>(), "_fonts", new[] { new Font("Default") });
+			Set(localization.AddComponent<Localization>(), "_fonts", new[] { new Font("Latin"), new Font("Hei") });
 			GameObject camera = BuildCamera();
 			GameObject ui = BuildUI();
-			GameObject pools = BuildPools();
+			GameObject pools = (_r.pools = BuildPools()).gameObject;
 			GameObject audio = Root("Audio");
 			Set(audio.AddComponent<FmodAudioManager>(), "_snapShotsRoot", Child("Snapshots", audio.transform));
 			FmodAudioListener listener = Child("Listener", audio.transform).AddComponent<FmodAudioListener>();
@@ -86,7 +87,7 @@ namespace Play
 
 		// A fresh process for the game's static state, as each run of the built game has (the
 		// tests build many times in one process).
-		static void ResetStatics()
+		public static void ResetStatics()
 		{
 			foreach (Type t in new[] { typeof(TimeController), typeof(Localization), typeof(InputController), typeof(CutsceneManager) })
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
@@ -291,7 +292,50 @@ namespace Play
 			Set(face, "_normalBrowWeight", 0f);
 			Set(face, "_deadBrowWeight", 60f);
 			Set(face, "_deadBrowSpeed", 60f);
+			AnimationRig(go, girl, animator);
 			return go;
+		}
+
+		// The idle layer's IdleEnd exit, the IK hooks and the hand-on-wall IK, and the skirt cloth
+		// with its blend shapes and force.
+		static void AnimationRig(GameObject go, Girl girl, Animator a)
+		{
+			a.AddTransition(null, "UpBody.DoNothing", x => x.GetBool("IdleEnd"), 0.2f, 1);
+			a.AddBehaviour("Base Layer.Locomotion.Idle.StandIdle", 0, ScriptableObject.CreateInstance<FootIK>());
+			a.DefineState("Base Layer.Actions.CrouchThrowRobot", 0, 1f, 1f, "ThrowRobot");
+			CrouchThrowSpineIKController spine = ScriptableObject.CreateInstance<CrouchThrowSpineIKController>();
+			Type infoType = typeof(SpineIKController).GetNestedType("IKInfo", BindingFlags.NonPublic);
+			object info = Activator.CreateInstance(infoType);
+			Set(info, "bone", HumanBodyBones.Spine);
+			Set(info, "aimAxis", Vector3.up);
+			Set(info, "aimTarget", new Vector3(0f, 1f, 1f));
+			Set(info, "aimWeight", 1f);
+			Set(info, "poleAxis", Vector3.forward);
+			Set(info, "poleTarget", Vector3.forward);
+			Array infos = Array.CreateInstance(infoType, 1);
+			infos.SetValue(info, 0);
+			Set(spine, "ikInofs", infos);
+			a.AddBehaviour("Base Layer.Actions.CrouchThrowRobot", 0, spine);
+			a.DefineState("Base Layer.Actions.Interact.Press", 0, 1.5f);
+			PressCumIKController press = ScriptableObject.CreateInstance<PressCumIKController>();
+			Set(press, "_normalizedTimeOne", 0.3f);
+			Set(press, "_normalizedTimeTwo", 0.6f);
+			a.AddBehaviour("Base Layer.Actions.Interact.Press", 0, press);
+			HandOnWallIK hand = go.AddComponent<HandOnWallIK>();
+			Set(hand, "_curve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+			Set(go.GetComponent<GirlCharacter>(), "_handOnWallIKController", hand);
+
+			GameObject skirt = Child("Skirt", go.transform);
+			Cloth cloth = skirt.AddComponent<Cloth>();
+			skirt.AddComponent<ClothForce>().gravity = go.GetComponent<Gravity>();
+			ClothBlendShape shape = skirt.AddComponent<ClothBlendShape>();
+			Set(shape, "clothRenderer", skirt.AddComponent<SkinnedMeshRenderer>());
+			Set(shape, "spine", a.GetBoneTransform(HumanBodyBones.Spine));
+			Set(shape, "rightThigh", a.GetBoneTransform(HumanBodyBones.RightUpperLeg));
+			Set(shape, "leftThigh", a.GetBoneTransform(HumanBodyBones.LeftUpperLeg));
+			Set(shape, "rightAngleZToWeight", AnimationCurve.Linear(0f, 0f, 90f, 100f));
+			Set(shape, "leftAngleZToWeight", AnimationCurve.Linear(0f, 0f, 90f, 100f));
+			Set(girl, "_clothes", new[] { cloth });
 		}
 
 		// The heroine's controller as far as the code names it: layers, parameters (with their
@@ -428,7 +472,13 @@ namespace Play
 			Set(c, "_barrierMask", (LayerMask)(Layers.Masks.Default | Layers.Masks.RobotBody));
 			Set(c, "_ignoredBarrierMask", (LayerMask)Layers.Masks.Glass);
 			Set(c, "_coneRadius", new Vector2(0.2f, 0.2f));
-			Set(c, "_coneSegments", 8);
+			// the death camera's cone (8 segments by default) checks more rays than the follow cone
+			Set(c, "_coneSegments", 4);
+			// set down behind and above the heroine on a restart
+			Set(c, "_girlReloadCameraPosOffset", new Vector3(0f, 3f, -3f));
+			// the death camera's pitch range, lowest first
+			Set(c, "_deadMinPitch", -70f);
+			Set(c, "_deadMaxPitch", -40f);
 			Set(c, "_errorDistance", 0.1f);
 			Set(c, "_rotationAccelerated", 720f);
 			Set(c, "_rotationDecelerated", 720f);
@@ -455,7 +505,9 @@ namespace Play
 			EventSystem eventSystem = _r.eventSystem = go.AddComponent<EventSystem>();
 			eventSystem.enabled = false;
 			InputModule module = go.AddComponent<InputModule>();
-			go.AddComponent<CanvasScaler>();
+			CanvasScaler scaler = go.AddComponent<CanvasScaler>();
+			scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+			scaler.matchWidthOrHeight = 1f;
 			Tweener fade = go.AddComponent<Tweener>();
 			fade.ignoreTimeScale = true;
 			fade.duration = 0.25f;
@@ -644,10 +696,11 @@ namespace Play
 
 		// ------------------------------------------------------------------ pools and their prefabs
 
-		static GameObject BuildPools()
+		/// <summary>The pools with their effect prefabs, inactive until the caller activates them.</summary>
+		public static Pools BuildPools()
 		{
 			GameObject go = Root("Pools");
-			Pools pools = _r.pools = go.AddComponent<Pools>();
+			Pools pools = go.AddComponent<Pools>();
 			GameObject prefabs = Root("Prefabs");
 			GameObject cubyExplosion = ExplosionPrefab("CubyExplosion", prefabs.transform);
 			string[] names = { "_cubyDestroy", "_cubyExplosion", "_sentryExplosion", "_ditchTouch", "_throwCubyProxy" };
@@ -662,7 +715,7 @@ namespace Play
 				pool.prefab = prefab[i];
 				Set(pools, names[i], pool);
 			}
-			return go;
+			return pools;
 		}
 
 		static Material EmissiveMaterial()
@@ -672,7 +725,8 @@ namespace Play
 			return m;
 		}
 
-		// Fragments that fly apart, a flash of light and sparks falling under gravity.
+		// Fragments that fly apart, a flash of light and sparks falling under gravity. The effects
+		// apply gravity themselves, so their bodies' own gravity is off.
 		static GameObject ExplosionPrefab(string name, Transform parent)
 		{
 			GameObject go = Child(name, parent);
@@ -687,6 +741,7 @@ namespace Play
 				GameObject piece = Child("Fragment" + i, go.transform, positions[i]);
 				piece.layer = Layers.Wreckage;
 				bodies[i] = piece.AddComponent<Rigidbody>();
+				bodies[i].useGravity = false;
 				piece.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
 				MeshRenderer r = piece.AddComponent<MeshRenderer>();
 				r.sharedMaterials = new[] { material };
@@ -707,7 +762,9 @@ namespace Play
 			Set(e, "_rendererDuration", 2f);
 			Set(e, "_renderers", renderers);
 			Set(e, "_materials", new[] { material });
-			Set(e, "_sound", go.AddComponent<FmodAudioSource>());
+			FmodAudioSource sound = go.AddComponent<FmodAudioSource>();
+			Set(sound, "_eventPath", "event:/Effects/Explosion");
+			Set(e, "_sound", sound);
 			return go;
 		}
 
@@ -716,7 +773,7 @@ namespace Play
 		{
 			GameObject go = Child("CubyDestroy", parent);
 			go.layer = Layers.Wreckage;
-			go.AddComponent<Rigidbody>();
+			go.AddComponent<Rigidbody>().useGravity = false;
 			go.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
 			go.AddComponent<MeshRenderer>().sharedMaterials = new[] { EmissiveMaterial() };
 			go.AddComponent<FilmLensFlare>();
@@ -738,7 +795,7 @@ namespace Play
 			SparkEffect e = go.AddComponent<SparkEffect>();
 			Set(e, "_particle", go.AddComponent<ParticleSystem>());
 			Set(e, "_maxDirectionOffset", 30f);
-			Set(e, "_gravityScale", 1f);
+			Set(e, "_gravityScale", 0.5f);
 			Set(e, "_minLifeTime", 0.3f);
 			Set(e, "_maxLifeTime", 0.8f);
 			return go;
@@ -746,6 +803,7 @@ namespace Play
 
 		static GameObject ProxyPrefab(Transform parent)
 		{
+			// moved along the throw's arc by script, and hitting what it meets as the cube would
 			GameObject go = Child("ThrowCubyProxy", parent);
 			Rigidbody body = go.AddComponent<Rigidbody>();
 			body.useGravity = false;

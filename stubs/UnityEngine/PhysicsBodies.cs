@@ -192,14 +192,13 @@ namespace UnityEngine
 			}
 			var before = _touching;
 			_touching = now;
-			// Contacts are reported where the bodies touch after the response, with the relative
-			// velocity they met at.
-			var impact = now.ToDictionary(pair => pair.Key, pair => Velocity(pair.Value.a) - Velocity(pair.Value.b));
+			// As Unity, messages see the poses after the push-out and the velocities of the impact.
+			var impact = now.Where(p => !p.Value.trigger).ToDictionary(p => p.Key, p => Velocity(p.Value.a) - Velocity(p.Value.b));
 			foreach (var pair in now.Values)
 				if (!pair.trigger)
 					Separate(pair.a, pair.b);
 			foreach (var pair in now)
-				Dispatch(pair.Value, before.TryGetValue(pair.Key, out var old) && old.trigger == pair.Value.trigger ? "Stay" : "Enter", impact[pair.Key]);
+				Dispatch(pair.Value, before.TryGetValue(pair.Key, out var old) && old.trigger == pair.Value.trigger ? "Stay" : "Enter", impact.GetValueOrDefault(pair.Key));
 			// A pair left because a collider was destroyed, disabled or deactivated is dropped
 			// without a message, as Unity did.
 			foreach (var pair in before)
@@ -209,7 +208,8 @@ namespace UnityEngine
 
 		// The contact response the project needs: a body that is not kinematic is pushed out of a
 		// solid collider that has no moving body (static or kinematic), keeping a millimetre of
-		// contact, and loses its velocity into that surface. Two moving bodies pass through.
+		// contact, and loses its velocity into that surface relative to the surface's own, so that it
+		// rests on floors and rides platforms. Two moving bodies pass through.
 		static void Separate(Collider a, Collider b)
 		{
 			Rigidbody ra = a ? a.attachedRigidbody : null, rb = b ? b.attachedRigidbody : null;
@@ -226,12 +226,13 @@ namespace UnityEngine
 				return;
 			float depth = Geo.Depth(sa, sb, out Vector3 n);
 			ra.transform.position += n * Mathf.Max(depth - 1e-3f, 0f);
-			float into = Vector3.Dot(ra.velocity, n);
+			Rigidbody surface = b.attachedRigidbody;
+			float into = Vector3.Dot(ra.velocity - (surface ? surface.velocity : Vector3.zero), n);
 			if (into < 0f)
 				ra.velocity -= n * into;
 		}
 
-		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase, Vector3 relative)
+		static void Dispatch((Collider a, Collider b, bool trigger) pair, string phase, Vector3 relativeVelocity)
 		{
 			Collider a = pair.a, b = pair.b;
 			if (!a || !b)
@@ -242,8 +243,8 @@ namespace UnityEngine
 				SendTrigger(b, a, "OnTrigger" + phase);
 				return;
 			}
-			SendCollision(a, b, "OnCollision" + phase, relative);
-			SendCollision(b, a, "OnCollision" + phase, -relative);
+			SendCollision(a, b, "OnCollision" + phase, relativeVelocity);
+			SendCollision(b, a, "OnCollision" + phase, -relativeVelocity);
 		}
 
 		static Vector3 Velocity(Collider c)

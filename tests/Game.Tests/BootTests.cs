@@ -1,48 +1,21 @@
 // The start (J1) through the boot scene the start program builds (example/Play/BootScene.cs), and the
 // pause and resume it is checked by.
 using System;
-using System.IO;
 using Play;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestHost;
 using Z;
 
 namespace Game.Tests
 {
-	public class BootTests : IDisposable
+	public class BootTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
 		readonly BootScene.Refs _r;
 
 		public BootTests()
 		{
-			EngineHost.Reset();
-			EngineHost.persistentDataPath = _dir;
 			_r = BootScene.Build();
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			while (CydaLin.DataFile.unfinishedTaskCount > 0)
-				CydaLin.DataFile.Update();
-			Directory.Delete(_dir, true);
-		}
-
-		// Steps frames until the condition holds; false after the limit.
-		static bool Until(Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-				EngineHost.Step();
-			return condition();
-		}
-
-		static void Press(KeyCode key)
-		{
-			EngineHost.SetKey(key, true);
-			EngineHost.Step();
-			EngineHost.SetKey(key, false);
-			EngineHost.Step();
 		}
 
 		[Fact]

@@ -38,7 +38,9 @@ namespace Game.Tests
 		public static InteractiveCum Dispenser(Vector3 position)
 		{
 			GameObject go = Inactive("Cum", position);
-			BootScene.Set(go.AddComponent<Cum>(), "_borderRenderer", go.AddComponent<MeshRenderer>());
+			Cum c = go.AddComponent<Cum>();
+			BootScene.Set(c, "_borderRenderer", go.AddComponent<MeshRenderer>());
+			Tweens(go, c, "_tweener", "_cubyAgentTweener");
 			InteractiveCum cum = go.AddComponent<InteractiveCum>().Pointed();
 			go.SetActive(true);
 			return cum;
@@ -54,13 +56,7 @@ namespace Game.Tests
 		{
 			GameObject go = Inactive("Portal", position);
 			Portal portal = go.AddComponent<Portal>();
-			foreach (string f in new[] { "_diskTweener", "_triggerTweener", "_transportTweener" })
-			{
-				Tweener t = go.AddComponent<Tweener>();
-				t.duration = 0.1f;
-				t.enabled = false;
-				BootScene.Set(portal, f, t);
-			}
+			Tweens(go, portal, "_diskTweener", "_triggerTweener", "_transportTweener");
 			for (int i = 1; i <= 2; i++)
 			{
 				GameObject pad = new GameObject("Pad" + i);
@@ -92,6 +88,18 @@ namespace Game.Tests
 			BootScene.Set(trigger, "_boxCollider", box);
 			go.SetActive(true);
 			return trigger;
+		}
+
+		// Stopped tweens of a tenth of a second for the component's tweener fields.
+		static void Tweens(GameObject go, Component owner, params string[] fields)
+		{
+			foreach (string f in fields)
+			{
+				Tweener t = go.AddComponent<Tweener>();
+				t.duration = 0.1f;
+				t.enabled = false;
+				BootScene.Set(owner, f, t);
+			}
 		}
 
 		static GameObject Inactive(string name, Vector3 position)
