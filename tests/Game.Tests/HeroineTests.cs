@@ -15,9 +15,8 @@ using static Game.Tests.HeroineLevel;
 
 namespace Game.Tests
 {
-	public class HeroineTests : IDisposable
+	public class HeroineTests : SceneTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "heroine-" + Guid.NewGuid().ToString("N"));
 		readonly BootScene.Refs _r;
 		readonly Girl _girl;
 		readonly GirlCharacter _c;
@@ -26,29 +25,13 @@ namespace Game.Tests
 
 		public HeroineTests()
 		{
-			EngineHost.Reset();
-			Directory.CreateDirectory(_dir);
-			EngineHost.persistentDataPath = _dir;
 			_r = BootScene.Build();
 			_girl = _r.girl;
 			_c = _r.character;
 			_a = _r.animator;
-			// the save and options files are read on another thread, in real time
-			for (int i = 0; i < 2000 && _r.game.currentState != _r.game.playingState; i++)
-			{
-				EngineHost.Step();
-				Thread.Sleep(1);
-			}
+			TestHost.Until(() => _r.game.currentState == _r.game.playingState, 2000);
 			Step(5);
 			_seen.Clear();
-		}
-
-		public void Dispose()
-		{
-			while (DataFile.unfinishedTaskCount > 0)
-				DataFile.Update();
-			Directory.Delete(_dir, true);
-			Assert.Empty(EngineHost.exceptions);
 		}
 
 		// ---------------------------------------------------------------- helpers
