@@ -20,16 +20,6 @@ namespace Game.Tests
 	{
 		readonly List<string> _log = new List<string>();
 
-		// The engine's Reset clears the scene; the game's own statics (file singletons bound to the
-		// data folder, the suspend count, static events) are cleared as a fresh process has them.
-		public GameFlowTests()
-		{
-			foreach (Type t in new[] { typeof(GameData), typeof(OptionsData), typeof(TimeController), typeof(CutsceneManager) })
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-					if (!f.IsInitOnly)
-						f.SetValue(null, f.FieldType == typeof(int) ? 0 : null);
-		}
-
 
 		void Save(params int[] checkPoints)
 		{

@@ -21,11 +21,6 @@ namespace Game.Tests
 {
 	public class MenuTests : SceneTest
 	{
-		public MenuTests()
-		{
-			BootScene.ResetStatics();
-		}
-
 		public override void Dispose()
 		{
 			Application.systemLanguage = SystemLanguage.English;

@@ -9,8 +9,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// A test on a cleared engine with a data folder of its own; it fails when a message the engine
-	/// sent threw.
+	/// A test on a cleared engine, with the game's statics as a fresh process has them and a data
+	/// folder of its own; it fails when a message the engine sent threw.
 	/// </summary>
 	public abstract class SceneTest : IDisposable
 	{
@@ -20,6 +20,7 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			TestHost.Drain();
+			Play.BootScene.ResetStatics();
 			EngineHost.persistentDataPath = _dir;
 		}
 

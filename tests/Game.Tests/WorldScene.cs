@@ -18,11 +18,9 @@ namespace Game.Tests
 
 		public static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
 
-		// A fresh scene; every Material slot of the settings asset gets its own named material.
+		// Every Material slot of the settings asset gets its own named material.
 		public static void Begin()
 		{
-			EngineHost.Reset();
-			Gravity.globalUpAxis = Axis.Up;
 			foreach (FieldInfo g in typeof(CommonSettings).GetFields())
 			{
 				object group = g.GetValue(S);
