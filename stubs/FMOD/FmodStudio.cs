@@ -1,5 +1,4 @@
 // Stand-in for the FMOD Studio C# API (namespace FMOD.Studio; no native library here): event descriptions from the placeholder bank list, and instances that record what they are told.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,17 +6,13 @@ namespace FMOD.Studio
 {
 	public enum STOP_MODE
 	{
-		ALLOWFADEOUT,
-		IMMEDIATE,
+		IMMEDIATE = 1,
 	}
 
 	public enum PLAYBACK_STATE
 	{
 		PLAYING,
-		SUSTAINING,
-		STOPPED,
-		STARTING,
-		STOPPING,
+		STOPPED = 2,
 	}
 
 	public enum PARAMETER_TYPE
@@ -95,7 +90,6 @@ namespace FMOD.Studio
 		public readonly EventDescription description;
 		/// <summary>Last value set for each parameter, by name (0 until set).</summary>
 		public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-		public ATTRIBUTES_3D attributes { get; private set; }
 		public bool paused { get; private set; }
 		public bool released { get; private set; }
 		public int startCount { get; private set; }
@@ -173,7 +167,6 @@ namespace FMOD.Studio
 		public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
 		{
 			if (!valid) return RESULT.ERR_INVALID_HANDLE;
-			this.attributes = attributes;
 			return RESULT.OK;
 		}
 

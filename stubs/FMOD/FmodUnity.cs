@@ -16,12 +16,9 @@ namespace FMODUnity
 
 	public class EventNotFoundException : Exception
 	{
-		public readonly string path;
-
 		public EventNotFoundException(string path)
 			: base("FMOD Studio event not found '" + path + "' (" + RESULT.ERR_EVENT_NOTFOUND + ")")
 		{
-			this.path = path;
 		}
 	}
 

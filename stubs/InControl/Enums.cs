@@ -3,24 +3,21 @@ namespace InControl
 {
 	public enum Key
 	{
-		None,
-		A, C, D, E, F, S, W,
+		A = 1, C, D, E, F, S, W,
 		Space, Return, Escape,
 		UpArrow, DownArrow, LeftArrow, RightArrow,
 	}
 
 	public enum Mouse
 	{
-		None,
-		LeftButton, RightButton,
+		LeftButton = 1, RightButton,
 		NegativeX, PositiveX, NegativeY, PositiveY,
 	}
 
 	// Stick sides come last: InputDevice derives them from its sticks.
 	public enum InputControlType
 	{
-		None,
-		Action1, Action2, Action3, Action4,
+		Action1 = 1, Action2, Action3, Action4,
 		LeftTrigger, RightTrigger,
 		Start, Options, Pause, Menu,
 		DPadUp, DPadDown, DPadLeft, DPadRight,

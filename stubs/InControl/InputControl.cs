@@ -3,7 +3,6 @@
 // UpdateInternal applies dead zones, makes the device that changed the active one and updates the action sets.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace InControl
@@ -44,7 +43,6 @@ namespace InControl
 
 		public Vector2 Value { get; private set; }
 		public float X => Value.x;
-		public float Y => Value.y;
 		public bool IsPressed => Value.x != 0f || Value.y != 0f;
 
 		internal bool Commit(Vector2 value)
@@ -65,7 +63,6 @@ namespace InControl
 		readonly Dictionary<InputControlType, InputControl> _controls = new Dictionary<InputControlType, InputControl>();
 		readonly Dictionary<InputControlType, float> _raw = new Dictionary<InputControlType, float>();
 
-		public string Name { get; }
 		public InputDeviceStyle DeviceStyle { get; set; }
 		public TwoAxisInputControl LeftStick { get; } = new TwoAxisInputControl();
 		public TwoAxisInputControl RightStick { get; } = new TwoAxisInputControl();
@@ -77,7 +74,6 @@ namespace InControl
 
 		public InputDevice(string name, InputDeviceStyle style = InputDeviceStyle.Unknown)
 		{
-			Name = name;
 			DeviceStyle = style;
 			foreach (var type in _types)
 				_controls[type] = new InputControl();
@@ -134,24 +130,14 @@ namespace InControl
 		static ulong _tick;
 
 		public static InputDevice ActiveDevice { get; private set; } = InputDevice.Null;
-		public static ReadOnlyCollection<InputDevice> Devices => _devices.AsReadOnly();
 
 		public static event Action<InputDevice> OnDeviceAttached;
-		public static event Action<InputDevice> OnDeviceDetached;
 		public static event Action<InputDevice> OnActiveDeviceChanged;
 
 		public static void AttachDevice(InputDevice device)
 		{
 			_devices.Add(device);
 			OnDeviceAttached?.Invoke(device);
-		}
-
-		public static void DetachDevice(InputDevice device)
-		{
-			_devices.Remove(device);
-			OnDeviceDetached?.Invoke(device);
-			if (ActiveDevice == device)
-				SetActiveDevice(InputDevice.Null);
 		}
 
 		static void SetActiveDevice(InputDevice device)
@@ -184,7 +170,6 @@ namespace InControl
 			_sets.Clear();
 			ActiveDevice = InputDevice.Null;
 			OnDeviceAttached = null;
-			OnDeviceDetached = null;
 			OnActiveDeviceChanged = null;
 		}
 	}

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine.PostProcessing
 {
 	[Serializable]
-	public class DepthOfFieldModel : PostProcessingModel
+	public class DepthOfFieldModel
 	{
 		[Serializable]
 		public struct Settings
@@ -26,7 +26,7 @@ namespace UnityEngine.PostProcessing
 	}
 
 	[Serializable]
-	public class ChromaticAberrationModel : PostProcessingModel
+	public class ChromaticAberrationModel
 	{
 		[Serializable]
 		public struct Settings
@@ -46,7 +46,7 @@ namespace UnityEngine.PostProcessing
 	}
 
 	[Serializable]
-	public class BloomModel : PostProcessingModel
+	public class BloomModel
 	{
 		[Serializable]
 		public struct LensDirtSettings
@@ -72,7 +72,7 @@ namespace UnityEngine.PostProcessing
 	}
 
 	[Serializable]
-	public class ColorGradingModel : PostProcessingModel
+	public class ColorGradingModel
 	{
 		[Serializable]
 		public struct BasicSettings
@@ -112,7 +112,7 @@ namespace UnityEngine.PostProcessing
 	}
 
 	[Serializable]
-	public class VignetteModel : PostProcessingModel
+	public class VignetteModel
 	{
 		[Serializable]
 		public struct Settings

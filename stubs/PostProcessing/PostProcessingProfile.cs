@@ -1,6 +1,4 @@
-// Stand-in for Unity's post-processing stack v1 (UnityEngine.PostProcessing; the package cannot be had here): the profile asset, the behaviour that holds it, and the model base. Plain data, nothing is rendered.
-using System;
-
+// Stand-in for Unity's post-processing stack v1 (UnityEngine.PostProcessing; the package cannot be had here): the profile asset and the behaviour that holds it. Plain data, nothing is rendered.
 namespace UnityEngine.PostProcessing
 {
 	public class PostProcessingProfile : ScriptableObject
@@ -15,17 +13,5 @@ namespace UnityEngine.PostProcessing
 	public class PostProcessingBehaviour : MonoBehaviour
 	{
 		public PostProcessingProfile profile;
-	}
-
-	[Serializable]
-	public abstract class PostProcessingModel
-	{
-		[SerializeField] bool m_Enabled;
-
-		public bool enabled
-		{
-			get => m_Enabled;
-			set => m_Enabled = value;
-		}
 	}
 }

@@ -35,17 +35,6 @@ namespace UnityEngine
 			m_Keys = keys ?? new Keyframe[0];
 		}
 
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])m_Keys.Clone(); }
-			set { m_Keys = value; }
-		}
-
-		public int length
-		{
-			get { return m_Keys.Length; }
-		}
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float t = (valueEnd - valueStart) / (timeEnd - timeStart);

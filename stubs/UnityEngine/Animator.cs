@@ -31,7 +31,6 @@ namespace UnityEngine
 
 		class Param
 		{
-			public string name;
 			public AnimatorControllerParameterType type;
 			public float value, defaultValue;
 			public bool curve;
@@ -88,7 +87,7 @@ namespace UnityEngine
 		Param Declare(int id, AnimatorControllerParameterType type)
 		{
 			if (!_params.TryGetValue(id, out Param p))
-				_params[id] = p = new Param { name = _names.TryGetValue(id, out string n) ? n : null, type = type };
+				_params[id] = p = new Param { type = type };
 			return p;
 		}
 
@@ -103,7 +102,7 @@ namespace UnityEngine
 			{
 				return _params.Select(kv => new AnimatorControllerParameter
 				{
-					_hash = kv.Key, name = kv.Value.name, type = kv.Value.type,
+					_hash = kv.Key, type = kv.Value.type,
 					defaultFloat = kv.Value.type == AnimatorControllerParameterType.Float ? kv.Value.defaultValue : 0f,
 					defaultInt = kv.Value.type == AnimatorControllerParameterType.Int ? (int)kv.Value.defaultValue : 0,
 					defaultBool = kv.Value.type == AnimatorControllerParameterType.Bool && kv.Value.defaultValue != 0f,
@@ -399,13 +398,12 @@ namespace UnityEngine
 		public Vector3 GetIKHintPosition(AvatarIKHint hint) { return _hintPositions[(int)hint]; }
 		public void SetIKHintPositionWeight(AvatarIKHint hint, float value) { _hintWeights[(int)hint] = value; }
 		public float GetIKHintPositionWeight(AvatarIKHint hint) { return _hintWeights[(int)hint]; }
-		public void SetLookAtPosition(Vector3 lookAtPosition) { this.lookAtPosition = lookAtPosition; }
+		public void SetLookAtPosition(Vector3 lookAtPosition) { }
 		public void SetLookAtWeight(float weight) { lookAtWeight = weight; }
 		public void SetBoneLocalRotation(HumanBodyBones humanBoneId, Quaternion rotation) { _boneRotations[humanBoneId] = rotation; }
 
 		// ---- host side: what the controller, avatar and clips would give ----
 
-		public Vector3 lookAtPosition { get; private set; }
 		public float lookAtWeight { get; private set; }
 
 		/// <summary>The rotation a script set for a bone in this frame's IK pass.</summary>
@@ -439,7 +437,6 @@ namespace UnityEngine
 			s.speedParameter = speedParameter == null ? 0 : StringToHash(speedParameter);
 		}
 
-		public void SetStateLength(string name, float seconds, int layer = -1) { Find(StringToHash(name), layer).length = seconds; }
 		public void AddClip(string state, AnimationClip clip, float weight = 1f, int layer = -1) { Find(StringToHash(state), layer).clips.Add(new AnimatorClipInfo(clip, weight)); }
 		public void SetLayerName(int layer, string name) { L(layer).name = name; }
 		public void SetIKPass(int layer, bool on) { L(layer).ikPass = on; }

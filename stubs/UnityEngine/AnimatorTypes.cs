@@ -20,8 +20,7 @@ namespace UnityEngine
 		LeftLittleProximal, LeftLittleIntermediate, LeftLittleDistal,
 		RightThumbProximal, RightThumbIntermediate, RightThumbDistal, RightIndexProximal, RightIndexIntermediate, RightIndexDistal,
 		RightMiddleProximal, RightMiddleIntermediate, RightMiddleDistal, RightRingProximal, RightRingIntermediate, RightRingDistal,
-		RightLittleProximal, RightLittleIntermediate, RightLittleDistal,
-		UpperChest, LastBone
+		RightLittleProximal, RightLittleIntermediate, RightLittleDistal
 	}
 
 	/// <summary>A snapshot of one state as an Animator layer plays it.</summary>
@@ -76,7 +75,6 @@ namespace UnityEngine
 	{
 		internal int _hash;
 
-		public string name { get; set; }
 		public int nameHash { get { return _hash; } }
 		public AnimatorControllerParameterType type { get; set; }
 		public float defaultFloat { get; set; }

@@ -9,15 +9,15 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum ThreadPriority { Low = 0, Normal = 2 }
+	public enum CursorLockMode { None, Locked }
 
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+		Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
 		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
+		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional,
 	}
 
 	public static class Application
@@ -79,18 +79,14 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static int qualityLevel { get; private set; }
-
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
 		{
-			qualityLevel = index;
 		}
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 

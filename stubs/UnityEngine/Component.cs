@@ -2,7 +2,6 @@
 // cannot be had here): enable/disable with OnEnable/OnDisable, coroutines, Invoke, assets.
 using System;
 using System.Collections;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,26 +26,17 @@ namespace UnityEngine
 			get { return _gameObject.transform; }
 		}
 
-		public string tag
-		{
-			get { return _gameObject.tag; }
-			set { _gameObject.tag = value; }
-		}
-
 		public bool CompareTag(string t)
 		{
 			return _gameObject.CompareTag(t);
 		}
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
 
 		// Awake once, then OnEnable: called when the component's object becomes active in the hierarchy.
 		internal void Activate()
@@ -113,11 +103,6 @@ namespace UnityEngine
 	{
 		internal bool _started;
 
-		public Coroutine StartCoroutine(IEnumerator routine)
-		{
-			return EngineLoop.StartCoroutine(this, routine, null);
-		}
-
 		public Coroutine StartCoroutine(string methodName)
 		{
 			var m = EngineLoop.FindMethod(GetType(), methodName);
@@ -129,29 +114,9 @@ namespace UnityEngine
 			EngineLoop.StopCoroutines(this, c => c.methodName == methodName);
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			EngineLoop.StopCoroutines(this, c => c == routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			EngineLoop.StopCoroutines(this);
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			EngineLoop.Invoke(this, methodName, time);
-		}
-
-		public void CancelInvoke()
-		{
-			EngineLoop.CancelInvoke(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			EngineLoop.CancelInvoke(this, methodName);
 		}
 
 		public static void print(object message)

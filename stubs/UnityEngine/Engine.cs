@@ -128,11 +128,6 @@ namespace UnityEngine
 			_invokes.Add((owner, method, Time.time + delay));
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			_invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-
 		static bool Runs(MonoBehaviour b)
 		{
 			return b && b.enabled && b.gameObject.activeInHierarchy;

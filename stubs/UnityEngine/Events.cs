@@ -15,19 +15,9 @@ namespace UnityEngine.Events
 	{
 		internal List<Delegate> _calls = new List<Delegate>();
 
-		public void RemoveAllListeners()
-		{
-			_calls.Clear();
-		}
-
 		internal void Add(Delegate call)
 		{
 			_calls.Add(call);
-		}
-
-		internal void Remove(Delegate call)
-		{
-			_calls.RemoveAll(c => c.Equals(call));
 		}
 	}
 
@@ -35,7 +25,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 
 		public void Invoke()
 		{
@@ -48,7 +37,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 
 		public void Invoke(T0 arg0)
 		{

@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> _components = new List<Component>();
@@ -18,10 +16,6 @@ namespace UnityEngine
 
 		public int layer;
 		public string tag = "Untagged";
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		// A RectTransform among the components replaces the Transform, as in Unity.
 		public GameObject(string name, params Type[] components) : this(name, true, components.Contains(typeof(RectTransform)))
@@ -44,11 +38,6 @@ namespace UnityEngine
 		public Transform transform
 		{
 			get { return _transform; }
-		}
-
-		public GameObject gameObject
-		{
-			get { return this; }
 		}
 
 		public Scene scene
@@ -125,9 +114,8 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null)
-						AddComponent(req);
+				if (GetComponent(r.m_Type0) == null)
+					AddComponent(r.m_Type0);
 			Component c = AddComponentRaw(type);
 			if (activeInHierarchy)
 				c.Activate();
@@ -179,28 +167,13 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
 		// Calls the named method on every MonoBehaviour of this object, as Unity does.
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName)
 		{
 			bool received = false;
 			foreach (MonoBehaviour m in _components.OfType<MonoBehaviour>().ToList())
-				received |= EngineLoop.Send(m, methodName, value, true);
-			if (!received && options == SendMessageOptions.RequireReceiver)
+				received |= EngineLoop.Send(m, methodName, null, true);
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 

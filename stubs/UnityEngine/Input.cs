@@ -6,12 +6,11 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0 = 323, Mouse1, Mouse2,
+		None = 0, Return = 13, Escape = 27, Space = 32,
+		A = 97, C = 99, D, E, F, S = 115, W = 119, X,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		RightShift = 303, LeftShift, RightControl, LeftControl,
+		Mouse0 = 323,
 	}
 
 	public static class Input
@@ -73,9 +72,7 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return _now.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _now.Contains(key) && !_before.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !_now.Contains(key) && _before.Contains(key); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 
 		public static float GetAxis(string axisName)
 		{

@@ -98,18 +98,6 @@ namespace UnityEngine
 			_live.Remove(this);
 		}
 
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null)
-				go.transform.root.gameObject._scene = SceneManagement.SceneManager.dontDestroyOnLoad;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return FindObjectsOfType<T>().FirstOrDefault();
-		}
-
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			return AllLive<T>().Where(o => (o as Component)?.gameObject.activeInHierarchy ?? (o as GameObject)?.activeInHierarchy ?? true).ToArray();
@@ -123,25 +111,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
 			return (T)Clone(original, parent);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return Instantiate(original, position, rotation, null);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			T clone = (T)Clone(original, parent);
-			Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-			t.position = position;
-			t.rotation = rotation;
-			return clone;
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return Clone(original, null);
 		}
 
 		// Clones a GameObject hierarchy (the one a component sits on), or a plain asset, as Unity does:

@@ -88,7 +88,6 @@ namespace UnityEngine
 		[SerializeField] Vector3 m_Center;
 		[SerializeField] float m_Radius = 0.5f;
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 
 		internal override Shape shape
@@ -111,8 +110,6 @@ namespace UnityEngine
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 		public float height { get { return m_Height; } set { m_Height = value; } }
-		/// <summary>The local axis the capsule lies along: 0 x, 1 y, 2 z.</summary>
-		public int direction { get { return m_Direction; } set { m_Direction = value; } }
 
 		// As Unity: the radius scales by the larger of the two cross axes, the height by the long axis.
 		internal override Shape shape

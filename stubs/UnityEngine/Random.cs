@@ -1,24 +1,14 @@
 // Stand-in for Unity's UnityEngine.Random (the real engine cannot be had here): a seeded generator
-// with Range (int max exclusive, float max inclusive) and random points in and on the unit sphere.
+// with Range (float, max inclusive) and random points in and on the unit sphere.
 namespace UnityEngine
 {
 	public static class Random
 	{
 		static System.Random _random = new System.Random(0);
 
-		public static void InitState(int seed)
-		{
-			_random = new System.Random(seed);
-		}
-
 		public static float value
 		{
 			get { return (float)_random.NextDouble(); }
-		}
-
-		public static int Range(int min, int max)
-		{
-			return max > min ? _random.Next(min, max) : min;
 		}
 
 		public static float Range(float min, float max)

@@ -3,7 +3,6 @@
 // set on them; nothing is drawn.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -25,11 +24,6 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		[SerializeField] internal int _width, _height;
-
-		public int width { get { return _width; } }
-		public int height { get { return _height; } }
-
 		protected Texture()
 		{
 		}
@@ -39,21 +33,13 @@ namespace UnityEngine
 	{
 		public Texture2D(int width, int height)
 		{
-			_width = width;
-			_height = height;
-		}
-
-		Texture2D()
-		{
 		}
 	}
 
 	public sealed class Sprite : Object
 	{
-		[SerializeField] Texture2D _texture;
 		[SerializeField] Rect _rect;
 
-		public Texture2D texture { get { return _texture; } }
 		public Rect rect { get { return _rect; } }
 
 		Sprite()
@@ -62,7 +48,7 @@ namespace UnityEngine
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { _texture = texture, _rect = rect };
+			return new Sprite { _rect = rect };
 		}
 	}
 
@@ -86,23 +72,12 @@ namespace UnityEngine
 			_list.RemoveAll(kv => kv.Key == id);
 			_list.Add(new KeyValuePair<int, object>(id, value));
 		}
-
-		public void Clear()
-		{
-			_list.Clear();
-		}
-
-		public bool isEmpty
-		{
-			get { return _list.Count == 0; }
-		}
 	}
 
 	public class Material : Object
 	{
 		static readonly int _colorId = Shader.PropertyToID("_Color");
 
-		[SerializeField] Shader _shader;
 		[SerializeField] ShaderValues _values = new ShaderValues();
 		[SerializeField] List<string> _keywords = new List<string>();
 
@@ -112,13 +87,6 @@ namespace UnityEngine
 
 		public Material(Shader shader)
 		{
-			_shader = shader;
-		}
-
-		public Shader shader
-		{
-			get { return _shader; }
-			set { _shader = value; }
 		}
 
 		public Color color
@@ -128,36 +96,12 @@ namespace UnityEngine
 		}
 
 		public void SetColor(int nameID, Color value) { _values.Set(nameID, value); }
-		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public Color GetColor(int nameID) { return _values.Get<Color>(nameID); }
-		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
-		public void SetFloat(int nameID, float value) { _values.Set(nameID, value); }
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-		public float GetFloat(int nameID) { return _values.Get<float>(nameID); }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-		public void SetVector(int nameID, Vector4 value) { _values.Set(nameID, value); }
-		public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-		public Vector4 GetVector(int nameID) { return _values.Get<Vector4>(nameID); }
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-		public void SetTexture(int nameID, Texture value) { _values.Set(nameID, value); }
-		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-		public Texture GetTexture(int nameID) { return _values.Get<Texture>(nameID); }
-		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
 
 		public void EnableKeyword(string keyword)
 		{
 			if (!_keywords.Contains(keyword))
 				_keywords.Add(keyword);
-		}
-
-		public void DisableKeyword(string keyword)
-		{
-			_keywords.Remove(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return _keywords.Contains(keyword);
 		}
 	}
 
@@ -165,14 +109,9 @@ namespace UnityEngine
 	{
 		readonly ShaderValues _values = new ShaderValues();
 
-		public bool isEmpty { get { return _values.isEmpty; } }
-		public void Clear() { _values.Clear(); }
 		public void SetColor(int nameID, Color value) { _values.Set(nameID, value); }
 		public Color GetColor(int nameID) { return _values.Get<Color>(nameID); }
-		public void SetFloat(int nameID, float value) { _values.Set(nameID, value); }
-		public float GetFloat(int nameID) { return _values.Get<float>(nameID); }
 		public void SetTexture(int nameID, Texture value) { _values.Set(nameID, value); }
-		public Texture GetTexture(int nameID) { return _values.Get<Texture>(nameID); }
 	}
 
 	public sealed class Mesh : Object
@@ -180,30 +119,14 @@ namespace UnityEngine
 		[SerializeField] Vector3[] _vertices = new Vector3[0];
 		[SerializeField] Vector2[] _uv = new Vector2[0];
 		[SerializeField] int[] _triangles = new int[0];
-		[SerializeField] Bounds _bounds;
 
 		// As Unity, the arrays are copied in and out.
 		public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = (Vector2[])value.Clone(); } }
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = (int[])value.Clone(); } }
 
-		public Bounds bounds
-		{
-			get { return _bounds; }
-			set { _bounds = value; }
-		}
-
 		public void RecalculateBounds()
 		{
-			if (_vertices.Length == 0)
-			{
-				_bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(_vertices[0], Vector3.zero);
-			foreach (Vector3 v in _vertices.Skip(1))
-				b.Encapsulate(v);
-			_bounds = b;
 		}
 	}
 

@@ -11,17 +11,12 @@ namespace UnityEngine
 		internal Action work;
 
 		public bool isDone { get; internal set; }
-
-		public float progress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
 	}
 }
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Additive = 1 }
 
 	public struct Scene
 	{
@@ -41,16 +36,6 @@ namespace UnityEngine.SceneManagement
 		{
 			get { return data != null && data.loaded; }
 		}
-
-		public bool IsValid()
-		{
-			return data != null;
-		}
-
-		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-		public override bool Equals(object o) { return o is Scene s && s.data == data; }
-		public override int GetHashCode() { return data?.GetHashCode() ?? 0; }
 	}
 
 	internal class SceneData
@@ -65,7 +50,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal static readonly List<SceneData> _scenes = new List<SceneData>();
 		internal static Scene sceneBeingBuilt;
-		internal static Scene dontDestroyOnLoad = new Scene { data = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, loaded = true } };
 
 		internal static SceneData Get(string name)
 		{

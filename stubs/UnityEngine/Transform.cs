@@ -12,8 +12,6 @@ namespace UnityEngine
 		Quaternion _localRotation = Quaternion.identity;
 		Vector3 _localScale = Vector3.one;
 
-		public bool hasChanged = true;
-
 		public Transform parent
 		{
 			get { return _parent; }
@@ -43,11 +41,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void SetParent(Transform p)
-		{
-			SetParent(p, true);
-		}
-
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position;
@@ -56,7 +49,6 @@ namespace UnityEngine
 			SetParentRaw(p);
 			if (worldPositionStays)
 				SetWorldPose(pos, rot);
-			hasChanged = true;
 			if (wasActive && !gameObject.activeInHierarchy)
 				gameObject.DisableHierarchy();
 			else if (!wasActive)
@@ -90,19 +82,19 @@ namespace UnityEngine
 		public Vector3 localPosition
 		{
 			get { return _localPosition; }
-			set { _localPosition = value; hasChanged = true; }
+			set { _localPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return _localRotation; }
-			set { _localRotation = value; hasChanged = true; }
+			set { _localRotation = value; }
 		}
 
 		public Vector3 localScale
 		{
 			get { return _localScale; }
-			set { _localScale = value; hasChanged = true; }
+			set { _localScale = value; }
 		}
 
 		public Vector3 localEulerAngles
@@ -179,24 +171,9 @@ namespace UnityEngine
 			return rotation * d;
 		}
 
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformDirection(Vector3 d)
 		{
 			return Quaternion.Inverse(rotation) * d;
-		}
-
-		public Vector3 TransformVector(Vector3 v)
-		{
-			return TransformPoint(v) - TransformPoint(Vector3.zero);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 		}
 
 		Vector3 Unscale(Vector3 v)

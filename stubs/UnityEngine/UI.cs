@@ -5,16 +5,12 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum FontStyle { Normal }
 
 	public enum HorizontalWrapMode { Wrap, Overflow }
 
 	public class Font : Object
 	{
-		public Font()
-		{
-		}
-
 		public Font(string name)
 		{
 			this.name = name;

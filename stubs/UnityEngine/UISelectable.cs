@@ -37,7 +37,7 @@ namespace UnityEngine.UI
 	public struct Navigation
 	{
 		[Flags]
-		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+		public enum Mode { Automatic = 3, Explicit = 4 }
 
 		public Mode mode;
 		public Selectable selectOnUp;
@@ -51,7 +51,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler, IPointerExitHandler
+	public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler
 	{
 		public Navigation navigation = Navigation.defaultNavigation;
 		public Graphic targetGraphic;
@@ -102,11 +102,6 @@ namespace UnityEngine.UI
 			return navigation.mode == Navigation.Mode.Explicit ? explicitTarget : null;
 		}
 
-		public virtual void Select()
-		{
-			EventSystem.current?.SetSelectedGameObject(gameObject);
-		}
-
 		public virtual void OnSelect(BaseEventData eventData)
 		{
 			_hasSelection = true;
@@ -122,12 +117,6 @@ namespace UnityEngine.UI
 		public virtual void OnPointerEnter(PointerEventData eventData)
 		{
 			_pointerInside = true;
-			UpdateTint();
-		}
-
-		public virtual void OnPointerExit(PointerEventData eventData)
-		{
-			_pointerInside = false;
 			UpdateTint();
 		}
 
