@@ -8,9 +8,6 @@ namespace UnityEngine
 	{
 		internal readonly List<Transform> _children = new List<Transform>();
 		Transform _parent;
-		Vector3 _localPosition;
-		Quaternion _localRotation = Quaternion.identity;
-		Vector3 _localScale = Vector3.one;
 
 		public Transform parent
 		{
@@ -72,46 +69,34 @@ namespace UnityEngine
 
 		internal void CopyLocal(Transform t)
 		{
-			_localPosition = t._localPosition;
-			_localRotation = t._localRotation;
-			_localScale = t._localScale;
+			localPosition = t.localPosition;
+			localRotation = t.localRotation;
+			localScale = t.localScale;
 			if (t is RectTransform a && this is RectTransform b)
 				b.CopyRect(a);
 		}
 
-		public Vector3 localPosition
-		{
-			get { return _localPosition; }
-			set { _localPosition = value; }
-		}
+		public Vector3 localPosition { get; set; }
 
-		public Quaternion localRotation
-		{
-			get { return _localRotation; }
-			set { _localRotation = value; }
-		}
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-		public Vector3 localScale
-		{
-			get { return _localScale; }
-			set { _localScale = value; }
-		}
+		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Vector3 localEulerAngles
 		{
-			get { return _localRotation.eulerAngles; }
+			get { return localRotation.eulerAngles; }
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 position
 		{
-			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
 			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
 		public Quaternion rotation
 		{
-			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
 			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
@@ -123,7 +108,7 @@ namespace UnityEngine
 
 		public Vector3 lossyScale
 		{
-			get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
+			get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
 		}
 
 		public Vector3 forward
@@ -146,7 +131,7 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 inParent = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
+			Vector3 inParent = localPosition + localRotation * Vector3.Scale(localScale, p);
 			return _parent == null ? inParent : _parent.TransformPoint(inParent);
 		}
 
@@ -158,7 +143,7 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 inParent = _parent == null ? p : _parent.InverseTransformPoint(p);
-			return Unscale(Quaternion.Inverse(_localRotation) * (inParent - _localPosition));
+			return Unscale(Quaternion.Inverse(localRotation) * (inParent - localPosition));
 		}
 
 		public Vector3 InverseTransformPoint(float x, float y, float z)
@@ -178,8 +163,8 @@ namespace UnityEngine
 
 		Vector3 Unscale(Vector3 v)
 		{
-			return new Vector3(_localScale.x == 0f ? 0f : v.x / _localScale.x, _localScale.y == 0f ? 0f : v.y / _localScale.y,
-				_localScale.z == 0f ? 0f : v.z / _localScale.z);
+			return new Vector3(localScale.x == 0f ? 0f : v.x / localScale.x, localScale.y == 0f ? 0f : v.y / localScale.y,
+				localScale.z == 0f ? 0f : v.z / localScale.z);
 		}
 	}
 
