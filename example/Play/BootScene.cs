@@ -176,14 +176,18 @@ namespace Play
 			RagdollController ragdoll = go.AddComponent<RagdollController>();
 			FaceController face = go.AddComponent<FaceController>();
 
-			// skeleton, skin and the held-object attach point
+			// skeleton (its pose as built is the default-pose clip), skin and the held-object attach point
 			Transform root = Child("Body", go.transform).transform;
 			Transform[] bones = new Transform[_bones.Length];
+			string[] paths = new string[_bones.Length];
+			AnimationClip tPose = new AnimationClip { name = "TPose" };
 			for (int i = 0; i < _bones.Length; i++)
 			{
 				var b = _bones[i];
 				bones[i] = Child(b.bone.ToString(), b.parent < 0 ? root : bones[b.parent], new Vector3(b.x, b.y, b.z)).transform;
 				animator.MapBone(b.bone, bones[i]);
+				paths[i] = (b.parent < 0 ? root.name : paths[b.parent]) + "/" + bones[i].name;
+				tPose.SetPose(paths[i], bones[i].localPosition, bones[i].localRotation);
 			}
 			SkinnedMeshRenderer skin = Child("Skin", go.transform).AddComponent<SkinnedMeshRenderer>();
 			Transform cubyAgent = Child("CubyAgent", go.transform, new Vector3(0f, 1.1f, 0.45f)).transform;
@@ -252,7 +256,7 @@ namespace Play
 			Set(girl, "_rigidbody", body);
 			Set(girl, "_character", character);
 			Set(girl, "_gravity", gravity);
-			Set(girl, "_defaultPose", new AnimationClip { name = "TPose" });
+			Set(girl, "_defaultPose", tPose);
 			Set(girl, "_ragdollHead", ragdollBones[ragdollBones.Length - 1]);
 			Set(girl, "_landHurtCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(8f, 0f), new Keyframe(14f, 1f)));
 			Set(girl, "_skins", new[] { skin });

@@ -451,8 +451,11 @@ namespace UnityEngine
 			return true;
 		}
 
+		// Half the shape's width along a unit axis.
 		static float Radius(Shape s, Vector3 l)
 		{
+			if (!s.box)
+				return 0.5f * MathF.Abs(Vector3.Dot(s.b - s.a, l)) + s.r;
 			return s.e.x * MathF.Abs(Vector3.Dot(s.Axis(0), l)) + s.e.y * MathF.Abs(Vector3.Dot(s.Axis(1), l)) + s.e.z * MathF.Abs(Vector3.Dot(s.Axis(2), l));
 		}
 
@@ -491,17 +494,13 @@ namespace UnityEngine
 
 		/// <summary>
 		/// How deep a shape sinks into another it touches, with the contact normal (from the other
-		/// toward it); a core inside the other counts its radius only.
+		/// toward it): how far it must move along the normal for their widths along it to part, so a
+		/// core that has sunk inside the other is pushed out whole.
 		/// </summary>
 		public static float Depth(Shape self, Shape other, out Vector3 normal)
 		{
 			Contact(self, other, out _, out normal);
-			if (self.box && other.box)
-			{
-				BoxBox(self, other, out _, out float least);
-				return least;
-			}
-			return self.r + other.r - CoreDistance(self, other, out _, out _);
+			return Radius(self, normal) + Radius(other, normal) - Vector3.Dot(self.c - other.c, normal);
 		}
 
 		/// <summary>

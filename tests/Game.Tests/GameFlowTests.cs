@@ -261,6 +261,8 @@ namespace Game.Tests
 		public void Death_SavesTheCount_AndFourRealSecondsLaterTheLevelRestarts()
 		{
 			BootScene.Refs r = Boot();
+			Transform headBone = r.animator.GetBoneTransform(HumanBodyBones.Head);
+			Vector3 head = r.girl.transform.InverseTransformPoint(headBone.position);
 			r.girl.Transport(new Vector3(0f, 0f, 5f), Quaternion.identity);
 			r.girl.health.Kill();
 			EngineHost.Step();
@@ -275,6 +277,8 @@ namespace Game.Tests
 
 			Assert.False(r.girl.health.isDead);
 			Assert.Equal(new Vector3(0f, 0f, 1f), r.girl.transform.position);
+			// the ragdoll's pose is gone from the visible skeleton
+			Assert.Equal(0f, Vector3.Distance(head, r.girl.transform.InverseTransformPoint(headBone.position)), 4);
 		}
 
 		[Fact]

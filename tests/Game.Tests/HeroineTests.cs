@@ -149,6 +149,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FastLanding_SunkDeeperThanHerRadiusInOneStep_StillHurtsByTheLandHurtCurve()
+		{
+			// from 15 m the landing step takes her 0.31 m into the floor, past her 0.25 m radius
+			Vector3 landing = Vector3.zero;
+			_girl.onLand += v => landing = v;
+			_girl.Transport(new Vector3(0f, 15f, 1f), Quaternion.identity);
+
+			Assert.True(Until(() => landing != Vector3.zero, 150));
+			var curve = (AnimationCurve)BootScene.Get(_girl, "_landHurtCurve");
+			Assert.InRange(-landing.y, 17f, 18f);
+			Assert.Equal(1f - curve.Evaluate(-landing.y), _girl.health.percentage, 3);
+			Assert.True(_girl.health.isDead);
+		}
+
+		[Fact]
 		public void Pause_IgnoresTheStick_UntilResumed()
 		{
 			Tap(KeyCode.Escape);
