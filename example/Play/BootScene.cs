@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using CydaLin;
 using CydaLin.Tween;
+using CydaLin.Vision;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -297,6 +298,21 @@ namespace Play
 			Set(face, "_deadBrowWeight", 60f);
 			Set(face, "_deadBrowSpeed", 60f);
 			AnimationRig(go, girl, animator);
+
+			// her sounds: the source the sentries' ears hear (full volume within 4 m), and her
+			// footstep and landing events at her foot
+			Set(go.AddComponent<GirlSoundSource>(), "_minDistance", 4f);
+			Set(go.AddComponent<GirlFmodSoundCmpt>(), "_footTrans", animator.GetBoneTransform(HumanBodyBones.LeftFoot));
+			// each collider of hers is a body part that hazards and lasers hurt and the sentries see
+			VisibleObject visible = go.AddComponent<VisibleObject>();
+			visible.center = capsule.center;
+			visible.raycastPoints = new[] { animator.GetBoneTransform(HumanBodyBones.Head), animator.GetBoneTransform(HumanBodyBones.Hips) };
+			foreach (Collider c in go.GetComponentsInChildren<Collider>(true))
+			{
+				BodyNode node = c.gameObject.AddComponent<BodyNode>();
+				node.health = health;
+				node.visibleObject = visible;
+			}
 			return go;
 		}
 
@@ -415,13 +431,15 @@ namespace Play
 			a.Play("OnlyBody.DoNothing", 4);
 		}
 
-		// The controller's transitions where the code waits on a state: moving, turning, the fast
-		// turn, jumps (their clips carry the take-off event), the climb and the arm's throw. A
-		// trigger is used up by the transition it fires.
+		// The controller's transitions into the states the code waits on or hooks: idle standing or
+		// crouched, moving, turning, the fast turn, jumps (their clips carry the take-off event), the
+		// climb, the interactions, and the throw (the whole body's while crouched, else the arm's). A
+		// trigger is used up by the first transition it fires.
 		static void Transitions(Animator a)
 		{
 			const string idle = "Base Layer.Locomotion.Idle.", move = "Base Layer.Locomotion.Move", air = "Base Layer.Airborne.";
 			const string fast = "Base Layer.Locomotion.MovingStop.StandMovingFastTurn", climb = "Base Layer.Actions.ClimbUp";
+			const string crouchThrow = "Base Layer.Actions.CrouchThrowRobot";
 			Func<Animator, bool> T(string trigger, Func<Animator, bool> also = null) => x =>
 			{
 				if (!x.GetBool(trigger) || (also != null && !also(x)))
@@ -430,8 +448,15 @@ namespace Play
 				return true;
 			};
 			Func<Animator, bool> left = x => x.GetBool("LeftLeg"), right = x => !x.GetBool("LeftLeg"), moving = x => x.GetFloat("Forward") > 0.1f;
-			a.AddTransition(idle + "StandIdle", move, moving, 0.1f);
-			a.AddTransition(move, idle + "StandIdle", x => x.GetFloat("Forward") < 0.05f, 0.1f);
+			// MoveStyle runs from 0 crouched to 1 standing
+			Func<Animator, bool> crouched = x => x.GetFloat("MoveStyle") < 0.5f;
+			foreach (string pose in new[] { "CrouchIdle", "StandIdle" })
+			{
+				a.AddTransition(idle + pose, move, moving, 0.1f);
+				a.AddTransition(move, idle + pose, x => x.GetFloat("Forward") < 0.05f && crouched(x) == (pose == "CrouchIdle"), 0.1f);
+			}
+			a.AddTransition(idle + "StandIdle", idle + "CrouchIdle", crouched, 0.2f);
+			a.AddTransition(idle + "CrouchIdle", idle + "StandIdle", x => !crouched(x), 0.2f);
 			a.AddTransition(null, idle + "TurnOnSpotLeft", T("StartTurn", x => x.GetFloat("Angle") < 0f), 0.05f);
 			a.AddTransition(null, idle + "TurnOnSpotRight", T("StartTurn"), 0.05f);
 			foreach (string side in new[] { "Left", "Right" })
@@ -454,6 +479,13 @@ namespace Play
 				a.AddTransition(null, clip, T(clip.Substring(clip.LastIndexOf('.') + 1)), 0.05f);
 				a.AddTransition(clip, idle + "StandIdle", null, 0.1f);
 			}
+			foreach (var (state, type) in new[] { ("Base Layer.Actions.TakeRobotUp", InteractAnimationType.TakeUp), ("Base Layer.Actions.Interact.Press", InteractAnimationType.Press) })
+			{
+				a.AddTransition(null, state, T("DoInteract", x => x.GetInteger("InteractiveObjectType") == (int)type), 0.05f);
+				a.AddTransition(state, idle + "StandIdle", null, 0.1f);
+			}
+			a.AddTransition(null, crouchThrow, T("ThrowRobot", crouched), 0.05f);
+			a.AddTransition(crouchThrow, idle + "CrouchIdle", null, 0.1f);
 			a.AddTransition(null, "OnlyArm.ThrowRobot", T("ThrowRobot"), 0.05f);
 			a.AddTransition("OnlyArm.ThrowRobot", "OnlyArm.DoNothing", null, 0.1f);
 		}

@@ -127,6 +127,7 @@ namespace UnityEngine
 		public bool GetBool(int id) { return Value(id) != 0f; }
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { Declare(id, AnimatorControllerParameterType.Bool).value = value ? 1f : 0f; }
+		public int GetInteger(string name) { return (int)Value(StringToHash(name)); }
 		public void SetInteger(int id, int value) { Declare(id, AnimatorControllerParameterType.Int).value = value; }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { Declare(id, AnimatorControllerParameterType.Trigger).value = 1f; }

@@ -540,6 +540,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PickingUpASkewedCube_SquaresItToHerInTheTakeUpState()
+		{
+			InteractiveCuby cube = Cube(Position + _girl.transform.forward * 0.6f + Vector3.up * 0.15f);
+			cube.transform.rotation = Quaternion.Euler(0f, 35f, 0f);
+			PickUp(cube);
+			Step(20);
+			Assert.True(Quaternion.Angle(_girl.transform.rotation, cube.transform.rotation) < 0.5f);
+		}
+
+		[Fact]
 		public void HeldCube_IsPutOnTheFloor_ThenOnAnInductor()
 		{
 			InteractiveCuby cube = PickUp();

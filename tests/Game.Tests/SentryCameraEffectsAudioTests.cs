@@ -238,18 +238,12 @@ namespace Game.Tests
 			Assert.Equal(Sentry.settings.guard.eyeAngle, sentry.GetComponentInChildren<Eye>().viewRange);
 		}
 
-		// The heroine's steps as her object holds them in a level: the sound source the sentries hear
-		// (full volume within 4 m) and the FMOD footstep and landing at her foot. A wall hides her
-		// from the sentry's eye; its ear hears through it.
+		// The heroine's steps through the boot scene's sound source (heard by the sentries' ears) and
+		// her FMOD footstep and landing. A wall hides her from the sentry's eye; its ear hears through it.
 		[Fact]
 		public void HeroinesStepsAndLandingAreHeardByASentryAndPlayWithTheirSpeedParameters()
 		{
 			BootScene.Refs r = Boot();
-			BootScene.Set(r.girl.gameObject.AddComponent<GirlSoundSource>(), "_minDistance", 4f);
-			GameObject sounds = Inactive("Sounds");
-			sounds.transform.SetParent(r.girl.transform, false);
-			Add<GirlFmodSoundCmpt>(sounds, "_footTrans", r.animator.GetBoneTransform(HumanBodyBones.LeftFoot));
-			sounds.SetActive(true);
 			Sentry sentry = BuildSentry(new Vector3(0, 0, 6));
 			Wall(new Vector3(0, 1.5f, 4), new Vector3(6, 3, 0.2f));
 			EngineHost.Step();

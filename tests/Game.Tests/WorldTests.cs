@@ -158,6 +158,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LiveDitchKillsTheBootScenesHeroineWithASpark()
+		{
+			Girl girl = Heroine(_dir, V(0, 0, 4));
+			Ditch(V(0, 0, 8), true);
+			girl.Transport(V(0, 0, 8), Quaternion.identity);
+			EngineHost.Step(2);
+			Assert.True(girl.health.isDead);
+			Assert.Equal(V(0, 0, 8), Z.Pools.ditchTouch.transform.GetChild(0).position);
+		}
+
+		[Fact]
 		public void J38_PingPongBlockShuttlesBetweenItsLimitsWithStaysWhileItsInductorRunsIt()
 		{
 			Transform lamp = new GameObject("lamp").transform;
