@@ -94,7 +94,6 @@ namespace FMOD.Studio
 		public bool released { get; private set; }
 		public int startCount { get; private set; }
 		public int stopCount { get; private set; }
-		public int cueCount { get; private set; }
 
 		bool _playing;
 		float _startedAt;
@@ -179,9 +178,7 @@ namespace FMOD.Studio
 
 		public RESULT triggerCue()
 		{
-			if (!valid) return RESULT.ERR_INVALID_HANDLE;
-			cueCount++;
-			return RESULT.OK;
+			return valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
 		}
 	}
 }

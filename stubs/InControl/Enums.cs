@@ -27,6 +27,7 @@ namespace InControl
 
 	public enum BindingSourceType
 	{
+		// What LastInputType holds before any input, so that the first input of any type is a change.
 		None,
 		DeviceBindingSource,
 		KeyBindingSource,

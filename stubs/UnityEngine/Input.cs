@@ -91,8 +91,6 @@ namespace UnityEngine
 			{
 				case "Mouse X": return _mouseDelta.x * 0.1f;
 				case "Mouse Y": return _mouseDelta.y * 0.1f;
-				case "Horizontal": return Axis(KeyCode.RightArrow, KeyCode.D) - Axis(KeyCode.LeftArrow, KeyCode.A);
-				case "Vertical": return Axis(KeyCode.UpArrow, KeyCode.W) - Axis(KeyCode.DownArrow, KeyCode.S);
 				default: return 0f;
 			}
 		}

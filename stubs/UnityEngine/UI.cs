@@ -1,6 +1,6 @@
 // Stand-in for Unity's uGUI graphics (UnityEngine.UI Graphic, Text, Image, CanvasScaler; Font,
-// CanvasRenderer, RectTransformUtility) (the real engine cannot be had here): values are held, text
-// is measured from its length and font size, the canvas scaler sizes and scales its root canvas.
+// RectTransformUtility) (the real engine cannot be had here): values are held, text is measured
+// from its length and font size, the canvas scaler sizes and scales its root canvas.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -15,15 +15,6 @@ namespace UnityEngine
 		{
 			this.name = name;
 		}
-	}
-
-	// The colour a Graphic is drawn with on top of its own colour (the Selectable tint lands here).
-	public sealed class CanvasRenderer : Component
-	{
-		Color _color = Color.white;
-
-		public void SetColor(Color color) { _color = color; }
-		public Color GetColor() { return _color; }
 	}
 
 	public static class RectTransformUtility
@@ -49,7 +40,6 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-	[RequireComponent(typeof(CanvasRenderer))]
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
@@ -57,19 +47,6 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform; }
-		}
-
-		public CanvasRenderer canvasRenderer
-		{
-			get { return GetComponent<CanvasRenderer>(); }
-		}
-
-		// Nothing is drawn, so the fade ends at once.
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			if (!useAlpha)
-				targetColor.a = canvasRenderer.GetColor().a;
-			canvasRenderer.SetColor(targetColor);
 		}
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's uGUI Selectable and Button (UnityEngine.UI) (the real engine cannot be had
-// here): interactable, colour tint of the target graphic (normal, highlighted while selected or
-// under the pointer, disabled), explicit navigation, and a button whose submit or click invokes onClick.
+// here): interactable, the colour block, explicit navigation, and a button whose submit or click
+// invokes onClick.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 		public Color pressedColor;
 		public Color disabledColor;
 		public float colorMultiplier;
-		public float fadeDuration;
 
 		public static ColorBlock defaultColorBlock
 		{
@@ -26,8 +25,7 @@ namespace UnityEngine.UI
 					highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f),
 					pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f),
 					disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-					colorMultiplier = 1f,
-					fadeDuration = 0.1f
+					colorMultiplier = 1f
 				};
 			}
 		}
@@ -51,7 +49,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler
+	public class Selectable : UIBehaviour
 	{
 		public Navigation navigation = Navigation.defaultNavigation;
 		public Graphic targetGraphic;
@@ -59,17 +57,11 @@ namespace UnityEngine.UI
 		ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField]
 		bool m_Interactable = true;
-		bool _hasSelection;
-		bool _pointerInside;
 
 		public ColorBlock colors
 		{
 			get { return m_Colors; }
-			set
-			{
-				m_Colors = value;
-				UpdateTint();
-			}
+			set { m_Colors = value; }
 		}
 
 		// Turning it off drops the selection if this object holds it, as Unity does.
@@ -83,7 +75,6 @@ namespace UnityEngine.UI
 				m_Interactable = value;
 				if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
 					EventSystem.current.SetSelectedGameObject(null);
-				UpdateTint();
 			}
 		}
 
@@ -100,47 +91,6 @@ namespace UnityEngine.UI
 		Selectable Find(Selectable explicitTarget)
 		{
 			return navigation.mode == Navigation.Mode.Explicit ? explicitTarget : null;
-		}
-
-		public virtual void OnSelect(BaseEventData eventData)
-		{
-			_hasSelection = true;
-			UpdateTint();
-		}
-
-		public virtual void OnDeselect(BaseEventData eventData)
-		{
-			_hasSelection = false;
-			UpdateTint();
-		}
-
-		public virtual void OnPointerEnter(PointerEventData eventData)
-		{
-			_pointerInside = true;
-			UpdateTint();
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			UpdateTint();
-		}
-
-		// Unity clears the state and the tint on disable.
-		protected override void OnDisable()
-		{
-			_hasSelection = _pointerInside = false;
-			if (targetGraphic)
-				targetGraphic.CrossFadeColor(Color.white, 0f, true, true);
-			base.OnDisable();
-		}
-
-		void UpdateTint()
-		{
-			if (!targetGraphic || !isActiveAndEnabled)
-				return;
-			Color c = !IsInteractable() ? m_Colors.disabledColor : _hasSelection || _pointerInside ? m_Colors.highlightedColor : m_Colors.normalColor;
-			targetGraphic.CrossFadeColor(c * m_Colors.colorMultiplier, m_Colors.fadeDuration, true, true);
 		}
 	}
 
