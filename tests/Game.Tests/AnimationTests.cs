@@ -425,9 +425,13 @@ namespace Game.Tests
 			Bone(HumanBodyBones.Hips).localRotation = Quaternion.Euler(0f, 0f, 20f);
 			Vector3 v = new Vector3(0f, 1f, 2f);
 			Body.velocity = v;
+			bool dead = false;
+			_r.girl.onDead += () => dead = true;
 			_r.girl.health.Kill();
 
-			Assert.True(ragdoll.enabled);
+			Assert.True(dead && ragdoll.enabled && bodies[0].gameObject.activeInHierarchy);
+			Assert.Null(_r.character.currentState);
+			Assert.Equal((true, false), (Body.isKinematic, A.enabled));
 			Assert.False(main.enabled);
 			Assert.Equal(Quaternion.Euler(0f, 0f, 20f), bodies[0].transform.localRotation);
 			Vector3 push = bodies[0].velocity - v, spin = bodies[0].angularVelocity;

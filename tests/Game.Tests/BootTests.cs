@@ -1,5 +1,4 @@
-// The start (J1) through the boot scene the start program builds (example/Play/BootScene.cs), and the
-// pause and resume it is checked by.
+// The start (J1) through the boot scene the start program builds (example/Play/BootScene.cs).
 using System;
 using Play;
 using UnityEngine;
@@ -43,28 +42,6 @@ namespace Game.Tests
 		static UnityEngine.SceneManagement.Scene SceneManager(string name)
 		{
 			return UnityEngine.SceneManagement.SceneManager.GetSceneByName(name);
-		}
-
-		[Fact]
-		public void Escape_pauses_with_the_menu_and_Return_on_Resume_plays_again()
-		{
-			Assert.True(Until(() => _r.game.currentState == _r.game.playingState && _r.screenEffects.currentState == null));
-
-			Press(KeyCode.Escape);
-			Assert.Same(_r.game.pausingState, _r.game.currentState);
-			Assert.Same(_r.mainMenu, _r.ui.currentState);
-			Assert.Equal(0f, Time.timeScale);
-			Assert.True(Until(() => _r.ui.interactable, 60));
-			Assert.Same(_r.mainMenuButtons[0].gameObject, _r.ui.lastFocus);
-
-			EngineHost.Step();
-			Press(KeyCode.Return);
-			Assert.Same(_r.screenEffects.pauseToNormalState, _r.screenEffects.currentState);
-			Assert.True(Until(() => _r.game.currentState == _r.game.playingState, 70));
-			Assert.Equal(1f, Time.timeScale);
-			Assert.Same(_r.guides, _r.ui.currentState);
-			Assert.False(_r.mainMenu.gameObject.activeSelf);
-			Assert.Empty(EngineHost.exceptions);
 		}
 	}
 }

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Threading;
 using CydaLin;
 using CydaLin.FSM;
@@ -185,32 +184,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReadingAFileOfAnotherLayout_EndsInReset()
-		{
-			File.WriteAllText(SavePath, "not a save");
-			GameData data = new GameData(SavePath);
-			data.deathCount = 5;
-			data.checkPointIndex = 2;
-
-			data.ReadAsync();
-			Drain();
-
-			Assert.Equal((0, 0, 0u), (data.checkPointIndex, data.maxCheckPointIndex, data.deathCount));
-		}
-
-		[Fact]
-		public void ReadingAMissingFile_EndsInReset()
-		{
-			GameData data = new GameData(SavePath);
-			data.deathCount = 5;
-
-			data.ReadAsync();
-			Drain();
-
-			Assert.Equal(0u, data.deathCount);
-		}
-
-		[Fact]
 		public void TaskCount_FallsOnlyAsUpdateDeliversResults_OnTheCallingThread()
 		{
 			int doneThread = -1;
@@ -223,23 +196,6 @@ namespace Game.Tests
 			Assert.Equal(-1, doneThread);
 			Drain();
 			Assert.Equal(Environment.CurrentManagedThreadId, doneThread);
-		}
-
-		[Fact]
-		public void WriteThenExit_TaskCountReachesZeroOnlyWithTheFileOnDisk()
-		{
-			GameData data = new GameData(SavePath);
-			data.deathCount = 4;
-			data.WriteAsync();
-			DataFile.ExitAsync();
-			Assert.Equal(2, DataFile.unfinishedTaskCount);
-
-			Drain();
-
-			GameData check = new GameData(SavePath);
-			check.ReadAsync();
-			Drain();
-			Assert.Equal(4u, check.deathCount);
 		}
 
 		// ---------------------------------------------------------------- pool

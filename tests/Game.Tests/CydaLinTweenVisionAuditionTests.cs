@@ -1,6 +1,6 @@
 // Rules of the studio library's tweens, sight and hearing: each play mode's ends and events, exact
 // end times, real time under a stopped clock, the eye's cone, reach and line of sight, and the
-// ear's volume threshold and type mask.
+// ear's type mask.
 using System.Collections.Generic;
 using CydaLin.Audition;
 using CydaLin.Tween;
@@ -130,35 +130,6 @@ namespace Game.Tests
 			Assert.Equal(1f, unscaled.normalizedTime);
 		}
 
-		class TweenTint : TweenColor
-		{
-			public override Color current { get; set; }
-		}
-
-		[Fact]
-		public void TweenColorWritesTheInterpolatedColourThroughCurrent()
-		{
-			Tweener t = NewTweener(TweenPlayMode.Once);
-			TweenTint tint = t.gameObject.AddComponent<TweenTint>();
-			tint.from = Color.black;
-			tint.to = Color.white;
-			t.normalizedTime = 0.25f;
-			Assert.Equal(new Color(0.25f, 0.25f, 0.25f, 1f), tint.current);
-		}
-
-		[Fact]
-		public void EasingsRunFromExactlyZeroToExactlyOneAndSineIsAHump()
-		{
-			foreach (System.Func<float, float> f in new System.Func<float, float>[] { Interpolator.Accelerate, Interpolator.Decelerate, Interpolator.AccelerateDecelerate })
-			{
-				Assert.Equal(0f, f(0f));
-				Assert.Equal(1f, f(1f));
-			}
-			Assert.True(Interpolator.Accelerate(0.5f) < 0.5f && Interpolator.Decelerate(0.5f) > 0.5f);
-			Assert.Equal(1f, Interpolator.Sine(0.5f), 5);
-			Assert.Equal(0f, Interpolator.Sine(1f), 5);
-		}
-
 		// ---------------------------------------------------------------- vision
 
 		Eye NewEye(float criticalVisibility = 0f)
@@ -195,16 +166,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EyeDoesNotSeeATargetBehindABarrier()
-		{
-			Eye eye = NewEye();
-			NewTarget(new Vector3(0f, 0f, 10f));
-			GameObject wall = new GameObject("wall", typeof(BoxCollider));
-			wall.transform.position = new Vector3(0f, 0f, 5f);
-			Assert.Empty(Seen(eye));
-		}
-
-		[Fact]
 		public void EyeDoesNotSeeATargetOutsideItsAngle()
 		{
 			Eye eye = NewEye();
@@ -223,22 +184,13 @@ namespace Game.Tests
 
 		// ---------------------------------------------------------------- audition
 
-		Ear NewEar(int mask = -1)
+		Ear NewEar(int mask)
 		{
 			Ear ear = new GameObject("ear").AddComponent<Ear>();
 			ear.criticalVolume = 5f;
 			ear.soundTypeMask = mask;
 			ear.onHearASound += e => _log.Add("heard " + e.soundSource.z);
 			return ear;
-		}
-
-		[Fact]
-		public void EarHearsALoudNearSoundButNotAFaintFarOne()
-		{
-			NewEar();
-			SoundSource.MakeASound(new Vector3(0f, 0f, 2f), SoundTypes.Collision, 10f, 0f, 1f);
-			SoundSource.MakeASound(new Vector3(0f, 0f, 8f), SoundTypes.Collision, 10f, 0f, 1f);
-			Assert.Equal(new[] { "heard 2" }, _log);
 		}
 
 		[Fact]

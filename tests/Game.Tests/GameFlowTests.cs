@@ -105,18 +105,22 @@ namespace Game.Tests
 			source.Init("event:/Sentry/Rotate", false);
 			source.Play();
 			EventInstance hum = FMODUnity.RuntimeManager.instances[0];
+			FmodAudioSource shot = new GameObject("impact").AddComponent<FmodAudioSource>();
+			shot.Init("event:/Cuby/Impact", false);
+			shot.Play();
+			EventInstance impact = FMODUnity.RuntimeManager.instances[1];
 			TimeController.onSuspend += () => _log.Add("suspend");
 			TimeController.onResume += () => _log.Add("resume");
 
 			TimeController.Suspend();
 			TimeController.Suspend();
-			Assert.Equal((0f, true), (Time.timeScale, hum.paused));
+			Assert.Equal((0f, true, true), (Time.timeScale, hum.paused, impact.paused));
 			TimeController.Resume();
 			Assert.Equal((0f, true), (Time.timeScale, hum.paused));
 			TimeController.Resume();
 			TimeController.Resume();
 
-			Assert.Equal((1f, false), (Time.timeScale, hum.paused));
+			Assert.Equal((1f, false, false), (Time.timeScale, hum.paused, impact.paused));
 			Assert.Equal(new[] { "suspend", "resume" }, _log);
 		}
 
@@ -226,11 +230,13 @@ namespace Game.Tests
 
 			OpenMenu(r);
 			Assert.True(Until(() => r.screenEffects.currentState == null));
-			Assert.Equal((true, CursorLockMode.None, true), (hum.paused, Cursor.lockState, Cursor.visible));
+			Assert.Same(r.mainMenu, r.ui.currentState);
+			Assert.Equal((0f, true, CursorLockMode.None, true), (Time.timeScale, hum.paused, Cursor.lockState, Cursor.visible));
 			Assert.Equal((0.3f, 0.3f, 0.5f), (Grading(r).channelMixer.red.x, Grading(r).basic.saturation, profile.depthOfField.settings.focusDistance));
 
 			Press(KeyCode.Escape);
 			Assert.True(Until(() => r.game.currentState == r.game.playingState));
+			Assert.Same(r.guides, r.ui.currentState);
 			Assert.Equal((1f, false, CursorLockMode.Locked, false), (Time.timeScale, hum.paused, Cursor.lockState, Cursor.visible));
 			Assert.Equal((1f, 1f, 10f), (Grading(r).channelMixer.red.x, Grading(r).basic.saturation, profile.depthOfField.settings.focusDistance));
 		}
@@ -295,6 +301,7 @@ namespace Game.Tests
 			BootScene.Refs r = Boot();
 			Application.Quit();
 			Assert.Same(r.game.exitingState, r.game.currentState);
+			Assert.Equal(2, CydaLin.DataFile.unfinishedTaskCount);
 			Application.Quit();
 			Assert.False(EngineHost.hasQuit);
 

@@ -114,25 +114,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Death_HandsTheBodyToTheRagdoll_WithHerVelocity()
-		{
-			EngineHost.SetKey(Toward(Vector3.forward), true);
-			Assert.True(Until(() => _girl.velocity.magnitude > 2.9f));
-			Vector3 velocity = _girl.velocity;
-			bool dead = false;
-			_girl.onDead += () => dead = true;
-
-			_girl.health.Kill();
-
-			var ragdoll = _girl.GetComponent<RagdollController>();
-			Rigidbody bone = ((Rigidbody[])BootScene.Get(ragdoll, "_bodyRigidbodys"))[0];
-			float push = (bone.velocity - velocity).magnitude;
-			Assert.True(dead && ragdoll.enabled && bone.gameObject.activeInHierarchy);
-			Assert.InRange(push, 0.5f, 1.5f);
-			Assert.Equal(("none", true, false), (State, _girl.GetComponent<Rigidbody>().isKinematic, _a.enabled));
-		}
-
-		[Fact]
 		public void HardLanding_LosesHealthByTheLandHurtCurve()
 		{
 			Vector3 landing = Vector3.zero;
@@ -594,6 +575,7 @@ namespace Game.Tests
 			Rigidbody body = cube.GetComponent<Rigidbody>();
 			Assert.False(body.isKinematic);
 			Assert.Equal(_girl.transform.TransformDirection(_c.config.throwVelocity), body.velocity);
+			Assert.Equal(0, Pools.throwCubyProxy.transform.childCount);
 		}
 
 		[Fact]
@@ -623,6 +605,15 @@ namespace Game.Tests
 			Assert.Equal(("enter " + f, true), (events[0], _a.GetBool("Sideways")));
 			Step(30);
 			Assert.Equal(0f, Mathf.DeltaAngle(Camera.main.transform.eulerAngles.y, 0f), 0);
+			// the mouse still turns the pitch while the yaw stays locked
+			float pitch = _r.cameraController.pitch;
+			for (int i = 0; i < 10; i++)
+			{
+				EngineHost.MoveMouse(new Vector2(10f, -5f));
+				Step();
+			}
+			Assert.Equal(0f, Mathf.DeltaAngle(Camera.main.transform.eulerAngles.y, 0f), 0);
+			Assert.Equal(pitch - 10f, _r.cameraController.pitch, 3);
 
 			Event("IntoSidewayEnd");
 			Step();

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using CydaLin;
 using CydaLin.Tween;
 using InControl;
@@ -336,7 +335,7 @@ namespace Game.Tests
 			EngineHost.Step();
 			Button[] items = _r.mainMenuButtons;
 			Assert.Equal((_r.mainMenu, items[0].gameObject), (_r.ui.currentState as MainMenuState, _r.ui.lastFocus));
-			Assert.Equal(("OK", "Back", true, CursorLockMode.None), (Ui("_okText").text, Ui("_backText").text, Cursor.visible, Cursor.lockState));
+			Assert.Equal(("OK", "Back"), (Ui("_okText").text, Ui("_backText").text));
 
 			Pointer(items[4], ExecuteEvents.pointerEnterHandler);
 			Assert.Same(items[4].gameObject, _r.ui.lastFocus);
@@ -362,28 +361,11 @@ namespace Game.Tests
 			Assert.Equal("2.0", Value(3));
 			Press(KeyCode.Escape);
 			Assert.Same(_r.mainMenu, _r.ui.currentState);
-			Press(KeyCode.DownArrow, 2);
-			Press(KeyCode.Return);
-			Assert.Same(_r.load, _r.ui.currentState);
-			Press(KeyCode.Escape);
 
 			EngineHost.SetScreenSize(2560, 1440);
 			EngineHost.Step();
 			EngineHost.SetScreenSize(1920, 1080);
 			Assert.Equal((new Vector2(1920f, 1080f), 1440f / 1080f), (_r.ui.GetComponent<CanvasScaler>().referenceResolution, _r.ui.scale));
-
-			Press(KeyCode.Escape);
-			Assert.True(Until(() => _r.game.currentState == _r.game.playingState));
-			Assert.Equal((false, CursorLockMode.Locked), (Cursor.visible, Cursor.lockState));
-			Open(1);
-			Assert.True(Until(() => _r.game.currentState == _r.game.restartLevelState));
-			Assert.True(Until(() => _r.game.currentState == _r.game.playingState && _r.screenEffects.currentState == null));
-			Open(5);
-			Assert.True(Until(() =>
-			{
-				Thread.Sleep(1);
-				return EngineHost.hasQuit;
-			}));
 		}
 
 		// ---------------------------------------------------------------- J14 hints

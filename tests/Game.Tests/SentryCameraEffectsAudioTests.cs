@@ -1,8 +1,8 @@
 // The sentry's guard, search, attack and death; what its eye and ear report, the heroine's steps
-// among it; the camera around the heroine; the pooled effects; the lens flare; the FMOD sources and
-// their pause; the autofocus component and the struct demo. Objects come from the boot scene the
-// start program builds (example/Play/BootScene.cs: heroine, camera, pools) or are built as a level
-// scene holds them (sentry), then driven by frames, input, sounds, Health and the physics step.
+// among it; the camera around the heroine; the pooled effects; the lens flare; the FMOD sources; the
+// autofocus component and the struct demo. Objects come from the boot scene the start program
+// builds (example/Play/BootScene.cs: heroine, camera, pools) or are built as a level scene holds
+// them (sentry), then driven by frames, input, sounds, Health and the physics step.
 using System;
 using System.IO;
 using System.Linq;
@@ -420,32 +420,6 @@ namespace Game.Tests
 			Assert.Equal(3.4f, Distance(c), 2);
 		}
 
-		// A passage trigger at her feet turned 60 degrees, the listener her body holds in a level and
-		// the held-cube collider at her attach point, which entering switches off.
-		[Fact]
-		public void EnteringASidewayPassageLocksTheYawAlongItWhileThePitchStillOrbits()
-		{
-			BootScene.Refs r = Boot();
-			CameraController c = r.cameraController;
-			GameObject passage = new GameObject("Sideway");
-			passage.transform.position = new Vector3(0, 1, 1);
-			passage.transform.rotation = Quaternion.Euler(0, 60, 0);
-			BoxCollider box = passage.AddComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.size = Vector3.one * 2;
-			BootScene.Set(passage.AddComponent<SidewayTrigger>(), "_boxCollider", box);
-			BootScene.Set(r.girl.gameObject.AddComponent<SidewayTriggerListener>(), "_girl", r.character);
-			((Transform)BootScene.Get(r.character, "_cubyAgent")).gameObject.AddComponent<BoxCollider>().enabled = false;
-
-			EngineHost.SetKey(KeyCode.W, true);
-			EngineHost.StepSeconds(0.5f);
-			EngineHost.SetKey(KeyCode.W, false);
-			Assert.Same(BootScene.Get(c, "_sidewayCameraState"), c.currentState);
-			Orbit();
-			Assert.Equal(60f, Yaw(c), 3);
-			Assert.Equal(-55f, c.pitch, 3);
-		}
-
 		// The follow cone has 4 rays, the death cone 8: a barrier only the death cone's ray halfway
 		// between two follow directions reaches pulls the camera in, with no overrun of the buffer.
 		[Fact]
@@ -573,9 +547,6 @@ namespace Game.Tests
 			GameObject listener = Inactive("Listener");
 			Add<FmodAudioListener>(listener, "_followPositionTrans", head.transform, "_followRotationTrans", head.transform);
 			listener.SetActive(true);
-			FmodAudioSource hum = new GameObject("Hum").AddComponent<FmodAudioSource>();
-			hum.Init("event:/Sentry/Rotate", false);
-			hum.Play();
 			Wall(new Vector3(0, -0.5f, 0), new Vector3(10, 1, 10));
 			GameObject cube = Inactive("Cuby", new Vector3(0, 1.5f, 0));
 			cube.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
@@ -589,11 +560,6 @@ namespace Game.Tests
 			Assert.Equal(1f, impact.parameters["CollisionState"]);
 			Assert.InRange(impact.parameters["Speed"], 0.55f, 0.7f);
 			Assert.Equal(1.6f, RuntimeManager.listenerAttributes[0].position.y);
-
-			TimeController.Suspend();
-			Assert.True(impact.paused && Last("event:/Sentry/Rotate").paused);
-			TimeController.Resume();
-			Assert.False(impact.paused || Last("event:/Sentry/Rotate").paused);
 		}
 
 		[Fact]

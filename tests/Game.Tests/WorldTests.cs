@@ -313,18 +313,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThrowFromABlockedReleasePointJustGivesTheCubeItsVelocity()
-		{
-			Pools();
-			Wall(V(0, 10, 0), Vector3.one);
-			Rigidbody rb = Wake(Cube(V(0, 10, -5)));
-			((ICanBeHoldObject)rb.GetComponent<InteractiveCuby>()).ThrowOut(Vector3.forward * 5f, V(0, 10, 0), Quaternion.identity);
-			Assert.Equal(Vector3.forward * 5f, rb.velocity);
-			Assert.False(rb.isKinematic);
-			Assert.Equal(0, Z.Pools.throwCubyProxy.transform.childCount);
-		}
-
-		[Fact]
 		public void CubeDeathLeavesTheRegistryAndExplodesWithASoundHeardByEars()
 		{
 			Pools();
