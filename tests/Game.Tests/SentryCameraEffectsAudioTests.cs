@@ -533,7 +533,7 @@ namespace Game.Tests
 		// ---- J51: audio ----
 
 		[Fact]
-		public void FallingCubePlaysOneImpactAndSuspendingTimePausesTheSoundsWhileTheListenerFollows()
+		public void FallingCubePlaysOneImpactWhileTheListenerFollowsTheHead()
 		{
 			new GameObject("Audio").AddComponent<FmodAudioManager>();
 			GameObject head = new GameObject("Head");
