@@ -425,13 +425,8 @@ namespace UnityEngine
 		// Separating axis test for two boxes; on overlap, the axis of least penetration.
 		static bool BoxBox(Shape x, Shape y, out Vector3 axis)
 		{
-			return BoxBox(x, y, out axis, out _);
-		}
-
-		static bool BoxBox(Shape x, Shape y, out Vector3 axis, out float least)
-		{
 			axis = Vector3.up;
-			least = float.PositiveInfinity;
+			float least = float.PositiveInfinity;
 			Vector3 between = y.c - x.c;
 			for (int i = 0; i < 15; i++)
 			{
