@@ -306,7 +306,8 @@ namespace Play
 			// each collider of hers is a body part that hazards and lasers hurt and the sentries see
 			VisibleObject visible = go.AddComponent<VisibleObject>();
 			visible.center = capsule.center;
-			visible.raycastPoints = new[] { animator.GetBoneTransform(HumanBodyBones.Head), animator.GetBoneTransform(HumanBodyBones.Hips) };
+			// the points the sentries see and aim at: her chest and hips, both inside the capsule
+			visible.raycastPoints = new[] { animator.GetBoneTransform(HumanBodyBones.Chest), animator.GetBoneTransform(HumanBodyBones.Hips) };
 			foreach (Collider c in go.GetComponentsInChildren<Collider>(true))
 			{
 				BodyNode node = c.gameObject.AddComponent<BodyNode>();

@@ -273,6 +273,19 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.exceptions);
 		}
 
+		// A sentry 8 m ahead of the heroine, facing her, sees the part of her it looks at, attacks,
+		// and its beams, aimed at that part, burn her.
+		[Fact]
+		public void SentryThatSeesTheHeroineBurnsHer()
+		{
+			BootScene.Refs r = Boot();
+			Sentry sentry = BuildSentry(r.girl.transform.position + Vector3.forward * 8);
+			sentry.transform.rotation = Quaternion.Euler(0, 180, 0);
+			EngineHost.StepSeconds(3f);
+			Assert.Equal("_attackState", State(sentry));
+			Assert.True(r.girl.GetComponent<Health>().percentage < 1f);
+		}
+
 		// ---- J48: camera around the boot scene's heroine ----
 
 		static float Yaw(CameraController c)
