@@ -562,9 +562,11 @@ namespace Z
                         break;
                 }
             }
-            // Only these script-side values are restored. The throw request flags keep their
-            // values until PrepareThrow, and the turn flags keep theirs until PlayTurnAnimation.
+            // Only these script-side values are restored. The pending throw request is dropped; the
+            // other throw flags keep their values until PrepareThrow, and the turn flags keep
+            // theirs until PlayTurnAnimation.
             _isThrowing = false;
+            _throwTrigger = false;
             _moveVectorLenght = 0;
             _moveCurrentVector = Vector3.zero;
             _throwCubyPower = 0;

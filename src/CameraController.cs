@@ -278,10 +278,11 @@ namespace Z
 		private Quaternion _startRotation;
 		private Quaternion _targetRotation;
 		/// <summary>
-		/// Saved follow flag, shared by the throw and dead handlers, which both save and restore
-		/// _isFollowed through it.
+		/// Saved follow flags of the throw and dead handlers, which each save and restore
+		/// _isFollowed through their own, so a death during a throw loses neither.
 		/// </summary>
 		private bool _lastFollowState;
+		private bool _deadLastFollowState;
 		private bool _isFirst;
 		/// <summary>
 		/// Set by SetCameraPosition so the next UpdateRotation skips auto-follow and keeps the yaw
@@ -314,6 +315,7 @@ namespace Z
 			_camera = Camera.main;
 			_rays = new Ray[Mathf.Max(_coneSegments, _deadConeSegments)];
 			_transitionConfig = new CameraConfig();
+			_transitionStartConfig = new CameraConfig();
 			Girl.instance.onSuspend += () =>
 			{
 				_startPlayingTweener.normalizedTime = 0;
@@ -796,7 +798,7 @@ namespace Z
 			}
 			_transitionTargetState = targetState;
 			_transitionTargetConfig = targetConfig;
-			_transitionStartConfig = this._currentConfig;
+			_transitionStartConfig.Copy(this._currentConfig);
 			_transitionConfig.Copy(_transitionTargetConfig);
 			_currentConfig = _transitionConfig;
 			_transitionStartPitch = _pitch;
@@ -957,9 +959,9 @@ namespace Z
 		[SerializeField]
 		private int _deadConeSegments = 8;
 		[SerializeField]
-		private float _deadMinPitch = -40;
+		private float _deadMinPitch = -70;
 		[SerializeField]
-		private float _deadMaxPitch = -70;
+		private float _deadMaxPitch = -40;
 		private Vector3 _deadTargetPoint2 = Vector3.zero;
 
 		[SerializeField]
@@ -988,18 +990,18 @@ namespace Z
 			_deadTargetPoint = _currentTargetPosWithHeadOffset;
 			_deadTargetPoint2 = _currentTargetPosWithHeadOffset;
 			_currentTargetPos = _girl.ragdollHeadPosition;
-			_transitionStartConfig = _currentConfig;
+			_transitionStartConfig.Copy(_currentConfig);
 			_transitionConfig.Copy(_normalCameraConfig);
 			_currentConfig = _transitionConfig;
 			_transitionDuringTime = 0;
-			_lastFollowState = _isFollowed;
+			_deadLastFollowState = _isFollowed;
 			_currentConeRadius = _deadConeRadius;
 			_currentConeSegments = _deadConeSegments;
 		}
 
 		private void OnDeadCameraStateExit()
 		{
-			_isFollowed = _lastFollowState;
+			_isFollowed = _deadLastFollowState;
 			_currentConeRadius = _coneRadius;
 			_currentConeSegments = _coneSegments;
 		}

@@ -64,7 +64,8 @@ namespace Z
         {
             OnUpdateMove(_animator.deltaPosition, _animator.deltaRotation, Time.deltaTime);
             // Runs after both position and rotation have been applied for this step.
-            currentState.TryTransferToNextState();
+            if (currentState != null)
+                currentState.TryTransferToNextState();
         }
 
 		#endregion

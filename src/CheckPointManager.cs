@@ -166,7 +166,7 @@ namespace Z
 			_checkPointIndex++;
 
 			// load delay unloading scenes
-			while (_checkPoints[_checkPointIndex].action == Action.DelayUnloading)
+			while (_checkPointIndex < _checkPoints.Length && _checkPoints[_checkPointIndex].action == Action.DelayUnloading)
 			{
 				_delayUnloadingQueue.Enqueue(_checkPointIndex);
 				_checkPointIndex++;
@@ -236,7 +236,7 @@ namespace Z
 		{
 			// Runs the action of the checkpoint at the cursor, then advances and queues any
 			// DelayUnloading gates that follow. This leaves the cursor resting on a gate that is
-			// not a delayed unload.
+			// not a delayed unload, or past the last gate.
 			switch (_checkPoints[_checkPointIndex].action)
 			{
 				case Action.Load:
@@ -273,7 +273,7 @@ namespace Z
 			_checkPointIndex++;
 
 			// load delay unloading scenes
-			while (_checkPoints[_checkPointIndex].action == Action.DelayUnloading)
+			while (_checkPointIndex < _checkPoints.Length && _checkPoints[_checkPointIndex].action == Action.DelayUnloading)
 			{
 				_delayUnloadingQueue.Enqueue(_checkPointIndex);
 				_checkPointIndex++;

@@ -23,11 +23,11 @@ namespace Z
             {
                 var t = animator.GetAnimatorTransitionInfo(layerIndex);
 
-                // Blending in, the factor ramps with transition time and has no power term;
-                // blending out, it fades the steady-state value.
+                // Blending in, the factor ramps the steady-state value up with transition time;
+                // blending out, it fades it.
                 if (animator.GetNextAnimatorStateInfo(layerIndex).fullPathHash == stateInfo.fullPathHash)
                 {
-                    weightFactor = t.normalizedTime * (1 - animator.GetFloat(_hMoveStyle));
+                    weightFactor = t.normalizedTime * (1 - animator.GetFloat(_hMoveStyle)) * (robotPower * 0.1f);
                 }
                 else
                 {

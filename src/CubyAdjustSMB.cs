@@ -87,7 +87,7 @@ namespace Z
                 // Horizontal direction from the character to the object, with the part along the
                 // global up axis removed.
                 toRotation = Vector3.ProjectOnPlane(toRotation, AxisUtility.ToVector(Gravity.globalUpAxis));
-                var targetEularRotation = Quaternion.LookRotation(toRotation, Vector3.up);
+                var targetEularRotation = Quaternion.LookRotation(toRotation, AxisUtility.ToVector(Gravity.globalUpAxis));
                 // The object's rotation relative to that heading is snapped to the nearest
                 // axis-aligned turn and then recomposed, squaring the object up while keeping
                 // whichever face is already nearest.

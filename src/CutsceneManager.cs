@@ -35,14 +35,14 @@ namespace Z
 		{
 			if (currentStateTime > _cutsceneTime[(int)_currentCutscene])
 			{
-				onCutsceneFinished(_currentCutscene);
+				if (onCutsceneFinished != null) onCutsceneFinished(_currentCutscene);
 				currentState = null;
 			}
 		}
 
 		public void StartCutscene(Cutscene cutscene)
 		{
-			onCutsceneStarted(cutscene);
+			if (onCutsceneStarted != null) onCutsceneStarted(cutscene);
 			_currentCutscene = cutscene;
 			currentState = _cutsceneState;
 		}
@@ -50,8 +50,8 @@ namespace Z
 		public void SkipCutscene(Cutscene cutscene)
 		{
 			currentState = null;
-			onCutSceneSkipped(cutscene);
-			onCutsceneFinished(cutscene);
+			if (onCutSceneSkipped != null) onCutSceneSkipped(cutscene);
+			if (onCutsceneFinished != null) onCutsceneFinished(cutscene);
 		}
 	}
 }

@@ -54,7 +54,7 @@ namespace Z
         private void OnTriggerEnter(Collider other)
         {
             BodyNode n = other.GetComponent<BodyNode>();
-            if (n.health)
+            if (n && n.health)
             {
                 n.health.Kill();
                 Vector3 p = Utility.GetContactPoint(other, transform.position, transform.up, 3);

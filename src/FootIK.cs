@@ -36,7 +36,7 @@ namespace Z
 
             float userRootMotionWeight = 1;
             float useIKWeight = 0;
-            if (animator.IsInTransition(0) && _isTransitionSmooth)
+            if (animator.IsInTransition(layerIndex) && _isTransitionSmooth)
             {
                 // Blending in, the weight rises 3.5 times faster than the transition, so at
                 // normalized time 0.2 it is 0.7 and it reaches 1 at about 0.29. Blending out, it
@@ -96,10 +96,10 @@ namespace Z
                 // Knee hints are likewise set to their current positions, so the bend direction
                 // follows the animation.
                 animator.SetIKHintPosition(AvatarIKHint.LeftKnee, animator.GetIKHintPosition(AvatarIKHint.LeftKnee));
-                animator.SetIKHintPositionWeight(AvatarIKHint.LeftKnee, Mathf.Max(userRootMotionWeight, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot)));
+                animator.SetIKHintPositionWeight(AvatarIKHint.LeftKnee, Mathf.Max(userRootMotionWeight, animator.GetIKHintPositionWeight(AvatarIKHint.LeftKnee)));
 
                 animator.SetIKHintPosition(AvatarIKHint.RightKnee, animator.GetIKHintPosition(AvatarIKHint.RightKnee));
-                animator.SetIKHintPositionWeight(AvatarIKHint.RightKnee, Mathf.Max(userRootMotionWeight, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot)));
+                animator.SetIKHintPositionWeight(AvatarIKHint.RightKnee, Mathf.Max(userRootMotionWeight, animator.GetIKHintPositionWeight(AvatarIKHint.RightKnee)));
             }
         }
 

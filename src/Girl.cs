@@ -323,7 +323,7 @@ namespace Z {
         }
 
         void DoStartPlayingEvent() {
-            onStartPlaying();
+            if (onStartPlaying != null) onStartPlaying();
         }
 
         void SuspendControl() {

@@ -113,7 +113,7 @@ namespace Z
 
         private void Delay()
         {
-            if (Time.time - this._lastStartTime > this._config.startDelay)
+            if (Time.time - this._lastStartTime > this._config.startDelay && this._config.idleStates.Length > 0)
             {
                 this._update = WaitOtherIdleEnd;
             }
@@ -187,12 +187,13 @@ namespace Z
                 }
             }
 
-            // Forward movement above 0.2 ends the idle and fades layer 1 to DoNothing, while this
-            // step stays current.
+            // Forward movement above 0.2 ends the idle, fades layer 1 to DoNothing and stops the
+            // cycle.
             if (this._animator.GetFloat("Forward") > 0.2f)
             {
                 this._animator.SetBool("IdleEnd", true);
                 this._animator.CrossFadeInFixedTime(this._config.idleStateNamePrefix + sDoNothing, 0.2f, 1);
+                this._update = null;
             }
 
         }

@@ -45,7 +45,8 @@ namespace Z
         private float _putDownCostTime = 3f;
 
         /// <summary>
-        /// Elbow hint shift added for the left hand and mirrored in x for the right.
+        /// Elbow hint position in character-local space for the left hand, mirrored in x for the
+        /// right.
         /// </summary>
         [SerializeField]
         private Vector3 _hintOffset;
@@ -178,6 +179,13 @@ namespace Z
                 {
                     this.OnStateIK(this._animator, stateInfo, layer);
                 }
+                else
+                {
+                    // Progress resets once the IK states are left, so the hand rises from 0 when
+                    // they come back.
+                    this._leftHand.weightNormalize = 0;
+                    this._rightHand.weightNormalize = 0;
+                }
             }
         }
 
@@ -221,7 +229,7 @@ namespace Z
                         // negated.
                         this._rightHand.upArmLocalRotation = Quaternion.Euler(Vector3.Scale(this._defaultLeftUpArmLRotation, new Vector3(-1, -1, 1)));
                         this._rightHand.clavicleLocalRotation = Quaternion.Euler(Vector3.Scale(this._defaultLeftClavicleRotation, new Vector3(-1, -1, 1)));
-                        this._rightHand.hintLocalPosition += Vector3.Scale(this._hintOffset, new Vector3(-1, 1, 1));
+                        this._rightHand.hintLocalPosition = Vector3.Scale(this._hintOffset, new Vector3(-1, 1, 1));
                         this.SetHandIKPositionAndRotation(ref this._rightHand, hitInfo, this._transform.right);
                     }
                     // The smoothed wall normal snaps when the new one differs by more than 100
@@ -254,7 +262,7 @@ namespace Z
                         this._leftHand.upArmLocalRotation = Quaternion.Euler(this._defaultLeftUpArmLRotation);
                         this._leftHand.clavicleLocalRotation = Quaternion.Euler(this._defaultLeftClavicleRotation);
                         this.SetHandIKPositionAndRotation(ref this._leftHand, hitInfo, -this._transform.right);
-                        this._leftHand.hintLocalPosition += this._hintOffset;
+                        this._leftHand.hintLocalPosition = this._hintOffset;
                     }
                     if (Vector3.Angle(this._leftHand.hitNormal, hitInfo.normal) > 100f)
                     {
@@ -269,8 +277,7 @@ namespace Z
                 this.SetHandIKWeight(ref this._leftHand, weight);
 
                 // When leaving for a state that is neither Move nor CrouchIdle, the weight fades
-                // with transition progress; for example, 0.8 at halfway becomes 0.4. Progress
-                // resets so the hand rises from 0 afterwards.
+                // with transition progress; for example, 0.8 at halfway becomes 0.4.
                 if (animator.IsInTransition(layerIndex))
                 {
                     var nextStateInfo = animator.GetNextAnimatorStateInfo(layerIndex);
@@ -280,8 +287,6 @@ namespace Z
                     {
                         this._leftHand.weight = Mathf.Clamp01(this._leftHand.weight * (1 - transitionInfo.normalizedTime));
                         this._rightHand.weight = Mathf.Clamp01(this._rightHand.weight * (1 - transitionInfo.normalizedTime));
-                        this._leftHand.weightNormalize = 0;
-                        this._rightHand.weightNormalize = 0;
                     }
                 }
 

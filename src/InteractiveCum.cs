@@ -32,7 +32,7 @@ namespace Z
 
 			Vector3 offset = this.transform.position - player.position;
 			Vector3 offsetInPlane = Vector3.ProjectOnPlane(offset, up);
-			float distanceInPlane = offset.magnitude;
+			float distanceInPlane = offsetInPlane.magnitude;
 			// The angle is scaled by distance over interactiveRadius, clamped to 1, so nearby
 			// presses tolerate a wider facing angle.
 			float angleInPlane = Vector3.Angle(player.forward, offsetInPlane) * Mathf.Clamp01(distanceInPlane / settings.cum.interactiveRadius);

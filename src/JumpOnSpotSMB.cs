@@ -83,8 +83,10 @@ namespace Z
             }
 
             // Each half of the jump takes half the jump time. With 0.466 s of rise, jump time 1 s
-            // and speed 1, the multiplier is 0.932.
-            float multi = (willTakeTime / (_jumpSpendTime * 0.5f)) / stateInfo.speed;
+            // and speed 1, the multiplier is 0.932. Without a jump time the clip plays at 1.
+            float multi = 1;
+            if (_jumpSpendTime > 0)
+                multi = (willTakeTime / (_jumpSpendTime * 0.5f)) / stateInfo.speed;
             animator.SetFloat("JumpMulti", multi);
 
             //air end

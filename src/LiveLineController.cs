@@ -39,7 +39,8 @@ namespace Z
             switch (_alignment)
             {
                 case HorizontalAlignment.Center:
-                    x = 0;
+                    // Starting at half the width to the left centres the row on x = 0.
+                    x = -totalWidth * 0.5f;
                     break;
                 case HorizontalAlignment.Left:
                     x = 0;

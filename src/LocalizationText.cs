@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -165,7 +166,9 @@ namespace Z
                 LanguageInfo info = _infos[value];
 
                 // Each table line has the form key[@styleName] text; later lines and later files
-                // overwrite earlier entries with the same key.
+                // overwrite earlier entries with the same key. The previous language's entries
+                // are dropped first.
+                _texts.Clear();
                 foreach (string file in info.files)
                 {
                     string[] lines = File.ReadAllLines(file, Encoding.UTF8);
@@ -343,7 +346,7 @@ namespace Z
                             break;
 
                         case _lineSpacingName:
-                            style.lineSpacing = float.Parse(parts[1]);
+                            style.lineSpacing = float.Parse(parts[1], CultureInfo.InvariantCulture);
                             break;
 
                         default:
@@ -371,7 +374,7 @@ namespace Z
                 // exist here and is excluded; every other file is treated as a text table.
                 info.files = new string[files.Length - 1];
                 for (int i = 0, j = 0; i < files.Length; i++)
-                    if (files[i].Name != _descriptionFileName)
+                    if (!string.Equals(files[i].Name, _descriptionFileName, StringComparison.OrdinalIgnoreCase))
                         info.files[j++] = files[i].FullName;
 
                 _count++;

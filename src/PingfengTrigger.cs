@@ -11,7 +11,7 @@ namespace Z
         private void OnTriggerEnter(Collider other)
         {
             BodyNode node = other.GetComponent<BodyNode>();
-            if (node.health)
+            if (node && node.health)
             {
                 node.health.Kill();
                 Vector3 fw = transform.forward;

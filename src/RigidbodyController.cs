@@ -147,7 +147,7 @@ namespace Z
             }
             set
             {
-                SetVelocity(value);
+                _upVector = value;
             }
         }
 

@@ -71,7 +71,8 @@ namespace Z
             // DeltaAngle takes the short way round, so a move from 350 to 10 degrees counts as 20,
             // not 340. Dividing by deltaTime gives degrees per second, and dividing by 225 maps
             // 225 degrees per second or more to 1; for example, 2.25 degrees in 0.02 s gives 0.5.
-            _angularSpeed = Mathf.Clamp01(Mathf.Abs(Mathf.DeltaAngle(m, _bodyLastY) / Time.deltaTime / 225f));
+            // A frame with no time passing (paused) gives 0.
+            _angularSpeed = Time.deltaTime > 0 ? Mathf.Clamp01(Mathf.Abs(Mathf.DeltaAngle(m, _bodyLastY) / Time.deltaTime / 225f)) : 0;
             _bodyLastY = m;
             // Sends the parameter and play request every frame, including frames where the speed
             // is 0.
@@ -142,8 +143,8 @@ namespace Z
                         _redAndBluelightAS.SetParameterAndPlay("Sense", i);
                     }
                 }
-                _preSense = sensePercentage;
             }         
+            _preSense = sensePercentage;
             _redAndBluelightAS.SetParameterAndPlay("Sense", sensePercentage);
         }
 

@@ -2,7 +2,8 @@
  * Checks each physics step for a collider on the configured layers within a radius of a center
  * point, and exposes the visible object of the first one found as triggerObj, which the sentry
  * uses as a fallback target. A material slot on the renderer switches between the enabled and
- * center materials to show whether something is held, and disabling shows the disabled material.
+ * center materials to show whether something is held, and disabling shows the disabled material and
+ * lets go of what was held.
  */
 using UnityEngine;
 using CydaLin;
@@ -37,6 +38,7 @@ namespace Z
 
         private void OnDisable()
         {
+            _triggerObj = null;
             _materials[0] = ScriptableAssetSingletonWithEditor<CommonSettings>.instance.sentry.inductorDisabledMaterial;
             _materials[2] = ScriptableAssetSingletonWithEditor<CommonSettings>.instance.sentry.inductorCenterMaterial;
             _renderer.sharedMaterials = _materials;

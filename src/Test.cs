@@ -1,8 +1,8 @@
 /*
  * Sets the camera's depth of field each physics step. A sphere cast along the view finds the
- * nearest barrier, and its distance becomes the focus distance, or 10 if nothing is hit within 100
- * units. Aperture and focal length are scaled from that distance and clamped, then all three are
- * blended toward _target and written to this camera's own profile.
+ * nearest barrier, and its distance becomes the target focus distance, or 10 if nothing is hit
+ * within 100 units. Target aperture and focal length are scaled from that distance and clamped,
+ * then the current three are blended toward _target and written to this camera's own profile.
  */
 using UnityEngine;
 using UnityEngine.PostProcessing;
@@ -42,17 +42,17 @@ public class Test : MonoBehaviour
     {
         if(Physics.SphereCast(transform.position, minAperture, transform.forward, out _hit, 100f, barrierMask, QueryTriggerInteraction.Ignore))
         {
-            _current.focusDistance = _hit.distance;
+            _target.focusDistance = _hit.distance;
         }
         else
         {
-            _current.focusDistance = 10f;
+            _target.focusDistance = 10f;
         }
 	
         // For a hit at 4 units, aperture is 4 × 0.5 = 2 and focal length is 4 × 10 = 40. At 40
         // units, aperture 20 clamps to 11 and focal length 400 clamps to 300.
-        _current.aperture = Mathf.Clamp(_current.focusDistance * distanceToAperture, minAperture, maxAperture);
-        _current.focalLength = Mathf.Clamp(_current.focusDistance * distanceToFocalLength, minFocalLength, maxFocalLength);
+        _target.aperture = Mathf.Clamp(_target.focusDistance * distanceToAperture, minAperture, maxAperture);
+        _target.focalLength = Mathf.Clamp(_target.focusDistance * distanceToFocalLength, minFocalLength, maxFocalLength);
 
         // Inside FixedUpdate, Time.deltaTime is the fixed step, so damping 2 with a 0.02 step
         // moves each value 4% of the way per call.

@@ -9,8 +9,8 @@ namespace Z {
 
         public static Vector3 UpAxisToEulerAngles(CydaLin.Axis up) {
             switch (up) {
-                case CydaLin.Axis.Left: return new Vector3(0.0f, 0.0f, -90.0f);
-                case CydaLin.Axis.Right: return new Vector3(0.0f, 0.0f, 90.0f);
+                case CydaLin.Axis.Left: return new Vector3(0.0f, 0.0f, 90.0f);
+                case CydaLin.Axis.Right: return new Vector3(0.0f, 0.0f, -90.0f);
                 case CydaLin.Axis.Up: return new Vector3(0.0f, 0.0f, 0.0f);
                 case CydaLin.Axis.Down: return new Vector3(0.0f, 0.0f, 180.0f);
                 case CydaLin.Axis.Forward: return new Vector3(90.0f, 0.0f, 0.0f);

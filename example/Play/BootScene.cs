@@ -344,6 +344,8 @@ namespace Play
 			a.AddBehaviour("Base Layer.Actions.Interact.Press", 0, press);
 			HandOnWallIK hand = go.AddComponent<HandOnWallIK>();
 			Set(hand, "_curve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+			// the left elbow's hint, out beside and behind her (the right one mirrors it)
+			Set(hand, "_hintOffset", new Vector3(-0.4f, 1.1f, -0.2f));
 			Set(go.GetComponent<GirlCharacter>(), "_handOnWallIKController", hand);
 
 			GameObject skirt = Child("Skirt", go.transform);
@@ -513,9 +515,6 @@ namespace Play
 			Set(c, "_coneSegments", 4);
 			// set down behind and above the heroine on a restart
 			Set(c, "_girlReloadCameraPosOffset", new Vector3(0f, 3f, -3f));
-			// the death camera's pitch range, lowest first
-			Set(c, "_deadMinPitch", -70f);
-			Set(c, "_deadMaxPitch", -40f);
 			Set(c, "_errorDistance", 0.1f);
 			Set(c, "_rotationAccelerated", 720f);
 			Set(c, "_rotationDecelerated", 720f);

@@ -160,6 +160,14 @@ namespace Game.Tests
 			Assert.True(Until(() => Time0 > 0.642f, 30));
 			Assert.Equal(1f, A.GetFloat("JumpMulti"));
 			Assert.Equal(1, offGround);
+
+			// with no jump time from the mirror, the clip plays at its own speed in the air
+			m.jumpSpendTime = 0f;
+			A.Play("Base Layer.Locomotion.Idle.StandIdle", 0);
+			EngineHost.Step();
+			A.Play("Base Layer.Airborne.JumpOnSpot", 0);
+			Assert.True(Until(() => Time0 > 0.3f, 30));
+			Assert.Equal(1f, A.GetFloat("JumpMulti"));
 		}
 
 		[Fact]
@@ -279,6 +287,13 @@ namespace Game.Tests
 			Assert.Equal(0.8f, A.GetIKRotationWeight(AvatarIKGoal.RightHand), 3);
 			Assert.Equal(1f, A.GetIKHintPositionWeight(AvatarIKHint.RightElbow), 3);
 			Assert.Equal(0f, A.GetIKPositionWeight(AvatarIKGoal.LeftHand));
+			// the elbow's hint stays where it is set, out beside and behind her
+			Near(Girl.TransformPoint(new Vector3(0.4f, 1.1f, -0.2f)), A.GetIKHintPosition(AvatarIKHint.RightElbow));
+
+			// leaving Move for another state, the hand fades with the transition
+			A.CrossFadeInFixedTime("Base Layer.Actions.ThrowOver", 1f, 0);
+			EngineHost.StepSeconds(0.5f);
+			Assert.Equal(0.8f * (1f - A.GetAnimatorTransitionInfo(0).normalizedTime), A.GetIKPositionWeight(AvatarIKGoal.RightHand), 3);
 		}
 
 		[Fact]
@@ -308,6 +323,21 @@ namespace Game.Tests
 			EngineHost.StepSeconds(0.5f);
 			A.TryGetBoneLocalRotation(HumanBodyBones.Spine, out Quaternion upright);
 			Assert.True(Quaternion.Angle(Quaternion.identity, upright) < 0.1f);
+		}
+
+		[Fact]
+		public void Crouch_throw_spine_IK_blends_in_by_the_throw_power()
+		{
+			AnimatorMirror m = Host();
+			m.pose = MovePose.Crouch;
+			EngineHost.StepSeconds(1f);
+			A.SetFloat("ThrowRobotPower", 5f);
+			A.CrossFadeInFixedTime("Base Layer.Actions.CrouchThrowRobot", 1f, 0);
+			EngineHost.StepSeconds(0.5f);
+			// 45 degrees at full weight, ramped by the transition and scaled by power 5 of 10
+			float weight = A.GetAnimatorTransitionInfo(0).normalizedTime * (1f - A.GetFloat("MoveStyle")) * 0.5f;
+			A.TryGetBoneLocalRotation(HumanBodyBones.Spine, out Quaternion bent);
+			Assert.Equal(45f * weight, Quaternion.Angle(Quaternion.identity, bent), 1);
 		}
 
 		[Fact]

@@ -167,6 +167,21 @@ namespace Game.Tests
 			Assert.Equal(new[] { "started None", "skipped None", "finished None" }, _log);
 		}
 
+		[Fact]
+		public void Cutscene_WithNoListeners_StartsEndsAndIsSkipped()
+		{
+			CutsceneManager m = new GameObject("cutscenes").AddComponent<CutsceneManager>();
+			BootScene.Set(m, "_cutsceneTime", new[] { 1f });
+			m.StartCutscene(Cutscene.None);
+			Assert.NotNull(m.currentState);
+			EngineHost.StepSeconds(1.1f);
+			Assert.Null(m.currentState);
+
+			m.StartCutscene(Cutscene.None);
+			m.SkipCutscene(Cutscene.None);
+			Assert.Null(m.currentState);
+		}
+
 		// ---------------------------------------------------------------- J1-J5, J9: the game from its boot scene
 
 		static bool Loaded(string scene)
@@ -429,7 +444,8 @@ namespace Game.Tests
 		public void CubeGate_OpensOnlyForItsOwnCube_AndADelayedUnloadWaitsForItsGate()
 		{
 			Save(5);
-			BootScene.Refs r = Boot(Course());
+			// the course without its end, so its last gate saves
+			BootScene.Refs r = Boot(Course()[..^1]);
 			Cuby other = NewCuby(8, new Vector3(0f, 0.5f, 30.5f)), own = NewCuby(7, new Vector3(0f, 9f, 0f));
 			Walk(r, 30f);
 			Assert.Equal(5, GameData.instance.checkPointIndex);
@@ -442,6 +458,11 @@ namespace Game.Tests
 			Assert.Equal((false, true), (Loaded("2"), Loaded("3")));
 			Walk(r, 50f);
 			Assert.Equal(8, Saved().checkPointIndex);
+
+			// a restart from that last gate loads its scene
+			r.checkPoints.UnloadScenes();
+			r.checkPoints.LoadScenesAsync(out CheckPointManager.CheckPoint start);
+			Assert.Equal((50f, true), (start.position.z, r.checkPoints.IsSceneLoaded(3)));
 		}
 
 		CheckPointManager NewCheckPointManager()

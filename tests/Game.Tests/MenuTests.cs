@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using CydaLin;
 using CydaLin.Tween;
@@ -91,7 +92,8 @@ namespace Game.Tests
 			Assert.Equal(("Jump", Latin, 28), (caption.target.text, caption.target.font, caption.target.fontSize));
 			Assert.Equal("Back", back.GetComponent<Text>().text);
 			Assert.Equal(64 + 12 + 56, line.rectTransform.sizeDelta.x);
-			Assert.Equal(64 + 12, caption.rectTransform.anchoredPosition.x);
+			// centred (the default alignment): the row starts half its width to the left
+			Assert.Equal((-66f, 64 + 12 - 66f), (icon.rectTransform.anchoredPosition.x, caption.rectTransform.anchoredPosition.x));
 
 			Localization.languageIndex = 1;
 			Assert.Equal(("跳跃", Hei, Language.ZH_CN), (caption.target.text, caption.target.font, OptionsData.instance.language));
@@ -143,6 +145,26 @@ namespace Game.Tests
 			Assert.Equal(Language.ZH_CN, Localization.language);
 			Localization.language = Language.FR_FR;
 			Assert.Equal(Language.EN_US, Localization.language);
+		}
+
+		[Fact]
+		public void LineSpacingReadsTheSameWhereTheDecimalSeparatorIsAComma()
+		{
+			string folder = Application.streamingAssetsPath + "/Localization/FR_FR";
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(folder + "/description.txt", "Français\nDefault\nFontIndex 0\nLineSpacing 1.5\n");
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				LocalizationRoot().SetActive(true);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				Directory.Delete(folder, true);
+			}
+			Assert.Equal(("Français", 1.5f), (Localization.GetLanguageInfo(1).name, Localization.GetLanguageInfo(1).defaultStyle.lineSpacing));
 		}
 
 		// ---------------------------------------------------------------- J15 input

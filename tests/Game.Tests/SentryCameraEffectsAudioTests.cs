@@ -606,12 +606,16 @@ namespace Game.Tests
 			PostProcessingProfile own = camera.GetComponent<PostProcessingBehaviour>().profile;
 			Assert.NotSame(shared, own);
 			Assert.Equal(10f, shared.depthOfField.settings.focusDistance);
-			// The hit distance (4.8 to the sphere's centre), moved 4% toward the blend target.
-			Assert.Equal(4.8f * 0.96f, own.depthOfField.settings.focusDistance, 3);
+			// A step moves the focus 4% of the way from the profile's 10 toward the hit distance
+			// (4.8 to the sphere's centre), and the aperture from 5.6 toward 4.8 × 0.5.
+			Assert.Equal(10f - 5.2f * 0.04f, own.depthOfField.settings.focusDistance, 3);
+			Assert.Equal(5.6f - 3.2f * 0.04f, own.depthOfField.settings.aperture, 3);
+			EngineHost.StepSeconds(3f);
+			Assert.Equal((4.8f, 2.4f), (MathF.Round(own.depthOfField.settings.focusDistance, 1), MathF.Round(own.depthOfField.settings.aperture, 1)));
 
 			wall.SetActive(false);
-			EngineHost.Step(2);
-			Assert.Equal(10f * 0.96f, own.depthOfField.settings.focusDistance, 3);
+			EngineHost.StepSeconds(3f);
+			Assert.Equal(10f, MathF.Round(own.depthOfField.settings.focusDistance, 1));
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@
 // the hazard registry, the switch zones and the scale cleanup.
 using System;
 using System.IO;
+using CydaLin;
 using CydaLin.Audition;
 using CydaLin.Tween;
 using UnityEngine;
@@ -142,6 +143,9 @@ namespace Game.Tests
 			Press(inductor, weight, true);
 			Assert.True(onDitch.isDead);
 			Assert.Equal(S.ditch.activeMaterial, Slot(ditch, 0));
+			// a body with no body node passes the live ditch, and later the live screen, unharmed
+			Rigidbody crate = Body("crate", V(-1, 0.3f, 0), 0.5f);
+			EngineHost.Step(2);
 			Assert.Equal(V(1, 0, 0), Z.Pools.ditchTouch.transform.GetChild(0).position);
 			Assert.Empty(Part(pingfeng, "front").GetComponent<Renderer>().sharedMaterials);
 			Health inScreen = Node(V(10, 0, -0.3f));
@@ -155,6 +159,8 @@ namespace Game.Tests
 			Assert.Equal(V(10, 0, 0), spark.position);
 			// facing away from the screen, within the spark's 30° of scatter
 			Assert.InRange(Vector3.Angle(Vector3.back, spark.forward), 0f, 30f);
+			crate.position = V(10, 0, 0.3f);
+			EngineHost.Step(2);
 		}
 
 		[Fact]
@@ -365,6 +371,8 @@ namespace Game.Tests
 			var snap = typeof(Cuby).Assembly.GetType("Z.AxisAlignedRotation").GetMethod("GetNearestRotation");
 			Assert.True(Quaternion.Angle(Quaternion.identity, (Quaternion)snap.Invoke(null, new object[] { Quaternion.Euler(0f, 40f, 0f) })) < 0.01f);
 			Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 90f, 0f), (Quaternion)snap.Invoke(null, new object[] { Quaternion.Euler(0f, 50f, 10f) })) < 0.01f);
+			foreach (Axis axis in new[] { Axis.Left, Axis.Right, Axis.Forward, Axis.Down })
+				Assert.True(Vector3.Angle(axis.ToVector(), Quaternion.Euler(Utility.UpAxisToEulerAngles(axis)) * Vector3.up) < 0.01f, axis.ToString());
 		}
 
 		[Fact]
