@@ -796,8 +796,7 @@ namespace Z {
 				// Predicted air time as a projectile under an acceleration of 10: 2v/10 to come
 				// back to take-off height plus the extra time to fall the distance start. Example:
 				// v = 5, start = 0 gives 1.0 s; start = 0.2 gives 1.0 + (√29 − 5)/10 ≈ 1.04 s.
-				var t1 = Mathf.Abs (_jumpSpeed / 10f) * 2f + (Mathf.Sqrt (Mathf.Pow (_jumpSpeed, 2f) + 20f * (start)) - _jumpSpeed) / 10f;
-				_girl.animatorController.jumpSpendTime = t1;
+				_girl.animatorController.jumpSpendTime = Mathf.Abs (_jumpSpeed / 10f) * 2f + (Mathf.Sqrt (Mathf.Pow (_jumpSpeed, 2f) + 20f * (start)) - _jumpSpeed) / 10f;
 
 				// Launch speed is set along the current up vector, plus the platform's velocity so
 				// the jump follows a moving block.
@@ -950,7 +949,7 @@ namespace Z {
 				var upVector = _girl.rigidbodyController.upVector;
 				footPosition = Vector3.ProjectOnPlane (footPosition, upVector) + Vector3.Project(_girl.transform.position, upVector);
 				RaycastHit tempHitInfo;
-				if (Physics.Raycast (footPosition + upVector * 0.2f, - upVector, out tempHitInfo, 0.4f, (int)_girl.groundLayers)) {
+				if (Physics.Raycast (footPosition + upVector * 0.2f, - upVector, out tempHitInfo, 0.4f, _girl.groundLayers)) {
 					if (tempHitInfo.distance - 0.2f <= 0.02f) {
 						return true;
 					}
@@ -972,7 +971,7 @@ namespace Z {
 		
 				RaycastHit hitInfo;
 				bool hitAvailable = Physics.CapsuleCast (_girl.transform.position + _girl.transform.up * bottomLength, 
-					_girl.transform.position + _girl.transform.up * topLength, radius, _girl.transform.forward, out hitInfo, _girl.config.jumpCanThroughDistance * 2f, (int)_girl.groundLayers & ~(1 << 30));
+					_girl.transform.position + _girl.transform.up * topLength, radius, _girl.transform.forward, out hitInfo, _girl.config.jumpCanThroughDistance * 2f, _girl.groundLayers & ~Layers.Masks.BiontSmoothCollider);
 				if (hitAvailable && hitInfo.distance - 0.1f <= _girl.config.jumpCanThroughDistance) {
 					return false;
 				}
@@ -994,19 +993,18 @@ namespace Z {
 					
 					var gravity = _girl.rigidbodyController.upVector;
 					
-					// Upward (p1) and forward (p2) launch speeds are looked up from config curves
+					// Upward and forward launch speeds are looked up from config curves
 					// keyed on the entry speed.
-					var p1 = _girl.config.startUpSpeedCurve.Evaluate (_startSpeed);
-					var p2 = _girl.config.startForwardSpeedCurve.Evaluate (_startSpeed);
+					var upSpeed = _girl.config.startUpSpeedCurve.Evaluate (_startSpeed);
+					var forwardSpeed = _girl.config.startForwardSpeedCurve.Evaluate (_startSpeed);
 
 					var start = Vector3.Project (_girl.transform.position - _jumpStartPosition, gravity).magnitude;
 
 					// Same air-time estimate as the on-spot jump, now using the curve's upward
 					// speed.
-					var t1 = Mathf.Abs (p1 / 10f) * 2f + (Mathf.Sqrt (Mathf.Pow (p1, 2f) + 20f * (start)) - p1) / 10f;
-					_girl.animatorController.jumpSpendTime = t1;
+					_girl.animatorController.jumpSpendTime = Mathf.Abs (upSpeed / 10f) * 2f + (Mathf.Sqrt (Mathf.Pow (upSpeed, 2f) + 20f * (start)) - upSpeed) / 10f;
 					
-					Vector3 velocity = _girl.transform.forward * p2 + p1 * gravity;
+					Vector3 velocity = _girl.transform.forward * forwardSpeed + upSpeed * gravity;
 					
 					_girl.rigidbodyController.SetVelocity (velocity);
 					// The animator state name tells which leg jumped; the collider offset mirrors
@@ -1036,15 +1034,13 @@ namespace Z {
 					_girl.rigidbodyController.realVelocity += _girl.movePlatformVelocity;
 				} else {
 					// Blocked path: a straight vertical hop at JumpOnSpotUpSpeed.
-					var p1 = _girl.config.JumpOnSpotUpSpeed;					
+					var upSpeed = _girl.config.JumpOnSpotUpSpeed;					
 					
 					var start = Vector3.Project (_girl.transform.position - _jumpStartPosition, _girl.rigidbodyController.upVector).magnitude;
 					
-					var t1 = Mathf.Abs (p1 / 10f) * 2f + (Mathf.Sqrt (Mathf.Pow (p1, 2f) + 20f * start) - p1) / 10f;
+					_girl.animatorController.jumpSpendTime = Mathf.Abs (upSpeed / 10f) * 2f + (Mathf.Sqrt (Mathf.Pow (upSpeed, 2f) + 20f * start) - upSpeed) / 10f;
 					
-					_girl.animatorController.jumpSpendTime = t1;
-					
-					_girl.rigidbodyController.SetVerticalVelocity (p1 * _girl.rigidbodyController.upVector + _girl.movePlatformVelocity);
+					_girl.rigidbodyController.SetVerticalVelocity (upSpeed * _girl.rigidbodyController.upVector + _girl.movePlatformVelocity);
 				}
 				_girl.rigidbodyController.isUseGravity = true;
 			}
@@ -1116,7 +1112,7 @@ namespace Z {
 					// being pushed through it.
 					if (_raycastHit.rigidbody) {
 						var platformVelocity = _raycastHit.rigidbody.GetPointVelocity(_raycastHit.point);
-						if (Physics.Raycast (_girl.transform.TransformPoint(_movingCheckPlatformOffset), platformVelocity, _girl.colliderController.radius, (int)_girl.groundLayers) && _girl.TryTransferTo (GirlStates.Fall, this)) {
+						if (Physics.Raycast (_girl.transform.TransformPoint(_movingCheckPlatformOffset), platformVelocity, _girl.colliderController.radius, _girl.groundLayers) && _girl.TryTransferTo (GirlStates.Fall, this)) {
 							return;
 						}
 					}
@@ -1190,23 +1186,23 @@ namespace Z {
 			/// rotated offset.
 			/// </summary>
 			private void InitAdjustInfo() {
-				Vector3 targetVector = _raycastHit.point;
+				Vector3 targetPosition = _raycastHit.point;
 				Vector3 targetUp = Vector3.zero;
 
 				RaycastHit tempHit;
-				if (Physics.Raycast (targetVector - _raycastHit.normal * 0.2f + _girl.rigidbodyController.upVector * 0.8f, - _girl.rigidbodyController.upVector, out tempHit, 1.5f, (int)_girl.config.climbLayers)) {
+				if (Physics.Raycast (targetPosition - _raycastHit.normal * 0.2f + _girl.rigidbodyController.upVector * 0.8f, - _girl.rigidbodyController.upVector, out tempHit, 1.5f, _girl.config.climbLayers)) {
 					targetUp = tempHit.point - _girl.rigidbodyController.upVector;
 				} else {
 					targetUp = _girl.transform.position;
 				}
 
-				targetVector = Vector3.Project(targetUp, _girl.rigidbodyController.upVector) + Vector3.ProjectOnPlane(targetVector, _girl.rigidbodyController.upVector);
+				targetPosition = Vector3.Project(targetUp, _girl.rigidbodyController.upVector) + Vector3.ProjectOnPlane(targetPosition, _girl.rigidbodyController.upVector);
 				// Faces straight into the wall surface, against its normal, around the current up
 				// axis.
 				_girl.animatorController.adjustTargetRotation = Quaternion.LookRotation(-_raycastHit.normal, _girl.rigidbodyController.upVector);
 
 				//always face to normal
-				_girl.animatorController.adjustTargetPosition = targetVector - _girl.animatorController.adjustTargetRotation * (((1 << _raycastHit.transform.gameObject.layer & _girl.config.throwOverLayers.value) != 0) ? _throwOverPositionOffset : _climbUpPositionOffset);
+				_girl.animatorController.adjustTargetPosition = targetPosition - _girl.animatorController.adjustTargetRotation * (((1 << _raycastHit.transform.gameObject.layer & _girl.config.throwOverLayers.value) != 0) ? _throwOverPositionOffset : _climbUpPositionOffset);
 			}
 
 			public override void OnUpdateRotation (Quaternion deltaRotation, float deltaTime)
@@ -1222,7 +1218,7 @@ namespace Z {
 				if (_raycastHit.rigidbody) {
 					RaycastHit tempHit;
 					var platformVelocity = _raycastHit.rigidbody.GetPointVelocity(_raycastHit.point);
-					bool isAvailable = Physics.Raycast (_girl.transform.TransformPoint(_movingCheckBarrierOffset), platformVelocity, out tempHit, 0.3f, (int)_girl.groundLayers);
+					bool isAvailable = Physics.Raycast (_girl.transform.TransformPoint(_movingCheckBarrierOffset), platformVelocity, out tempHit, 0.3f, _girl.groundLayers);
 					if (!isAvailable) {
 						return platformVelocity;
 					} else {
@@ -1276,7 +1272,7 @@ namespace Z {
 				} else {
 					if (_raycastHit.rigidbody) {
 						var platformVelocity = _raycastHit.rigidbody.GetPointVelocity (_raycastHit.point);
-						if (Physics.Raycast (_girl.transform.TransformPoint (_movingCheckPlatformOffset), platformVelocity, _girl.colliderController.radius, (int)_girl.groundLayers) && _girl.TryTransferTo (GirlStates.Fall, this)) {
+						if (Physics.Raycast (_girl.transform.TransformPoint (_movingCheckPlatformOffset), platformVelocity, _girl.colliderController.radius, _girl.groundLayers) && _girl.TryTransferTo (GirlStates.Fall, this)) {
 							return;
 						}
 					}
@@ -1351,21 +1347,21 @@ namespace Z {
 			}
 
 			private void InitAdjustInfo() {
-				Vector3 targetVector = _raycastHit.point;
+				Vector3 targetPosition = _raycastHit.point;
 				Vector3 targetUp = Vector3.zero;
 
 				RaycastHit tempHit;
-				if (Physics.Raycast (targetVector - _raycastHit.normal * 0.2f + _girl.rigidbodyController.upVector * 0.8f, - _girl.rigidbodyController.upVector, out tempHit, 1.5f, (int)_girl.config.climbLayers)) {
+				if (Physics.Raycast (targetPosition - _raycastHit.normal * 0.2f + _girl.rigidbodyController.upVector * 0.8f, - _girl.rigidbodyController.upVector, out tempHit, 1.5f, _girl.config.climbLayers)) {
 					targetUp = tempHit.point - _girl.rigidbodyController.upVector;
 				} else {
 					targetUp = _girl.transform.position;
 				}
 
-				targetVector = Vector3.Project(targetUp, _girl.rigidbodyController.upVector) + Vector3.ProjectOnPlane(targetVector, _girl.rigidbodyController.upVector);
+				targetPosition = Vector3.Project(targetUp, _girl.rigidbodyController.upVector) + Vector3.ProjectOnPlane(targetPosition, _girl.rigidbodyController.upVector);
 				_girl.animatorController.adjustTargetRotation = Quaternion.LookRotation(-_raycastHit.normal, _girl.rigidbodyController.upVector);
 
 				//always face to normal
-				_girl.animatorController.adjustTargetPosition = targetVector - _girl.animatorController.adjustTargetRotation * (_climbUpPositionOffset);
+				_girl.animatorController.adjustTargetPosition = targetPosition - _girl.animatorController.adjustTargetRotation * (_climbUpPositionOffset);
 			}
 
 			public override void OnUpdateRotation (Quaternion deltaRotation, float deltaTime)
@@ -1383,7 +1379,7 @@ namespace Z {
 				if (!_girl.isHolding && _raycastHit.rigidbody) {
 					RaycastHit tempHit;
 					var platformVelocity = _raycastHit.rigidbody.GetPointVelocity(_raycastHit.point);
-					bool isAvailable = Physics.Raycast (_girl.transform.TransformPoint(_movingCheckBarrierOffset), platformVelocity, out tempHit, 0.3f, (int)_girl.groundLayers);
+					bool isAvailable = Physics.Raycast (_girl.transform.TransformPoint(_movingCheckBarrierOffset), platformVelocity, out tempHit, 0.3f, _girl.groundLayers);
 					if (!isAvailable) {
 						return platformVelocity;
 					} else {
@@ -1457,7 +1453,7 @@ namespace Z {
 					return false;
 				}
 
-				return _girl.CheckCanClimbUpBarrier (checkCuby ? _girl.config.climbLayers : (LayerMask)((int)_girl.config.climbLayers & ~(1 << 16)), out _raycastHit);
+				return _girl.CheckCanClimbUpBarrier (checkCuby ? _girl.config.climbLayers : (LayerMask)(_girl.config.climbLayers & ~Layers.Masks.UnattackableCollider), out _raycastHit);
 			}
 		}
 
@@ -1591,7 +1587,7 @@ namespace Z {
 
                 Vector3 targetPosition = _girl.transform.position - _hitInfo.point;
 				targetPosition = Vector3.ProjectOnPlane (targetPosition, upVector);
-				Physics.SphereCast(_hitInfo.point + upVector * 0.5f, _girl.colliderController.radius, targetPosition, out _hitInfo, _edgeDistance + 0.6f, (int)_girl.groundLayers);
+				Physics.SphereCast(_hitInfo.point + upVector * 0.5f, _girl.colliderController.radius, targetPosition, out _hitInfo, _edgeDistance + 0.6f, _girl.groundLayers);
 				targetPosition = _hitInfo.point;
 
 				targetPosition = Vector3.ProjectOnPlane (targetPosition, upVector) + Vector3.Project (_girl.transform.position, upVector);
@@ -1719,7 +1715,7 @@ namespace Z {
 
                 Vector3 targetPosition = _girl.transform.position - _hitInfo.point;
                 targetPosition = Vector3.ProjectOnPlane(targetPosition, upVector);
-                Physics.SphereCast(_hitInfo.point + upVector * 0.5f, _girl.colliderController.radius, targetPosition, out _hitInfo, _girl.config.edgeDistance + 0.6f, (int)_girl.groundLayers);
+                Physics.SphereCast(_hitInfo.point + upVector * 0.5f, _girl.colliderController.radius, targetPosition, out _hitInfo, _girl.config.edgeDistance + 0.6f, _girl.groundLayers);
                 targetPosition = _hitInfo.point;
 
                 targetPosition = Vector3.ProjectOnPlane(targetPosition, upVector) + Vector3.Project(_girl.transform.position, upVector);
@@ -1885,14 +1881,14 @@ namespace Z {
 						// converts both the swept angle and the target angle to 0–360 measured in
 						// the turn direction, so a target beyond 180° compares correctly.
 						float pastAngle =  Vector3.Angle(_transform.forward, _startDirection);
-						var angle3 = Vector3.Angle(_transform.right, _startDirection);								
-						if (_rotationDirection > 0 ? angle3 < 90f : angle3 > 90f) {					
+						var sideAngle = Vector3.Angle(_transform.right, _startDirection);								
+						if (_rotationDirection > 0 ? sideAngle < 90f : sideAngle > 90f) {					
 							pastAngle = 360f - pastAngle;
 						}										
 					
 						float targetAngle = Vector3.Angle (_targetDirection, _startDirection);
-						angle3 = Vector3.Angle(_transform.right, _targetDirection);								
-						if (_rotationDirection > 0 ? angle3 < 90f : angle3 > 90f) {					
+						sideAngle = Vector3.Angle(_transform.right, _targetDirection);								
+						if (_rotationDirection > 0 ? sideAngle < 90f : sideAngle > 90f) {					
 							targetAngle = 360f - targetAngle;
 						}	
 
@@ -2166,15 +2162,15 @@ namespace Z {
 				BoxCollider triggerCollider = _girl.sidewayTriggerIn; 
 				// Faces along the trigger's right axis, toward whichever side matches the chosen
 				// leg.
-				Vector3 faceSign = triggerCollider.transform.right * (_girl.entrySidewayUseLeftLeg ? 1f: -1f);
+				Vector3 faceDirection = triggerCollider.transform.right * (_girl.entrySidewayUseLeftLeg ? 1f: -1f);
 
-				_girl.animatorController.adjustTargetRotation = Quaternion.LookRotation (faceSign, _girl.rigidbodyController.upVector);
-				Vector3 offset1 = _girl.config.distanceFromSidewayEntry * triggerCollider.transform.forward;
-				Vector3 offset2 = -faceSign * (triggerCollider.size.x * 0.5f - _girl.config.distanceFromSidewayWall);
+				_girl.animatorController.adjustTargetRotation = Quaternion.LookRotation (faceDirection, _girl.rigidbodyController.upVector);
+				Vector3 entryOffset = _girl.config.distanceFromSidewayEntry * triggerCollider.transform.forward;
+				Vector3 wallOffset = -faceDirection * (triggerCollider.size.x * 0.5f - _girl.config.distanceFromSidewayWall);
 				// Target is the trigger's back face centre, moved distanceFromSidewayEntry inward
 				// along forward and sideways to distanceFromSidewayWall from one side wall; height
 				// stays her own.
-				Vector3 targetPosition = triggerCollider.transform.TransformPoint(triggerCollider.center) - triggerCollider.transform.forward * triggerCollider.size.z * 0.5f + (offset1 + offset2);
+				Vector3 targetPosition = triggerCollider.transform.TransformPoint(triggerCollider.center) - triggerCollider.transform.forward * triggerCollider.size.z * 0.5f + (entryOffset + wallOffset);
 				
 				targetPosition.y = _girl.transform.position.y;
 				
@@ -2518,9 +2514,9 @@ namespace Z {
 			private bool CheckWall(Vector3 direction, float distance) {
 				RaycastHit tempHit;
 				Vector3 girlUp = _girl.rigidbodyController.upVector;
-				if (Physics.Raycast (_girl.transform.position + girlUp * 0.5f, direction, out tempHit, distance, (int)_config.canPutCubyOnLayers)) {
-					if (!Physics.Raycast(_girl.transform.position + girlUp * (0.5f + 0.5f + 0.05f), direction, distance, (int)_config.canPutCubyOnLayers)) {
-						if (Physics.Raycast (_girl.transform.position + girlUp * 0.5f, -tempHit.normal, out _wallHitInfo, _config.forWallRayDistance, (int )_config.canPutCubyOnLayers)) {
+				if (Physics.Raycast (_girl.transform.position + girlUp * 0.5f, direction, out tempHit, distance, _config.canPutCubyOnLayers)) {
+					if (!Physics.Raycast(_girl.transform.position + girlUp * (0.5f + 0.5f + 0.05f), direction, distance, _config.canPutCubyOnLayers)) {
+						if (Physics.Raycast (_girl.transform.position + girlUp * 0.5f, -tempHit.normal, out _wallHitInfo, _config.forWallRayDistance, _config.canPutCubyOnLayers)) {
 							return true;								
 						}
 					}
@@ -3043,7 +3039,7 @@ namespace Z {
 
 			RaycastHit hitInfo;
 			bool hitAvailable = Physics.CapsuleCast (transform.position + transform.up * bottomLength, 
-				                    transform.position + transform.up * topLength, radius, transform.forward, out hitInfo, _config.jumpCanThroughDistance * 2f, (int)_config.groundLayers);
+				                    transform.position + transform.up * topLength, radius, transform.forward, out hitInfo, _config.jumpCanThroughDistance * 2f, _config.groundLayers);
 			if (hitAvailable && hitInfo.distance <= _config.jumpCanThroughDistance) {
 				return false;
 			}
@@ -3053,7 +3049,7 @@ namespace Z {
 
 		public bool CheckCanClimbUpBarrier(LayerMask layers, out RaycastHit raycasthit) {
 			// Probes at climbMinHeight + radius: something must be there to climb.
-			if (Physics.SphereCast (transform.position + rigidbodyController.upVector * (config.climbMinHeight + colliderController.defaultRadius), colliderController.defaultRadius - 0.02f, transform.forward, out raycasthit, config.climbRayLenghtFor, (int)layers)) {
+			if (Physics.SphereCast (transform.position + rigidbodyController.upVector * (config.climbMinHeight + colliderController.defaultRadius), colliderController.defaultRadius - 0.02f, transform.forward, out raycasthit, config.climbRayLenghtFor, layers)) {
 				// The surface must face back at her within 60°.
 				if (Vector3.Angle(-transform.forward, raycasthit.normal) >= 60) {
                     return false;
@@ -3068,7 +3064,7 @@ namespace Z {
 				RaycastHit tempHit;
 				// A second probe at climbMaxHeight must find nothing, so the barrier is no taller
 				// than climbMaxHeight.
-				if (Physics.SphereCast (transform.position + rigidbodyController.upVector * (config.climbMaxHeight + colliderController.defaultRadius), colliderController.defaultRadius - 0.02f, transform.forward, out tempHit, config.climbRayLenghtFor, (int)layers)) {
+				if (Physics.SphereCast (transform.position + rigidbodyController.upVector * (config.climbMaxHeight + colliderController.defaultRadius), colliderController.defaultRadius - 0.02f, transform.forward, out tempHit, config.climbRayLenghtFor, layers)) {
 					return false;
 				} else {
 					return true;
@@ -3081,7 +3077,7 @@ namespace Z {
 		public bool CheckClimbDownEdge(LayerMask layers, out RaycastHit raycastHit) {
 
             // Sphere cast down from radius + 0.05 above her feet, edgeDistance ahead, up to 1.5.
-            if (Physics.SphereCast(transform.position + rigidbodyController.upVector * (colliderController.defaultRadius + 0.05f) + transform.forward * config.edgeDistance, colliderController.defaultRadius, -rigidbodyController.upVector, out raycastHit, 1.5f, (int)layers))
+            if (Physics.SphereCast(transform.position + rigidbodyController.upVector * (colliderController.defaultRadius + 0.05f) + transform.forward * config.edgeDistance, colliderController.defaultRadius, -rigidbodyController.upVector, out raycastHit, 1.5f, layers))
             {
                 // The sphere bottom starts 0.05 above the feet, so a hit beyond 0.75 means the
                 // drop is more than about 0.7: e.g. a hit at 1.0 means ground roughly 0.95 below.
@@ -3095,7 +3091,7 @@ namespace Z {
 
                     RaycastHit tempHit;
                     // Nothing may stand between her and the edge point.
-                    if (Physics.SphereCast(transform.position + rigidbodyController.upVector * (colliderController.defaultRadius + 0.05f), colliderController.defaultRadius, transform.forward, out tempHit, config.edgeDistance, (int)layers))
+                    if (Physics.SphereCast(transform.position + rigidbodyController.upVector * (colliderController.defaultRadius + 0.05f), colliderController.defaultRadius, transform.forward, out tempHit, config.edgeDistance, layers))
                     {
                         return false;
                     }
@@ -3111,14 +3107,14 @@ namespace Z {
 
 		/// <summary>
 		/// Limits upward speed relative to the platform to maxUpMoveSpeed. Example: platform still,
-		/// maxUpMoveSpeed 1, upward speed 3: v1 − v2 points up, so vertical velocity becomes 1
-		/// along up.
+		/// maxUpMoveSpeed 1, upward speed 3: relativeUpVelocity − maxUpVelocity points up, so
+		/// vertical velocity becomes 1 along up.
 		/// </summary>
 		public void ClearVerticalUpVelocity() {
-			var v1 = Vector3.Project (rigidbodyController.realVelocity - movePlatformVelocity, rigidbodyController.upVector);
-			var v2 = config.maxUpMoveSpeed * rigidbodyController.upVector;
-			if (Vector3.Dot (v1 - v2, rigidbodyController.upVector) > 0) {
-				rigidbodyController.verticalVelocity = v2 + movePlatformVelocity;
+			var relativeUpVelocity = Vector3.Project (rigidbodyController.realVelocity - movePlatformVelocity, rigidbodyController.upVector);
+			var maxUpVelocity = config.maxUpMoveSpeed * rigidbodyController.upVector;
+			if (Vector3.Dot (relativeUpVelocity - maxUpVelocity, rigidbodyController.upVector) > 0) {
+				rigidbodyController.verticalVelocity = maxUpVelocity + movePlatformVelocity;
 			}
 		}
 
@@ -3217,7 +3213,7 @@ namespace Z {
 			}
 
 			checkRotation = _throwOutPointRotation;
-			var collidersCount = Physics.OverlapBoxNonAlloc (_throwOutPoint, Vector3.one * radius, checkColliders, checkRotation, (int)layers);
+			var collidersCount = Physics.OverlapBoxNonAlloc (_throwOutPoint, Vector3.one * radius, checkColliders, checkRotation, layers);
 			if (collidersCount > 0) {
                 // Exactly one overlap and it is the held object counts as free; anything else
                 // fails.
@@ -3235,15 +3231,15 @@ namespace Z {
 			RaycastHit hitInfo;
 			// Launch velocity matches ThrowRobotBreakJoint's: local throwVelocity in world space
 			// plus her velocity.
-			var v = ThrowObjectPathUtility.BoxCastAllPath (_throwOutPoint, transform.TransformDirection(config.throwVelocity) + rigidbodyController.realVelocity, -AxisUtility.ToVector(Gravity.globalUpAxis) * 10f, Vector3.one * radius, checkRotation, timeSpan, deltaTime, out hitInfo, out lastCheckPoint, layers);
-			if (v) {
+			var isHit = ThrowObjectPathUtility.BoxCastAllPath (_throwOutPoint, transform.TransformDirection(config.throwVelocity) + rigidbodyController.realVelocity, -AxisUtility.ToVector(Gravity.globalUpAxis) * Gravity.globalGravityValue, Vector3.one * radius, checkRotation, timeSpan, deltaTime, out hitInfo, out lastCheckPoint, layers);
+			if (isHit) {
 				point = hitInfo.point;
 				normal = hitInfo.normal;
 			} else {
 				normal = point = Vector3.zero;
 			}
 
-			return v;
+			return isHit;
 		}
 
 		/// <summary>
@@ -3282,7 +3278,7 @@ namespace Z {
 
 				float y = _rootBodyTransform.localPosition.y;
 				// Ray from 0.1 above the feet, down to maxStepHeight below.
-				if (Physics.Raycast (transform.position + transform.up * 0.1f, - transform.up, out _tempHit, (_config.maxStepHeight + 0.1f), (int)_config.groundLayers)) {
+				if (Physics.Raycast (transform.position + transform.up * 0.1f, - transform.up, out _tempHit, (_config.maxStepHeight + 0.1f), _config.groundLayers)) {
 					float distance = _tempHit.distance - 0.1f;
 					// Ground lower than the body: the body falls with acceleration 10, clamped
 					// between ground and feet. Example: ground 0.2 below, y = 0 gives 0.2 > 0.01,
@@ -3530,7 +3526,7 @@ namespace Z {
 			// starts r above the feet when the collider is centred on the up axis.
 			float radius = _colliderController.radius - 0.08f;
 			float top = radius * 2f;
-			bool groundFind = Physics.SphereCast (transform.TransformPoint(_colliderController.center) + _rigidbodyController.upVector * (top - _colliderController.center.y), radius, - _rigidbodyController.upVector, out _groundHit, top * 2f, (int)groundLayers);
+			bool groundFind = Physics.SphereCast (transform.TransformPoint(_colliderController.center) + _rigidbodyController.upVector * (top - _colliderController.center.y), radius, - _rigidbodyController.upVector, out _groundHit, top * 2f, groundLayers);
 			if (groundFind) {
 				// Travel under 2r − r + maxStepHeight puts the sphere bottom at most maxStepHeight
 				// below the feet; in the air maxStepHeightInAir is used instead.
@@ -3546,7 +3542,7 @@ namespace Z {
                     -_rigidbodyController.upVector, 
                     out _tempHit, 
                     0.08f + _config.maxStepHeight, 
-                    (int)groundLayers);
+                    groundLayers);
 			}
 				
 			if (_centerGrounded) {
@@ -3584,7 +3580,7 @@ namespace Z {
 				float topLength = colliderController.height - radius;
 
 				bool hitAvailable = Physics.CapsuleCast (transform.position + transform.up * bottomLength,
-					                    transform.position + transform.up * topLength, radius, inputVector, out _tempHit, GetMoveStopDistance() * 2f, (int)groundLayers & ~(1 << 30));
+					                    transform.position + transform.up * topLength, radius, inputVector, out _tempHit, GetMoveStopDistance() * 2f, groundLayers & ~Layers.Masks.BiontSmoothCollider);
 				// Compared with the current stop distance, which is larger while already blocked.
 				if (hitAvailable && _tempHit.distance <= _moveStopDistanceReally) {
 					var rigidbody = _tempHit.collider.attachedRigidbody;
@@ -3688,7 +3684,7 @@ namespace Z {
 
                     // Layer 16 hits matter only from a non-kinematic rigidbody moving more than 1
                     // along up.
-                    if (collision.collider.gameObject.layer == 16)
+                    if (collision.collider.gameObject.layer == Layers.UnattackableCollider)
                     {
                         var rigidbody = collision.rigidbody;
                         if (!rigidbody || rigidbody.isKinematic || Mathf.Abs(Vector3.Dot(rigidbody.velocity, rigidbodyController.upVector)) <= 1f)
@@ -3728,7 +3724,7 @@ namespace Z {
 		public void UseDefaultAdjustInfo(float minDistance, float maxDistance) {
 			if (interactiveObject) {
 
-				var offset1 = Vector3.zero;
+				var standPosition = Vector3.zero;
 				var offset = Vector3.ProjectOnPlane (interactiveObject.transform.position - transform.position, _rigidbodyController.upVector);
 
 				//when distance in min, offset = zero , robot would tran round
@@ -3738,14 +3734,14 @@ namespace Z {
 				}
 
 				if (offset.sqrMagnitude > Mathf.Pow(maxDistance, 2f)) {
-						offset1 = interactiveObject.transform.position - offset.normalized * maxDistance;
+						standPosition = interactiveObject.transform.position - offset.normalized * maxDistance;
 				} else if (offset.sqrMagnitude <= Mathf.Pow(minDistance, 2f)) {
-						offset1 = interactiveObject.transform.position - offset.normalized * minDistance;
+						standPosition = interactiveObject.transform.position - offset.normalized * minDistance;
 					} else {
-						offset1 = transform.position;
+						standPosition = transform.position;
 					}
     
-				var targetPosition = Vector3.Project (transform.position, _rigidbodyController.upVector) + Vector3.ProjectOnPlane(offset1, _rigidbodyController.upVector);
+				var targetPosition = Vector3.Project (transform.position, _rigidbodyController.upVector) + Vector3.ProjectOnPlane(standPosition, _rigidbodyController.upVector);
 				var targetRotation = Quaternion.LookRotation(offset, _rigidbodyController.upVector);
 				SetAnimationAdjustInfo (targetPosition, targetRotation);
 
@@ -3873,12 +3869,12 @@ namespace Z {
 			if (!isLowFloor) {				
 				RaycastHit tempHit;
 				bool nearWithPlatform = false;
-				var tempVector = Vector3.ProjectOnPlane (_interactiveObject.transform.position - transform.position, _rigidbodyController.upVector);
-				if (Physics.Raycast (transform.position + _rigidbodyController.upVector * 0.5f, tempVector, out tempHit, ScriptableAssetSingletonWithEditor<InteractiveSettings>.instance.cuby.platformNearDistance, (int)groundLayers)) {
+				var horizontalOffset = Vector3.ProjectOnPlane (_interactiveObject.transform.position - transform.position, _rigidbodyController.upVector);
+				if (Physics.Raycast (transform.position + _rigidbodyController.upVector * 0.5f, horizontalOffset, out tempHit, ScriptableAssetSingletonWithEditor<InteractiveSettings>.instance.cuby.platformNearDistance, groundLayers)) {
 					nearWithPlatform = true;
 
 					var targetDistance = tempHit.distance - _colliderController.radius;
-					_animatorController.adjustTargetPosition = transform.position + tempVector.normalized * targetDistance;
+					_animatorController.adjustTargetPosition = transform.position + horizontalOffset.normalized * targetDistance;
 				}
 				_animator.SetBool ("RobotNear", nearWithPlatform);
 				_rigidbodyController.isUseGravity = false;
