@@ -227,7 +227,7 @@ namespace Z
         /// Excludes transitions on layer 0 so the Move state's normalizedTime can be used as the
         /// gait phase.
         /// </summary>
-        public bool isInMoving { get { return !_animator.IsInTransition(0) && _baseLayerStateInfo.fullPathHash == hMoveStateName; } }
+        public bool isInMoving { get { return !_animator.IsInTransition(baseLayer) && _baseLayerStateInfo.fullPathHash == hMoveStateName; } }
         public bool isInTurning { get { return _baseLayerStateInfo.fullPathHash == hTurnOnSpotLeftStateName || _baseLayerStateInfo.fullPathHash == hTurnOnSpotRightStateName; } }
         public bool isInFastTurn { get { return _baseLayerStateInfo.fullPathHash == hStandMovingFastTurnRightStateName || _baseLayerStateInfo.fullPathHash == hStandMovingFastTurnLeftStateName; } }
         public bool isInJumpForwardAnim { get { return _baseLayerStateInfo.fullPathHash == hJumpForwardLeftLeg || _baseLayerStateInfo.fullPathHash == hJumpForwardRightLeg || 
@@ -426,17 +426,17 @@ namespace Z
                     // transition.
                     if (_animator.GetFloat(hTakeRobot) <= 0.5f)//抛出
                     {
-                        AnimatorStateInfo stateInfo1 = _animator.GetCurrentAnimatorStateInfo(baseLayer);
-                        AnimatorStateInfo stateInfo2 = _animator.GetCurrentAnimatorStateInfo(onlyArmLayer);
+                        AnimatorStateInfo baseLayerState = _animator.GetCurrentAnimatorStateInfo(baseLayer);
+                        AnimatorStateInfo armLayerState = _animator.GetCurrentAnimatorStateInfo(onlyArmLayer);
                         if (!_animator.IsInTransition(baseLayer) && !_animator.IsInTransition(onlyArmLayer))
                         {
                             // The sequence ends when neither layer is in a ThrowRobot-tagged
                             // state, or when a tagged state on either layer is past half its
                             // normalized time. _isStartThrowAnim stays true until the next
                             // PrepareThrow.
-                            if ( (!stateInfo1.IsTag(_throwRobotTag) && !stateInfo2.IsTag(_throwRobotTag)) || 
-                                 (stateInfo1.IsTag(_throwRobotTag) && stateInfo1.normalizedTime > 0.5f) || 
-                                 (stateInfo2.IsTag(_throwRobotTag) && stateInfo2.normalizedTime > 0.5f))
+                            if ( (!baseLayerState.IsTag(_throwRobotTag) && !armLayerState.IsTag(_throwRobotTag)) || 
+                                 (baseLayerState.IsTag(_throwRobotTag) && baseLayerState.normalizedTime > 0.5f) || 
+                                 (armLayerState.IsTag(_throwRobotTag) && armLayerState.normalizedTime > 0.5f))
                             {
                                 _throwCubyPower = 0;
                                 _animator.SetFloat(hThrowRobotPower, 0);
@@ -485,7 +485,7 @@ namespace Z
         {
             // Runs only inside a TurnOnSpot state, before EndTurnAnimation, and outside
             // transitions.
-            if (isInTurning && !_isTurnEnd && !_animator.IsInTransition(0))
+            if (isInTurning && !_isTurnEnd && !_animator.IsInTransition(baseLayer))
             {
                 // Eases Angle toward the signed _turnAngle and copies the value to both
                 // side-specific parameters.
@@ -500,7 +500,7 @@ namespace Z
                 // Scrubs the current clip toward that fraction instead of letting it play freely.
                 // The blend factor (_smooth+_increasedSmooth)*deltaTime starts near 0.86 at a
                 // deltaTime of 1/60 and rises by 100 per second, and Lerp clamps it to 1.
-                _animator.Play(_baseLayerStateInfo.fullPathHash, 0,
+                _animator.Play(_baseLayerStateInfo.fullPathHash, baseLayer,
                     Mathf.Lerp(_baseLayerStateInfo.normalizedTime, normalize, (_smooth + _increasedSmooth) * Time.deltaTime));
             }
         }
@@ -659,7 +659,7 @@ namespace Z
             float ratio = Vector3.Angle(Quaternion.Euler(0, 90, 0) * _turnStartDirection, _turnTargetDirection) < 90 ? 1 : -1;
             _turnAngle = angle * ratio;
             //播放动画
-            if (!isInTurning || (isInTurning && _animator.IsInTransition(0)))
+            if (!isInTurning || (isInTurning && _animator.IsInTransition(baseLayer)))
             {
                 // A new StartTurn is issued only when no turn is playing or one is still blending
                 // in, and only for turns above 20°.

@@ -55,7 +55,7 @@ namespace Z
 							// per step, together with the first normal that qualifies.
 							if (Vector3.Dot(points[i].normal, gravity.acceleration) > 5f)
 							{
-								if (collision.gameObject.layer == 30 && AxisUtility.RelationBetween(gravity.upAxis, AxisUtility.FromVector(transform.up)) == AxisRelation.Perpendicular)
+								if (collision.gameObject.layer == Layers.BiontSmoothCollider && AxisUtility.RelationBetween(gravity.upAxis, AxisUtility.FromVector(transform.up)) == AxisRelation.Perpendicular)
 								{
 									continue;
 								}

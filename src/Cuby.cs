@@ -67,14 +67,14 @@ namespace Z
 				Gravity.reversedObject = null;
 			}
 
-			SoundSource.MakeASound(transform.position, 4, CommonSettings.instance.audition.cubyOrSentryExplosionVolume, 0, 1);
+			SoundSource.MakeASound(transform.position, SoundTypes.Explosion, CommonSettings.instance.audition.cubyOrSentryExplosionVolume, 0, 1);
 		}
 
 		void OnCollisionEnter(Collision collision)
 		{
-			if (collision.gameObject.layer != 30)
+			if (collision.gameObject.layer != Layers.BiontSmoothCollider)
 			{
-				SoundSource.MakeASound(transform.position, 1, CommonSettings.instance.audition.collisionVolumeCurve.Evaluate(collision.relativeVelocity.magnitude), 0, 1);
+				SoundSource.MakeASound(transform.position, SoundTypes.Collision, CommonSettings.instance.audition.collisionVolumeCurve.Evaluate(collision.relativeVelocity.magnitude), 0, 1);
 			}
 		}
 

@@ -77,7 +77,7 @@ namespace Z
         }
         private void HandleCollision(Collision c)
         {
-            if (c.gameObject.layer == 30)
+            if (c.gameObject.layer == CydaLin.Layers.BiontSmoothCollider)
             {
                 return;
             }

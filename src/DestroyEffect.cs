@@ -125,16 +125,16 @@ public class DestroyEffect : ScriptableComponentWithEditor
         }
 
         // light
-        float temp = CydaLin.Tween.Interpolator.Sine(Mathf.Clamp01(_time / _lightDuration));
+        float lightFactor = CydaLin.Tween.Interpolator.Sine(Mathf.Clamp01(_time / _lightDuration));
 
-        _light.intensity = temp * _lightTo;
+        _light.intensity = lightFactor * _lightTo;
         // Shadows stay at full strength until the renderer phase ends, then fade over a quarter of
         // the light duration: with _lightDuration 2, strength falls from 1 to 0 in 0.5 s.
         _light.shadowStrength = _time > _rendererDuration ? 1 - Mathf.Clamp01((_time - _rendererDuration) * 4 / _lightDuration) : 1;
 
         // lens flare
         Color color = _lensFlare.color;
-        color.a = temp * _lensFlareTo;
+        color.a = lightFactor * _lensFlareTo;
         _lensFlare.color = color;
     }
 
@@ -158,7 +158,7 @@ public class DestroyEffect : ScriptableComponentWithEditor
         
         explodeObj.StartEffect(transform.position, transform.rotation, _gravity, _rigidbody.velocity);
 
-        CydaLin.Audition.SoundSource.MakeASound(transform.position, 4,
+        CydaLin.Audition.SoundSource.MakeASound(transform.position, CydaLin.Audition.SoundTypes.Explosion,
             ScriptableAssetSingletonWithEditor<CommonSettings>.instance.audition.cubyOrSentryExplosionVolume, 0, 1);
     }
 }

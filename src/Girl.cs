@@ -247,8 +247,8 @@ namespace Z {
             _gravity.enabled = true;
             _animator.enabled = true;
 
-            _animator.PlayInFixedTime("Base Layer.Locomotion.Idle.StandIdle", 0);
-            _animator.PlayInFixedTime("OnlyArm.DoNothing", 3);
+            _animator.PlayInFixedTime("Base Layer.Locomotion.Idle.StandIdle", AnimatorMirror.baseLayer);
+            _animator.PlayInFixedTime("OnlyArm.DoNothing", AnimatorMirror.onlyArmLayer);
 
             _health.FullyResurge();
 

@@ -55,7 +55,7 @@ namespace Z
             this._animator.SetBool(AnimatorMirror.hIdleEnd, true);
             // Skips the fade when layer 1 is already in DoNothing, so repeated calls do not
             // restart it.
-            if (!this._animator.GetCurrentAnimatorStateInfo(1).IsName(this._config.idleStateNamePrefix + sDoNothing))
+            if (!this._animator.GetCurrentAnimatorStateInfo(AnimatorMirror.upBodyLayer).IsName(this._config.idleStateNamePrefix + sDoNothing))
             {
                 this._animator.CrossFadeInFixedTime(this._config.idleStateNamePrefix + sDoNothing, 0.1f);
             }
@@ -91,7 +91,7 @@ namespace Z
                 // Fades over a normalized duration of 1 minus the outgoing state's
                 // _directCrossNormalizeTime, read before _currentIdleIndex moves to the new state;
                 // for example, 0.7 gives a 0.3 crossfade.
-                this._animator.CrossFade(this._currentIdleStateName, 1f - this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime, 1);
+                this._animator.CrossFade(this._currentIdleStateName, 1f - this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime, AnimatorMirror.upBodyLayer);
                 this._currentIdleIndex = newIndex;
                 this._animator.SetBool(AnimatorMirror.hIdleEnd, false);
 
@@ -121,13 +121,13 @@ namespace Z
 
         private void WaitOtherIdleEnd()
         {
-            if (!this._animator.IsInTransition(1))
+            if (!this._animator.IsInTransition(AnimatorMirror.upBodyLayer))
             {
                 // Waits until layer 1 is settled and its state has played past the current idle's
                 // cross time. It then rolls new durations and a loop count for the default idle.
                 // When the count is 0 or less, nothing changes and the roll repeats on later
                 // frames.
-                if (this._animator.GetCurrentAnimatorStateInfo(1).normalizedTime > this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime)
+                if (this._animator.GetCurrentAnimatorStateInfo(AnimatorMirror.upBodyLayer).normalizedTime > this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime)
                 {
                     this._idleFirstDuration = Kit.random.Range(this._config.firstIdleMinDuration, this._config.firstIdleMaxDuration);
                     this._idleSecondDuration = Kit.random.Range(this._config.secondIdleMinDuration, this._config.secondIdleMaxDuration);
@@ -136,7 +136,7 @@ namespace Z
 
                     if (this._defaultIdleCycle > 0)
                     {
-                        this._animator.CrossFade(this._config.idleStateNamePrefix + "StandIdleDefault" + (Kit.random.Range01() >= 0.5 ? sNormal : sMirror), 1f - this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime, 1);
+                        this._animator.CrossFade(this._config.idleStateNamePrefix + "StandIdleDefault" + (Kit.random.Range01() >= 0.5 ? sNormal : sMirror), 1f - this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime, AnimatorMirror.upBodyLayer);
                         this._animator.ResetTrigger(AnimatorMirror.hDefaultIdleEnd);
                         this._animator.SetBool(AnimatorMirror.hIdleEnd, false);
                         this._update = DefaultIdleUpdate;
@@ -152,7 +152,7 @@ namespace Z
             {
                 if (this._defaultIdleCycle > 0)
                 {
-                    this._animator.CrossFadeInFixedTime(this._config.idleStateNamePrefix + "StandIdleDefault" + (Kit.random.Range01() >= 0.5 ? sNormal : sMirror), 0.2f, 1);
+                    this._animator.CrossFadeInFixedTime(this._config.idleStateNamePrefix + "StandIdleDefault" + (Kit.random.Range01() >= 0.5 ? sNormal : sMirror), 0.2f, AnimatorMirror.upBodyLayer);
                     this._animator.SetBool("IdleEnd", false);
                     this._update = DefaultIdleUpdate;
                 }
@@ -175,11 +175,11 @@ namespace Z
 
         private void DefaultIdleUpdate()
         {
-            if (!this._animator.IsInTransition(1))
+            if (!this._animator.IsInTransition(AnimatorMirror.upBodyLayer))
             {
                 // normalizedTime counts completed loops, so with 3 cycles and an offset of 0.1 the
                 // default idle ends at 2.9 and a new random idle is chosen.
-                if (this._animator.GetCurrentAnimatorStateInfo(1).normalizedTime > this._defaultIdleCycle - this._config.defaultExitTimeOffset)
+                if (this._animator.GetCurrentAnimatorStateInfo(AnimatorMirror.upBodyLayer).normalizedTime > this._defaultIdleCycle - this._config.defaultExitTimeOffset)
                 {
                     this._animator.SetTrigger("DefaultIdleEnd");
                     this.Change();
@@ -192,7 +192,7 @@ namespace Z
             if (this._animator.GetFloat("Forward") > 0.2f)
             {
                 this._animator.SetBool("IdleEnd", true);
-                this._animator.CrossFadeInFixedTime(this._config.idleStateNamePrefix + sDoNothing, 0.2f, 1);
+                this._animator.CrossFadeInFixedTime(this._config.idleStateNamePrefix + sDoNothing, 0.2f, AnimatorMirror.upBodyLayer);
                 this._update = null;
             }
 
@@ -200,10 +200,10 @@ namespace Z
 
         private void OtherIdleUpdate()
         {
-            if (!this._animator.IsInTransition(1))
+            if (!this._animator.IsInTransition(AnimatorMirror.upBodyLayer))
             {
                 // Chains into the next random idle as soon as this one reaches its cross time.
-                if (this._animator.GetCurrentAnimatorStateInfo(1).normalizedTime >= this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime)
+                if (this._animator.GetCurrentAnimatorStateInfo(AnimatorMirror.upBodyLayer).normalizedTime >= this._config.idleStates[this._currentIdleIndex]._directCrossNormalizeTime)
                 {
                     this.Change();
                 }

@@ -235,7 +235,7 @@ namespace Z
 			_movePorxy.SetRotation(rotation);
 			_throwedPosition = outPosition;
 			// Gravity for the arc is 10 units per second squared toward the current global down.
-			gravityAcceleratedVelocity = -AxisUtility.ToVector(Gravity.globalUpAxis) * 10f;
+			gravityAcceleratedVelocity = -AxisUtility.ToVector(Gravity.globalUpAxis) * Gravity.globalGravityValue;
 		}
 		#endregion
 
@@ -311,7 +311,7 @@ namespace Z
 			// Snaps the cube to where the proxy hit before handing it back to physics.
 			_rigidbody.MovePosition(_movePorxy.GetPosition());
 
-			if (collision.gameObject.layer != 30)
+			if (collision.gameObject.layer != Layers.BiontSmoothCollider)
 			{
 				CydaLin.Audition.SoundSource.MakeASound(transform.position, 1, CommonSettings.instance.audition.collisionVolumeCurve.Evaluate(collision.relativeVelocity.magnitude), 0, 1);
 			}

@@ -126,9 +126,9 @@ namespace Z
         {
             get
             {
-                // Gives Language cast from -1 until a language is loaded, otherwise the type of
-                // the current entry.
-                return (Language)(_current < 0 ? -1 : (int)_infos[_current].type);
+                // Gives Unknown until a language is loaded, otherwise the type of the current
+                // entry.
+                return _current < 0 ? Language.Unknown : _infos[_current].type;
             }
             set
             {

@@ -175,7 +175,7 @@ namespace Z
             // A private copy of the second material lets this sentry change its emission without
             // touching other renderers that share the asset; the array is written back because
             // sharedMaterials hands out a copy.
-            _eyeMaterial = (Material)Instantiate(materials[1]);
+            _eyeMaterial = Instantiate(materials[1]);
             materials[1] = _eyeMaterial;
             _eyeRenderer.sharedMaterials = materials;
             _eyeMaterial.SetColor(ShaderPropertyID.emissionColor, settings.guard.eyeColor);
@@ -208,13 +208,13 @@ namespace Z
         private void UpdateEarAndEye(float deltaTime)
         {
             // Goal for the blend: 0 while guarding, 1 in any other state.
-            float sensePercentage = currentState == _guardState ? 0 : 1; 
+            float targetSensePercentage = currentState == _guardState ? 0 : 1; 
             // Once the blend reaches its goal this block is skipped; MoveTowards never overshoots,
             // so exact equality is reached. With senseChangeSpeed 2 and a 0.02 s step the blend
             // moves 0.04 per step, taking 25 steps from 0 to 1.
-            if(sensePercentage != _sensePercentage)   
+            if(targetSensePercentage != _sensePercentage)   
             {
-                _sensePercentage = Mathf.MoveTowards(_sensePercentage, sensePercentage, settings.senseChangeSpeed * deltaTime) ;
+                _sensePercentage = Mathf.MoveTowards(_sensePercentage, targetSensePercentage, settings.senseChangeSpeed * deltaTime) ;
                 _sentrySound.PlayRedOrBlueSound(_sensePercentage);
                 _eye.viewRange = Mathf.Lerp(settings.guard.eyeAngle, settings.nonGuard.eyeAngle, _sensePercentage);
                 _eye.criticalVisibility = Mathf.Lerp(settings.guard.criticalVisibility, settings.nonGuard.criticalVisibility, _sensePercentage);
@@ -292,7 +292,7 @@ namespace Z
             ExplosionEffect effect = Pools.sentryExplosion.TakeOut().GetComponent<ExplosionEffect>();
             effect.StartEffect(_body.position, _body.rotation, Gravity.globalAcceleration, Vector3.zero);
             //播放音效
-            SoundSource.MakeASound(_body.position, 4, ScriptableAssetSingletonWithEditor<CommonSettings>.instance.audition.cubyOrSentryExplosionVolume, 0, 1);
+            SoundSource.MakeASound(_body.position, SoundTypes.Explosion, ScriptableAssetSingletonWithEditor<CommonSettings>.instance.audition.cubyOrSentryExplosionVolume, 0, 1);
         }
 
         private void OnHearASound(AuditionEvent e)
