@@ -9,10 +9,6 @@ namespace Z
 {
     public class ContactUsState : UIState
     {
-        public ContactUsState()
-        {
-        }
-        
         public void SendEmail()
         {
             // OpenURL hands the mailto URI to the system's mail client (Process.Start(string) does

@@ -8,16 +8,12 @@ namespace Z
 {
 	public class ToBointTrigger : MonoBehaviour  
 	{
-		public ToBointTrigger()
-		{
-		}
-		
 		void OnTriggerEnter(Collider other) 
 		{
-			ToBointTriggerListener l = other.GetComponent<ToBointTriggerListener>();
-			if (l)
+			ToBointTriggerListener listener = other.GetComponent<ToBointTriggerListener>();
+			if (listener)
 			{
-				l.ToBoint();
+				listener.ToBoint();
 			}
 		}
 	}

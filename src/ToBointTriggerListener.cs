@@ -11,15 +11,11 @@ namespace Z
 		[SerializeField] private BodyNode[] _nodes;
 		[SerializeField] private Renderer _renderer;
 				
-		public ToBointTriggerListener()
-		{
-		}
-
 		public void ToBoint()
 		{
 			for (int i = 0; i < _nodes.Length; ++i)
 			{
-				_nodes[i].gameObject.layer = 8;
+				_nodes[i].gameObject.layer = CydaLin.Layers.BiontBody;
 			}
 			_renderer.material.color = Color.white;
 		}

@@ -8,16 +8,12 @@ namespace Z
 {
 	public class ToRobotTrigger : MonoBehaviour  
 	{
-		public ToRobotTrigger()
-		{
-		}
-		
 		void OnTriggerEnter(Collider other) 
 		{
-			ToRobotTriggerListener l = other.GetComponent<ToRobotTriggerListener>();
-			if (l)
+			ToRobotTriggerListener listener = other.GetComponent<ToRobotTriggerListener>();
+			if (listener)
 			{
-				l.ToRobot();
+				listener.ToRobot();
 			}
 		}
 	}

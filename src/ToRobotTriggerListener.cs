@@ -11,16 +11,11 @@ namespace Z
 		[SerializeField] private BodyNode[] _nodes;
 		[SerializeField] private Renderer _renderer;
 		
-		
-		public ToRobotTriggerListener()
-		{
-		}
-
 		public void ToRobot()
 		{
 			for (int i = 0; i < _nodes.Length; ++i)
 			{
-				_nodes[i].gameObject.layer = 9;
+				_nodes[i].gameObject.layer = CydaLin.Layers.RobotBody;
 			}
 			_renderer.material.color = Color.blue;
 		}

@@ -10,10 +10,6 @@ using CydaLin;
 
 public class ValidateScale : MonoBehaviour
 {
-    public ValidateScale()
-    {
-    }
-    
     static Action<Transform> m;
 
     void Reset()

@@ -11,10 +11,10 @@ namespace Z.Player
     public class GirlEnergy : MonoBehaviour
     {
         [SerializeField]
-        private new Rigidbody _rigidbody;
+        private Rigidbody _rigidbody;
 
         private float _currentEneray;
-        private float _currentDelta;
+        private float _remainingRecoverDelay;
 
         [SerializeField]
         private float _maxEneray = 100;
@@ -57,7 +57,7 @@ namespace Z.Player
             if (this._currentEneray > amount)
             {
                 this._currentEneray -= amount;
-                this._currentDelta = this._recoverDelay;
+                this._remainingRecoverDelay = this._recoverDelay;
 
                 return true;
             }
@@ -67,7 +67,7 @@ namespace Z.Player
         public void Recover()
         {
             this._currentEneray = this._maxEneray;
-            this._currentDelta = 0;
+            this._remainingRecoverDelay = 0;
         }
 
         private void Increase()
@@ -80,9 +80,9 @@ namespace Z.Player
 
         private void FixedUpdate()
         {
-            if (this._currentDelta > 0)
+            if (this._remainingRecoverDelay > 0)
             {
-                this._currentDelta -= Time.deltaTime;
+                this._remainingRecoverDelay -= Time.deltaTime;
             }
             else if (this._rigidbody)
             {
