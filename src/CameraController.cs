@@ -41,7 +41,6 @@ namespace Z
 			get
 			{
 				Vector3 targetPoint = _instance.GetTargetPoint();
-				Vector3 centree = Vector3.up;
 				return targetPoint + Vector3.up * _instance._currentTargetHightOffset;
 			}
 		}
@@ -467,18 +466,18 @@ namespace Z
 		/// </summary>
 		private void UpdateTargetPos(float deltaTime)
 		{
-			float deLtaDistance;
+			float t;
 			float overHead = _distanceForRaise;
 			float upHight = _currentDistance * Mathf.Cos(_pitch * Mathf.Deg2Rad);
 			if (overHead > 0 && upHight < overHead)
-				deLtaDistance = upHight / overHead;
+				t = upHight / overHead;
 			else
-				deLtaDistance = 1f;
+				t = 1f;
 			_currentTargetPos = GetTargetPoint() + Vector3.up * _instance._currentTargetHightOffset;
 			// Both offsets use crouchFactor from 0 (crouch) to 1 (stand).
 			_currentOffset = Mathf.Lerp(_currentConfig.crouchOffset, _currentConfig.standOffset, Girl.instance.crouchFactor);
 			_currentHeadOffset = Mathf.Lerp(_currentConfig.crouchHeadOffset, _currentConfig.standHeadOffset, Girl.instance.crouchFactor);
-			_currentTargetPosWithHeadOffset = headPos + (_currentTargetPos - headPos) * deLtaDistance;
+			_currentTargetPosWithHeadOffset = headPos + (_currentTargetPos - headPos) * t;
 		}
 
 		/// <summary>
@@ -540,14 +539,14 @@ namespace Z
 			else
 			{
 				bool isCalcualte = true;
-				RaycastHit hitWithForterQuypInfo;
+				RaycastHit ignoredHit;
 				// When the camera can grow by a noticeable amount, a sweep back from the free
 				// point checks whether an ignored-layer object lies between the free point and the
 				// current position. Such an object makes the camera jump past it rather than
 				// spring through it.
-				if (hitDistance - _currentDistance >= _notIgnoreDistance - 0.1f && Physics.SphereCast(_currentTargetPos + _toCamera * hitDistance, _radius, -_toCamera, out hitWithForterQuypInfo, hitDistance - _currentDistance + _camera.nearClipPlane, _ignoredBarrierMask, QueryTriggerInteraction.Ignore))
+				if (hitDistance - _currentDistance >= _notIgnoreDistance - 0.1f && Physics.SphereCast(_currentTargetPos + _toCamera * hitDistance, _radius, -_toCamera, out ignoredHit, hitDistance - _currentDistance + _camera.nearClipPlane, _ignoredBarrierMask, QueryTriggerInteraction.Ignore))
 				{
-					if ((hitWithForterQuypInfo.collider.transform.position - _currentTargetPos).sqrMagnitude > _ignoreDistanceFromTarget * _ignoreDistanceFromTarget)
+					if ((ignoredHit.collider.transform.position - _currentTargetPos).sqrMagnitude > _ignoreDistanceFromTarget * _ignoreDistanceFromTarget)
 					{
 						_currentDistance = hitDistance;
 						_currentDistance = Mathf.Clamp(_currentDistance, 0, hitDistance);
@@ -955,7 +954,7 @@ namespace Z
 		private Vector3 _deadTargetPoint = Vector3.zero;
 		[Header("GirlDeadCamera")]
 		[SerializeField]
-		private Vector2 _deadConeRadius = new Vector3(0.1f, 0.5f);
+		private Vector2 _deadConeRadius = new Vector2(0.1f, 0.5f);
 		[SerializeField]
 		private int _deadConeSegments = 8;
 		[SerializeField]
@@ -1172,8 +1171,8 @@ namespace Z
 		/// </summary>
 		private float UpdateDistanceBySpeed(float targetDistance, float deltaTime)
 		{
-			float minDistance = Mathf.Max(_minSpeed, _distanceToSpeed * _currentDistance);
-			return Mathf.MoveTowards(_currentDistance, targetDistance, minDistance * deltaTime);
+			float speed = Mathf.Max(_minSpeed, _distanceToSpeed * _currentDistance);
+			return Mathf.MoveTowards(_currentDistance, targetDistance, speed * deltaTime);
 		}
 
 		private static int Compare(RaycastHit a, RaycastHit b)

@@ -8,9 +8,9 @@ namespace Z
     public class CustomSMB : StateMachineBehaviour
     {
         protected AnimatorMirror _animatorController;
-        public void Init(AnimatorMirror _mirror)
+        public void Init(AnimatorMirror mirror)
         {
-            _animatorController = _mirror;
+            _animatorController = mirror;
             Init(); 
         }
 

@@ -144,8 +144,8 @@ public class FilmLensFlare : ScriptableComponent
 
         Transform t = camera.transform;
 
-        Vector3 O1 = t.position, O2 = transform.position, temp = O2 - O1;
-        float distance = temp.magnitude;
+        Vector3 O1 = t.position, O2 = transform.position, toSource = O2 - O1;
+        float distance = toSource.magnitude;
 
         // 计算眩光可视度
         float nearPlane = camera.nearClipPlane;
@@ -166,26 +166,26 @@ public class FilmLensFlare : ScriptableComponent
         // view angle
         if (visibility > 0)
         {
-            temp /= distance;
+            toSource /= distance;
             // The angle is measured against half the view angle, and the factor is 1 minus its
             // square: with viewAngle 180, a source 45 degrees off-axis keeps 0.75, and at 90
             // degrees or more the factor drops to 0 or below, which the later checks and the final
             // clamp treat as hidden.
-            float angle = Vector3.Angle(t.forward, temp) * 2 / viewAngle;
+            float angle = Vector3.Angle(t.forward, toSource) * 2 / viewAngle;
             visibility *= 1 - angle * angle;
         }
 
         // spot angle
         if (isSpotLight && visibility > 0)
         {
-            // -temp points from the source back toward the camera, so this compares the camera's
-            // direction with the source's forward axis, using the same falloff.
-            float angle = Vector3.Angle(transform.forward, -temp) * 2 / spotAngle;
+            // -toSource points from the source back toward the camera, so this compares the
+            // camera's direction with the source's forward axis, using the same falloff.
+            float angle = Vector3.Angle(transform.forward, -toSource) * 2 / spotAngle;
             visibility *= 1 - angle * angle;
         }
 
         // ray cast
-        if (visibility > 0 && Physics.Raycast(O1 + temp * nearPlane, temp, distance - nearPlane - radius, blockMask, QueryTriggerInteraction.Ignore))
+        if (visibility > 0 && Physics.Raycast(O1 + toSource * nearPlane, toSource, distance - nearPlane - radius, blockMask, QueryTriggerInteraction.Ignore))
             visibility = 0;
 
         // The stored visibility moves toward the target by fadeSpeed per second: with fadeSpeed 4,
@@ -195,8 +195,8 @@ public class FilmLensFlare : ScriptableComponent
         // 绘制 Mesh
         if (_visibility > 0)
         {
-            Color v = color;
-            v.a *= _visibility;
+            Color visibleColor = color;
+            visibleColor.a *= _visibility;
 
             // In camera space, distance becomes the source's offset from the view axis, and the
             // rotate option turns an element to line up with that offset.
@@ -204,26 +204,26 @@ public class FilmLensFlare : ScriptableComponent
             distance = Mathf.Sqrt(O2.x * O2.x + O2.y * O2.y);
             Quaternion lookRotation = distance < 1E-6f ? t.rotation : t.rotation * Quaternion.LookRotation(Vector3.forward, O2);
 
-            foreach (var l in _flares)
+            foreach (var flare in _flares)
             {
                 // position scales the x and y offset per element while the depth is kept, so 1
                 // places an element on the source, 0 at the view centre and -1 mirrored across it.
-                Vector3 localOffset = new Vector3(O2.x * l.position.x, O2.y * l.position.y, O2.z);
-                _matrix.SetTRS(t.TransformPoint(localOffset), l.rotate ? lookRotation : t.rotation, (l.entendScale * distance + 1) * l.size);
+                Vector3 localOffset = new Vector3(O2.x * flare.position.x, O2.y * flare.position.y, O2.z);
+                _matrix.SetTRS(t.TransformPoint(localOffset), flare.rotate ? lookRotation : t.rotation, (flare.entendScale * distance + 1) * flare.size);
 
-                if (l.block == null)
-                    l.block = new MaterialPropertyBlock();
+                if (flare.block == null)
+                    flare.block = new MaterialPropertyBlock();
 
                 // The additive alpha is scaled by visibility for this draw only and then restored,
                 // so the serialized value stays unchanged.
-                float a = l.additiveColor.a;
-                l.additiveColor.a *= _visibility;
-                l.block.SetColor(ShaderPropertyID.color, l.multiplyColor * v + l.additiveColor);
-                l.additiveColor.a = a;
+                float additiveAlpha = flare.additiveColor.a;
+                flare.additiveColor.a *= _visibility;
+                flare.block.SetColor(ShaderPropertyID.color, flare.multiplyColor * visibleColor + flare.additiveColor);
+                flare.additiveColor.a = additiveAlpha;
 
-                if (l.texture) l.block.SetTexture(ShaderPropertyID.mainTex, l.texture);
+                if (flare.texture) flare.block.SetTexture(ShaderPropertyID.mainTex, flare.texture);
                 
-                Graphics.DrawMesh(_quadMesh, _matrix, _material, 0, camera, 0, l.block, false);
+                Graphics.DrawMesh(_quadMesh, _matrix, _material, 0, camera, 0, flare.block, false);
             }
         }
     }

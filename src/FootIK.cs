@@ -34,8 +34,8 @@ namespace Z
             bool doik = true;
             float moveStyle = animator.GetFloat(_hMoveStyle);
 
-            float userRootMotionWeight = 1;
-            float useIKWeight = 0;
+            float positionWeight = 1;
+            float rotationWeight = 0;
             if (animator.IsInTransition(layerIndex) && _isTransitionSmooth)
             {
                 // Blending in, the weight rises 3.5 times faster than the transition, so at
@@ -43,24 +43,24 @@ namespace Z
                 // falls linearly as 1 minus the normalized time.
                 if (animator.GetNextAnimatorStateInfo(layerIndex).fullPathHash == stateInfo.fullPathHash)
                 {
-                    useIKWeight = animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime * 3.5f;
-                    userRootMotionWeight = animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime * 3.5f;
+                    rotationWeight = animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime * 3.5f;
+                    positionWeight = animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime * 3.5f;
                 }
                 else
                 {
-                    useIKWeight = 1 - animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime;
-                    userRootMotionWeight = 1 - animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime;
+                    rotationWeight = 1 - animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime;
+                    positionWeight = 1 - animator.GetAnimatorTransitionInfo(layerIndex).normalizedTime;
                 }
             }
             else
             {
-                useIKWeight = 1;
-                userRootMotionWeight = 1;
+                rotationWeight = 1;
+                positionWeight = 1;
             }
             if (end)
             {
-                useIKWeight = 0;
-                userRootMotionWeight = 0;
+                rotationWeight = 0;
+                positionWeight = 0;
             }
 
             if (_usedForCrouch)
@@ -83,23 +83,23 @@ namespace Z
                 position = Vector3.Project(position, up) + Vector3.ProjectOnPlane(position, up);
                 animator.SetIKPosition(AvatarIKGoal.LeftFoot, position);
                 animator.SetIKRotation(AvatarIKGoal.LeftFoot, animator.GetIKRotation(AvatarIKGoal.LeftFoot));
-                animator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, Mathf.Max(userRootMotionWeight, animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot)));
-                animator.SetIKRotationWeight(AvatarIKGoal.LeftFoot, Mathf.Max(useIKWeight, animator.GetIKRotationWeight(AvatarIKGoal.LeftFoot)));
+                animator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, Mathf.Max(positionWeight, animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot)));
+                animator.SetIKRotationWeight(AvatarIKGoal.LeftFoot, Mathf.Max(rotationWeight, animator.GetIKRotationWeight(AvatarIKGoal.LeftFoot)));
 
                 position = animator.GetIKPosition(AvatarIKGoal.RightFoot);
                 position = Vector3.Project(position, up) + Vector3.ProjectOnPlane(position, up);
                 animator.SetIKRotation(AvatarIKGoal.RightFoot, animator.GetIKRotation(AvatarIKGoal.RightFoot));
                 animator.SetIKPosition(AvatarIKGoal.RightFoot, position);
-                animator.SetIKPositionWeight(AvatarIKGoal.RightFoot, Mathf.Max(userRootMotionWeight, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot)));
-                animator.SetIKRotationWeight(AvatarIKGoal.RightFoot, Mathf.Max(useIKWeight, animator.GetIKRotationWeight(AvatarIKGoal.RightFoot)));
+                animator.SetIKPositionWeight(AvatarIKGoal.RightFoot, Mathf.Max(positionWeight, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot)));
+                animator.SetIKRotationWeight(AvatarIKGoal.RightFoot, Mathf.Max(rotationWeight, animator.GetIKRotationWeight(AvatarIKGoal.RightFoot)));
 
                 // Knee hints are likewise set to their current positions, so the bend direction
                 // follows the animation.
                 animator.SetIKHintPosition(AvatarIKHint.LeftKnee, animator.GetIKHintPosition(AvatarIKHint.LeftKnee));
-                animator.SetIKHintPositionWeight(AvatarIKHint.LeftKnee, Mathf.Max(userRootMotionWeight, animator.GetIKHintPositionWeight(AvatarIKHint.LeftKnee)));
+                animator.SetIKHintPositionWeight(AvatarIKHint.LeftKnee, Mathf.Max(positionWeight, animator.GetIKHintPositionWeight(AvatarIKHint.LeftKnee)));
 
                 animator.SetIKHintPosition(AvatarIKHint.RightKnee, animator.GetIKHintPosition(AvatarIKHint.RightKnee));
-                animator.SetIKHintPositionWeight(AvatarIKHint.RightKnee, Mathf.Max(userRootMotionWeight, animator.GetIKHintPositionWeight(AvatarIKHint.RightKnee)));
+                animator.SetIKHintPositionWeight(AvatarIKHint.RightKnee, Mathf.Max(positionWeight, animator.GetIKHintPositionWeight(AvatarIKHint.RightKnee)));
             }
         }
 

@@ -383,8 +383,8 @@ namespace Z
                 this.SetFingerIKRotation(animator, secondFingerBone, this._ikNearSecondFingerRotations);
                 HumanBodyBones thirdFingerBone = (HumanBodyBones)((int)ikInfo.firstFingerBones + HandOnWallIK._oneFingerBoneCount * 2);
                 this.SetFingerIKRotation(animator, thirdFingerBone, this._ikNearThirdFingerRotations);
-                HumanBodyBones forthFingerBone = (HumanBodyBones)((int)ikInfo.firstFingerBones + HandOnWallIK._oneFingerBoneCount * 3);
-                this.SetFingerIKRotation(animator, forthFingerBone, this._ikNearFourthFingerRotations);
+                HumanBodyBones fourthFingerBone = (HumanBodyBones)((int)ikInfo.firstFingerBones + HandOnWallIK._oneFingerBoneCount * 3);
+                this.SetFingerIKRotation(animator, fourthFingerBone, this._ikNearFourthFingerRotations);
                 HumanBodyBones fifthFingerBone = (HumanBodyBones)((int)ikInfo.firstFingerBones + HandOnWallIK._oneFingerBoneCount * 4);
                 this.SetFingerIKRotation(animator, fifthFingerBone, this._ikNearFifthFingerRotations);
 

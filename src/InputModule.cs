@@ -14,14 +14,14 @@ namespace Z
 
         public override bool ShouldActivateModule()
         {
-            var b = base.ShouldActivateModule();
+            var shouldActivate = base.ShouldActivateModule();
             if (manualSubmit)
             {
                 manualSubmit = false;
-                b = true;
+                shouldActivate = true;
                 thisSubmitState = true;
             }
-            return b;
+            return shouldActivate;
         }
     }
 }

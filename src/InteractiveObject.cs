@@ -65,19 +65,19 @@ namespace Z
 
         public static InteractiveObject FindInteractiveTarget(Transform player, MovePose pose, bool isHolding)
         {
-            float dist = float.MaxValue;
+            float minFactor = float.MaxValue;
             InteractiveObject target = null;
-            for (var i = _list.First; i != null; i = i.Next)
+            for (var node = _list.First; node != null; node = node.Next)
             {
-                float factor = i.Value.CalculateInteractiveFactor(player, pose, isHolding);
+                float factor = node.Value.CalculateInteractiveFactor(player, pose, isHolding);
                 // A score of zero means not interactable, so only positive scores compete and the
                 // lowest wins; on a tie the earlier-enabled object keeps the spot. For example,
                 // scores of 3 and 1.5 pick the 1.5 object, and with no positive score the result
                 // is null.
-                if (factor > 0f && factor < dist)
+                if (factor > 0f && factor < minFactor)
                 {
-                    target = i.Value;
-                    dist = factor;
+                    target = node.Value;
+                    minFactor = factor;
                 }
             }
 
@@ -91,14 +91,14 @@ namespace Z
                 return false;
             }
 
-            RaycastHit r;
-            Vector3 v = point.position - player.position;
+            RaycastHit hit;
+            Vector3 toPoint = point.position - player.position;
             // Casts from a point offset in the player's local space, along the direction from the
             // player's pivot to point, for that same length. A hit on anything other than point or
             // a transform above it counts as a barrier; without a point nothing is ever blocked.
-            if (Physics.Raycast(player.TransformPoint(InteractiveSettings.instance.raycastPlayerOffset), v, out r, v.magnitude, InteractiveSettings.instance.barrierMask))
+            if (Physics.Raycast(player.TransformPoint(InteractiveSettings.instance.raycastPlayerOffset), toPoint, out hit, toPoint.magnitude, InteractiveSettings.instance.barrierMask))
             {
-                if (r.transform != point && !point.IsChildOf(r.transform))
+                if (hit.transform != point && !point.IsChildOf(hit.transform))
                 {
                     return true;
                 }

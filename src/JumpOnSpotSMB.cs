@@ -55,7 +55,7 @@ namespace Z
             _update(animator, stateInfo, layerIndex);
         }
 
-        void BeforeTakeOffUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerInde)
+        void BeforeTakeOffUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
             // Real time spent before take-off, subtracted later from the time left to the highest
             // point.
@@ -68,7 +68,7 @@ namespace Z
             }
         }
 
-        void InAirUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerInde)
+        void InAirUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
             float willTakeTime = 0;
             if (stateInfo.normalizedTime <= _highestPointNormalizedTime)
@@ -98,7 +98,7 @@ namespace Z
             }
         }
 
-        void AfterLandUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerInde)
+        void AfterLandUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
 
         }

@@ -21,9 +21,9 @@ namespace Z
         {
             // The device type's integer value is the array index, so _images needs an entry at
             // each index that can arrive; a 64×32 sprite with a scale of 0.5 gives a 32×16 rect.
-            var s = _images[(int)deviceType];
-            _image.sprite = s;
-            rectTransform.sizeDelta = s.rect.size * ScriptableAssetSingletonWithEditor<CommonSettings>.instance.ui.spriteScale;
+            var sprite = _images[(int)deviceType];
+            _image.sprite = sprite;
+            rectTransform.sizeDelta = sprite.rect.size * ScriptableAssetSingletonWithEditor<CommonSettings>.instance.ui.spriteScale;
         }
     }
 }

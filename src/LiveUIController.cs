@@ -19,14 +19,14 @@ namespace Z
         /// values are themselves Unknown.
         /// </summary>
         private Language _language = Language.Unknown;
-        private DeviceType _type = DeviceType.Unknown;
+        private DeviceType _deviceType = DeviceType.Unknown;
 
         private void OnEnable()
         {
             if (_language != Localization.language) OnLanguageChanged(Localization.language);
             Localization.onLanguageChanged += OnLanguageChanged;
 
-            if (_type != InputController.activeDeviceType) OnActiveDeviceChanged(InputController.activeDeviceType);
+            if (_deviceType != InputController.activeDeviceType) OnActiveDeviceChanged(InputController.activeDeviceType);
             InputController.onActiveDeviceChanged += OnActiveDeviceChanged;
         }
 
@@ -60,7 +60,7 @@ namespace Z
 
         public override void OnActiveDeviceChanged(DeviceType deviceType)
         {
-            _type = deviceType;
+            _deviceType = deviceType;
             foreach (var e in _elements)
             {
                 e.OnActiveDeviceChanged(deviceType);

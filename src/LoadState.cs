@@ -43,14 +43,14 @@ namespace Z
             EventTrigger.Entry mouseDownEntry = new EventTrigger.Entry();
             mouseDownEntry.eventID = EventTriggerType.PointerDown;
             mouseDownEntry.callback.AddListener(OnMouseDrag);
-            EventTrigger.Entry mouseClickEntry = new EventTrigger.Entry();
-            mouseClickEntry.eventID = EventTriggerType.Drag;
-            mouseClickEntry.callback.AddListener(OnMouseDrag);
+            EventTrigger.Entry mouseDragEntry = new EventTrigger.Entry();
+            mouseDragEntry.eventID = EventTriggerType.Drag;
+            mouseDragEntry.callback.AddListener(OnMouseDrag);
             EventTrigger.Entry submitEntry = new EventTrigger.Entry();
             submitEntry.eventID = EventTriggerType.Submit;
             submitEntry.callback.AddListener(LoadSavePoint);
             _eventTrigger.triggers.Add(mouseDownEntry);
-            _eventTrigger.triggers.Add(mouseClickEntry);
+            _eventTrigger.triggers.Add(mouseDragEntry);
             _eventTrigger.triggers.Add(submitEntry);
 
             base.Awake();

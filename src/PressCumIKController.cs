@@ -89,41 +89,41 @@ namespace Z
         {
 
             float handWeight = 0;
-            float pelvisWeight = 0;
+            float otherHandWeight = 0;
             // Mathf.Repeat keeps only the fraction of a looping state's time, so 1.15 reads as
             // 0.15.
-            float weight = Mathf.Repeat(stateInfo.normalizedTime, 1);
-            if (weight < _normalizedTimeOne)
+            float normalizedTime = Mathf.Repeat(stateInfo.normalizedTime, 1);
+            if (normalizedTime < _normalizedTimeOne)
             {
                 animator.SetIKPosition(_pushHand, _worldPositionOne);
                 animator.SetIKRotation(_pushHand, animator.transform.rotation);
                 handWeight = 1;
-                pelvisWeight = 1;
+                otherHandWeight = 1;
                 if (_normalizedTimeOne != 0)
                 {
                     // Reach phase, with boundaries 0.3 and 0.6 at time 0.15: the hand weight is
                     // 0.5 and the free-hand weight 0.25, which the default multipliers below scale
                     // to 0.45 and 0.125.
-                    handWeight = weight / _normalizedTimeOne;
+                    handWeight = normalizedTime / _normalizedTimeOne;
                 }
                 if (_normalizedTimeTwo != 0)
                 {
-                    pelvisWeight = weight / _normalizedTimeTwo;
+                    otherHandWeight = normalizedTime / _normalizedTimeTwo;
                 }
             }
-            else if (weight < _normalizedTimeTwo)
+            else if (normalizedTime < _normalizedTimeTwo)
             {
                 // Slide phase: w runs from 0 to 1 between the boundaries, so at 0.45 with
                 // boundaries 0.3 and 0.6 the target sits halfway between the two points.
-                float w = (weight - _normalizedTimeOne) / (_normalizedTimeTwo - _normalizedTimeOne);
+                float w = (normalizedTime - _normalizedTimeOne) / (_normalizedTimeTwo - _normalizedTimeOne);
                 Vector3 position = Vector3.Lerp(_worldPositionOne, _worldPositionTwo, w);
                 animator.SetIKPosition(_pushHand, position);
                 animator.SetIKRotation(_pushHand, animator.transform.rotation);
                 handWeight = 1;
-                pelvisWeight = 1;
+                otherHandWeight = 1;
                 if (_normalizedTimeTwo != 0)
                 {
-                    pelvisWeight = weight / _normalizedTimeTwo;
+                    otherHandWeight = normalizedTime / _normalizedTimeTwo;
                 }
             }
             else
@@ -134,16 +134,16 @@ namespace Z
                     // Release phase: the weight falls linearly from 1 at the second boundary to 0
                     // at the end of the loop, so at 0.8 with a boundary of 0.6 it is 0.5 and
                     // IdleFactor becomes 0.5. With the boundary at 1 the weight stays 0.
-                    handWeight = (1 - weight) / (1 - _normalizedTimeTwo);
+                    handWeight = (1 - normalizedTime) / (1 - _normalizedTimeTwo);
                 }
 
                 animator.SetIKPosition(_pushHand, _worldPositionTwo);
                 animator.SetIKRotation(_pushHand, animator.transform.rotation);
                 animator.SetFloat(_hIdleFactor, 1 - handWeight);
-                pelvisWeight = handWeight;
+                otherHandWeight = handWeight;
             }
             handWeight *= _pressHandWeightMulti;
-            pelvisWeight *= _otherHandWeightMulti;
+            otherHandWeight *= _otherHandWeightMulti;
             animator.SetLookAtPosition(_worldPositionOne);
             animator.SetLookAtWeight(handWeight);
             animator.SetIKPositionWeight(_pushHand, handWeight);
@@ -168,7 +168,7 @@ namespace Z
             // The free hand is pulled toward a point given in the animator's local space, weighted
             // by the free-hand weight.
             animator.SetIKPosition(_theOtherHand, animator.transform.TransformPoint(_petositionOffset));
-            animator.SetIKPositionWeight(_theOtherHand, pelvisWeight);
+            animator.SetIKPositionWeight(_theOtherHand, otherHandWeight);
         }
     }
 }

@@ -74,12 +74,12 @@ namespace Z
         /// Gives every body rigidbody the same linear and angular velocity, so the whole ragdoll
         /// starts moving as one piece.
         /// </summary>
-        void SetBodyVelocity(Vector3 v, Vector3 angularVolicty)
+        void SetBodyVelocity(Vector3 velocity, Vector3 angularVelocity)
         {
             for (int i = 0; i < _bodyRigidbodys.Length; i++)
             {
-                _bodyRigidbodys[i].velocity = v;
-                _bodyRigidbodys[i].angularVelocity = angularVolicty;
+                _bodyRigidbodys[i].velocity = velocity;
+                _bodyRigidbodys[i].angularVelocity = angularVelocity;
             }
         }
 

@@ -229,20 +229,20 @@ namespace Z
 			// The blend weight comes from missing health through the curve, and each effect below
 			// moves from its full-health value toward its injured value by this weight. Example:
 			// original contrast 1, injured contrast 1.5 and weight 0.4 give 1.2.
-			float lower = _injuredEffectCurve.Evaluate(1f - health.percentage);
+			float weight = _injuredEffectCurve.Evaluate(1f - health.percentage);
 
-			_colorGradingSettings.basic.contrast = (_injuredContrast - _originalContrast) * lower + _originalContrast;
+			_colorGradingSettings.basic.contrast = (_injuredContrast - _originalContrast) * weight + _originalContrast;
 			_profile.colorGrading.settings = _colorGradingSettings;
 
 			// Aberration intensity is the weight itself, and lens dirt scales with it.
-			_chromaticAberrationSettings.intensity = lower;
+			_chromaticAberrationSettings.intensity = weight;
 			_profile.chromaticAberration.settings = _chromaticAberrationSettings;
 
-			_bloomSettings.lensDirt.intensity = _injuredLensDirt * lower;
+			_bloomSettings.lensDirt.intensity = _injuredLensDirt * weight;
 			_profile.bloom.settings = _bloomSettings;
 
-			_vignetteSettings.color = Color.Lerp(Color.black, _injuredVignetteColor, lower);
-			_vignetteSettings.roundness = (_injuredVignetteRoundness - _originalRoundness) * lower + _originalRoundness;
+			_vignetteSettings.color = Color.Lerp(Color.black, _injuredVignetteColor, weight);
+			_vignetteSettings.roundness = (_injuredVignetteRoundness - _originalRoundness) * weight + _originalRoundness;
 			_profile.vignette.settings = _vignetteSettings;
 		}
 		//-----------------------------------------------------------------------

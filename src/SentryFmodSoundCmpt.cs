@@ -67,13 +67,13 @@ namespace Z
 
         protected override void OnUpdate()
         {
-            var m = _bodyTrans.localEulerAngles.y;
+            var bodyY = _bodyTrans.localEulerAngles.y;
             // DeltaAngle takes the short way round, so a move from 350 to 10 degrees counts as 20,
             // not 340. Dividing by deltaTime gives degrees per second, and dividing by 225 maps
             // 225 degrees per second or more to 1; for example, 2.25 degrees in 0.02 s gives 0.5.
             // A frame with no time passing (paused) gives 0.
-            _angularSpeed = Time.deltaTime > 0 ? Mathf.Clamp01(Mathf.Abs(Mathf.DeltaAngle(m, _bodyLastY) / Time.deltaTime / 225f)) : 0;
-            _bodyLastY = m;
+            _angularSpeed = Time.deltaTime > 0 ? Mathf.Clamp01(Mathf.Abs(Mathf.DeltaAngle(bodyY, _bodyLastY) / Time.deltaTime / 225f)) : 0;
+            _bodyLastY = bodyY;
             // Sends the parameter and play request every frame, including frames where the speed
             // is 0.
             _rotateAS.SetParameterAndPlay("Speed", _angularSpeed);

@@ -56,11 +56,11 @@ public class Test : MonoBehaviour
 
         // Inside FixedUpdate, Time.deltaTime is the fixed step, so damping 2 with a 0.02 step
         // moves each value 4% of the way per call.
-        float f = damping * Time.deltaTime;
+        float blend = damping * Time.deltaTime;
 
-        _current.focusDistance = Mathf.Lerp(_current.focusDistance, _target.focusDistance, f);
-        _current.aperture = Mathf.Lerp(_current.aperture, _target.aperture, f);
-        _current.focalLength = Mathf.Lerp(_current.focalLength, _target.focalLength, f);
+        _current.focusDistance = Mathf.Lerp(_current.focusDistance, _target.focusDistance, blend);
+        _current.aperture = Mathf.Lerp(_current.aperture, _target.aperture, blend);
+        _current.focalLength = Mathf.Lerp(_current.focalLength, _target.focalLength, blend);
         _dof.settings = _current;
     }
 }

@@ -22,11 +22,11 @@ namespace Z {
             // Starts from the bounds centre. Each pass takes the collider point closest to the
             // current guess and projects it with Kit.ProjectOnPlane using planePoint and
             // planeNormal. With zero iterations, the projected centre is returned.
-            Vector3 firstTry = CydaLin.Kit.ProjectOnPlane(collider.bounds.center, planePoint, planeNormal);
+            Vector3 point = CydaLin.Kit.ProjectOnPlane(collider.bounds.center, planePoint, planeNormal);
             while (iterations-- > 0) {
-                firstTry = CydaLin.Kit.ProjectOnPlane(collider.ClosestPoint(firstTry), planePoint, planeNormal);
+                point = CydaLin.Kit.ProjectOnPlane(collider.ClosestPoint(point), planePoint, planeNormal);
             }
-            return firstTry;
+            return point;
         }
     }
 }
