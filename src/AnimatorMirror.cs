@@ -216,7 +216,7 @@ namespace Z
         /// ColliderController is read back from the Animator, so states or curves can drive it.
         /// Values at or below 0.5 report open; values above 0.5 report closed.
         /// </summary>
-        public bool isColliderOpend { get { return _animator.GetFloat(hColliderController) > 0.5f ? false : true; } }
+        public bool isColliderOpend { get { return _animator.GetFloat(hColliderController) <= 0.5f; } }
 
         /// <summary>
         /// These state queries read the state cached by the last OnUpdate, not the live Animator.

@@ -125,7 +125,7 @@ namespace Z
                 }
 
                 //Adjust Roll
-                if (stateInfo.normalizedTime > _startNormalizeTime && !animator.IsInTransition(0) && animator.GetFloat("TakeRobot") <= 0.5f)
+                if (stateInfo.normalizedTime > _startNormalizeTime && !animator.IsInTransition(AnimatorMirror.baseLayer) && animator.GetFloat("TakeRobot") <= 0.5f)
                 {
                     // The target is rebuilt each frame from the character's current transform, so
                     // it follows the character, while the rates stay those set on entering.
@@ -151,7 +151,7 @@ namespace Z
 
                 }
                 // Adjust robot
-                else if (animator.GetFloat("TakeRobot") >= 0.5f && !animator.IsInTransition(0))
+                else if (animator.GetFloat("TakeRobot") >= 0.5f && !animator.IsInTransition(AnimatorMirror.baseLayer))
                 {
                     // This lerp depends on frame rate. With _adjustSmooth 15 and deltaTime 0.02,
                     // each frame covers 30% of the remaining gap.

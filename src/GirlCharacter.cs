@@ -3663,7 +3663,7 @@ namespace Z {
 			if (_holdedObject != null) {
                 if (_lastState != GirlStates.ClimbDown)
                 {
-                    AnimatorStateInfo currentInfo = _animator.GetCurrentAnimatorStateInfo(0);
+                    AnimatorStateInfo currentInfo = _animator.GetCurrentAnimatorStateInfo(AnimatorMirror.baseLayer);
                     // Skipped during put-on and climb-down retake animations.
                     if (currentInfo.IsName("Base Layer.PuRobotOn.StandPutOnPlatform")
                         || currentInfo.IsName("Base Layer.PuRobotOn.CrouchPutOnPlatform")
