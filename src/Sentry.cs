@@ -26,7 +26,7 @@ namespace Z
         [SerializeField]
         private float              _guardAngleRangle = 90;
         /// <summary>
-        /// NoRotation leaves the guard tween unconfigured and never enables it; Left makes the
+        /// Static leaves the guard tween unconfigured and never enables it; Left makes the
         /// sweep play forward, from the positive half toward the negative one.
         /// </summary>
         [SerializeField]

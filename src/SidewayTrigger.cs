@@ -16,7 +16,7 @@ namespace Z
 
 
 
-        /// <summary> Both, Forward 或 Reversed</summary>
+        /// <summary> Both, Left or Right</summary>
         public SidewayWallOrientation orientation { get { return _orientation; } set { _orientation = value; } }
 
 
